@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class ProxyEnable : MonoBehaviour
+{
+	public GameObject[] Others;
+	
+	public void OnEnable()
+	{
+		SetEnable(true);
+	}
+	public void OnDisable()
+	{
+		SetEnable(false);
+	}
+	private void SetEnable(bool enable)
+	{
+		// Children follow this object's own active flag, not the value passed in.
+		for(int i = 0; i < Others.Length; i ++)
+		{
+			Others[i].SetActive(gameObject.activeSelf);
+		}
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty subclass; all behaviour comes from UIPage.
+/// </summary>
+public class UIMenMain : UIPage
+{
+}
