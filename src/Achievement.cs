@@ -4,6 +4,7 @@ public class Achievement : MonoBehaviour {
 	public string Title;
 	public string Description;
 	public Sprite Icon;
+	public Sprite LargeIdentity;
 	public string PlatformIdAndroid;
 	public bool Hidden;
 

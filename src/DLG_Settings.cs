@@ -1,4 +1,3 @@
-using ZENBETRO.AudioManagment;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Analytics;

@@ -1,4 +1,3 @@
-using ZENBETRO.AudioManagment;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

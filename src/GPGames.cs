@@ -1,9 +1,7 @@
 using System;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.Multiplayer;
 using GooglePlayGames.BasicApi.SavedGame;
-using GooglePlayGames.OurUtils;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
@@ -202,7 +200,7 @@ public class GPGames : MonoBehaviour
         }
     }
 
-    public void ShowLeaderboardsUI(string board)
+    public void ShowLeaderboardsUI(string board = null)
     {
         if (pgpinstance.localUser.authenticated)
         {

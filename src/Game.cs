@@ -122,6 +122,7 @@ public class Game : Singleton<Game>
         IsLoading = true;
 
         Stats.Initialise(this);
+        Stats.Awake();
 
         Earth.Initialise();
         Tavern.Initialise();
@@ -330,7 +331,7 @@ public class Game : Singleton<Game>
         return inst;
     }
 
-    public void BeginShowoffAnimation(ETower tower, float delay)
+    public void BeginShowoffAnimation(ETower tower, float delay = 0)
     {
         if (Action.Overlay_UnlockTower != null)
         {
@@ -967,7 +968,7 @@ public class Game : Singleton<Game>
     /// power 3 and a single tower of id 2: 3³ = 27, and log₃ 27 = 3. With no towers, log(0) = −∞,
     /// which is floored to 0.
     /// </summary>
-    public LevelStats ComputeLevelStats(float power)
+    public LevelStats ComputeLevelStats(float power = 2.5f)
     {
         // Compute level
         var levelSum = 0f;
@@ -1185,6 +1186,8 @@ public class Game : Singleton<Game>
                 return "market://dev?id=DEVELOPER_ID";
             case Currency.AlveLin:
                 return "http://studio.example/";
+            case Currency.SharkJump:
+                return "market://details?id=SHARKJUMP_APP_ID";
         }
 
         return null;

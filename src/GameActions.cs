@@ -1,5 +1,4 @@
 using Common;
-using PhoenixSpace;
 using UnityEngine;
 
 /// <summary>

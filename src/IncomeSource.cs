@@ -1,5 +1,3 @@
-using Pixelplacement;
-using Pixelplacement.TweenSystem;
 using UnityEngine;
 
 /// <summary>

@@ -50,7 +50,7 @@ public class SGStripGen : MonoBehaviour
         {
             // Prefers a strip whose Exit matches the previous strip's Entry so the seams line up.
             var strip = GetRandomStrip(strips.Count > 0 ? strips[strips.Count - 1].Entry : null);
-            // Cloned beside the inactive template; the clone needs activation elsewhere to show.
+            // Cloned beside the inactive template; the two-argument Instantiate activates the clone.
             var instance = UnityExt.Instantiate(strip, strip.transform.parent);
 
             instance.Initialise(UnityEngine.Random.Range(0, int.MaxValue));

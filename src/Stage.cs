@@ -79,7 +79,7 @@ public class Stage : EntityContainer, ISerializedItemNotable
 		}
 	}
 
-	public ETower CreateTower(TowerType towerType, Currency currency, ESlot slot = null)
+	public ETower CreateTower(TowerType towerType, Currency currency = Currency.Free, ESlot slot = null)
 	{
 		TowerCreateParameters towerCreateParameters = default(TowerCreateParameters);
 		towerCreateParameters.TowerType = towerType;

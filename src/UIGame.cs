@@ -401,4 +401,52 @@ public partial class UIGame : UIPage
 		builder.Length = 0;
 		return str;
 	}
+
+	/// <summary>
+	/// Whether unit index shows: Always does, Never does not, Optional when its count is nonzero,
+	/// OptionalPlus also once a larger unit shows. A shown unit takes its count out of remainder
+	/// (a hidden one leaves it to the smaller units) and sets firstInclude if none is set yet.
+	/// </summary>
+	static bool ShouldShow(TimeFormat.ItemVis vis, ref System.TimeSpan remainder, long spanTicks, int index, ref int firstInclude)
+	{
+		if (vis == TimeFormat.ItemVis.Never)
+			return false;
+
+		long count = remainder.Ticks / spanTicks;
+		bool show = vis == TimeFormat.ItemVis.Always
+		         || count != 0
+		         || vis == TimeFormat.ItemVis.OptionalPlus && firstInclude >= 0;
+		if (!show)
+			return false;
+
+		remainder = new System.TimeSpan(remainder.Ticks - count * spanTicks);
+		if (firstInclude < 0)
+			firstInclude = index;
+		return true;
+	}
+
+	/// <summary>
+	/// Appends one unit, e.g. "02m", and takes it out of time. Units after the first are padded by
+	/// their DigitFmt and set off by the format's separator.
+	/// </summary>
+	static void StringifyTime_Item(System.Text.StringBuilder builder, ref System.TimeSpan time, long spanTicks, TimeFormat format, int index)
+	{
+		long count = time.Ticks / spanTicks;
+		time = new System.TimeSpan(time.Ticks - count * spanTicks);
+
+		TimeFormat.StringFormat strings = TimeFormat.StringFormats[index];
+		if (builder.Length > 0)
+		{
+			builder.Append(format.Separator);
+			builder.Append(count.ToString(strings.DigitFmt));
+		}
+		else
+		{
+			builder.Append(count.ToString());
+		}
+
+		builder.Append(format.LabelFormat == TimeFormat.LabelFormats.Tiny ? strings.Tiny
+		             : format.LabelFormat == TimeFormat.LabelFormats.Small ? strings.Short
+		             : strings.Normal);
+	}
 }

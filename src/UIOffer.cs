@@ -31,7 +31,7 @@ public class UIOffer : MonoBehaviour
 
 		TechItem reward = Rewards[Select(Rewards.Length, seedding, 1)];
 
-        return new OfferData() { Reward = reward, Begin = beginTime, Expire = expireTime };
+        return new OfferData() { Reward = reward, Cost = cost, Begin = beginTime, Expire = expireTime };
     }
 
     public void Invoke(OfferData offer)

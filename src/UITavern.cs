@@ -1,4 +1,3 @@
-using RolePlaying;
 using System;
 using System.Collections.Generic;
 using System.Linq;

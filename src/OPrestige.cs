@@ -1,0 +1,94 @@
+using UnityEngine;
+
+/// <summary>
+/// Overlay that carries out a prestige: the loop's prestige-begin conversation plays, then after
+/// PrestigeDelay the game prestiges (gems paid, scraps and towers reset), the prestige-end
+/// conversation plays and the gained gems show for Duration. It blocks navigation until done.
+/// </summary>
+public class OPrestige : UIPage
+{
+    /// <summary>
+    /// Key: Gems (the gems the prestige paid).
+    /// </summary>
+    public DynamicTextSet DynamicText;
+
+    public float PrestigeDelay = 1f;
+
+    public float Duration = 3f;
+
+    /// <summary>
+    /// 0 before the prestige, 1 after it, 2 when finished.
+    /// </summary>
+    private int step = 2;
+
+    private float stepTime;
+
+    private Coordinator.ConversationExecution conversation;
+
+    public override bool IsBlocking { get { return IsActive && step < 2; } }
+
+    public override void Activate()
+    {
+        base.Activate();
+
+        step = 0;
+        stepTime = Time.time;
+        conversation = Singleton<Game>.Instance.Coordinator.NotifyPrestigeBegin();
+
+        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, true);
+    }
+
+    public override void Deactivate()
+    {
+        EndConversation();
+        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, false);
+        base.Deactivate();
+    }
+
+    public void Update()
+    {
+        if (!IsActive || step >= 2)
+            return;
+
+        // Each step waits for its conversation to end, then for its own time.
+        if (conversation)
+        {
+            stepTime = Time.time;
+            return;
+        }
+
+        if (step == 0)
+        {
+            if (Time.time - stepTime < PrestigeDelay)
+                return;
+
+            Game game = Singleton<Game>.Instance;
+            // The gems are worked out before Prestige resets the scraps they come from.
+            float gems = game.GetPrestigeGemConversion((float)game.Resources[0]);
+            game.Prestige();
+
+            DynamicText.SetDynamic("Gems", UIGame.StringifyValue(gems));
+            DynamicText.Push();
+
+            EndConversation();
+            conversation = game.Coordinator.NotifyPrestigeEnd();
+            step = 1;
+            stepTime = Time.time;
+        }
+        else if (Time.time - stepTime >= Duration)
+        {
+            EndConversation();
+            step = 2;
+            SendBack();
+        }
+    }
+
+    private void EndConversation()
+    {
+        if (conversation != null)
+        {
+            conversation.Dispose();
+            conversation = null;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.AudioListener (Unity engine).
+namespace UnityEngine
+{
+    /// <summary>The ears of the scene; keeps the global volume.</summary>
+    public class AudioListener : Behaviour
+    {
+        static float globalVolume = 1f;
+
+        public static float volume { get { return globalVolume; } set { globalVolume = value; } }
+    }
+}

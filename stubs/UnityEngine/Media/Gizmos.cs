@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine.Gizmos (Unity engine).
+namespace UnityEngine
+{
+    /// <summary>Editor debug drawing: nothing is drawn; the colour is kept.</summary>
+    public static class Gizmos
+    {
+        static Color colorValue = Color.white;
+
+        public static Color color { get { return colorValue; } set { colorValue = value; } }
+
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawRay(Vector3 from, Vector3 direction) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+}

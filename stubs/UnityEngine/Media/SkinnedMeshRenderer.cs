@@ -1,0 +1,20 @@
+// Stand-in for UnityEngine.SkinnedMeshRenderer (Unity engine).
+namespace UnityEngine
+{
+    /// <summary>A renderer of a mesh deformed by bones; the stand-in does not deform, so a bake is the shared mesh.</summary>
+    public class SkinnedMeshRenderer : Renderer
+    {
+        [SerializeField] Mesh m_Mesh;
+        [SerializeField] Transform[] m_Bones = new Transform[0];
+
+        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
+        public Transform[] bones { get { return (Transform[])m_Bones.Clone(); } set { m_Bones = value != null ? (Transform[])value.Clone() : new Transform[0]; } }
+
+        /// Copies the shared mesh (in its bind pose) into mesh.
+        public void BakeMesh(Mesh mesh)
+        {
+            if (m_Mesh == null) mesh.Clear();
+            else mesh.CopyFrom(m_Mesh);
+        }
+    }
+}
