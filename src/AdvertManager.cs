@@ -131,8 +131,6 @@ public class AdvertManager : MonoBehaviour
         rewardCallback = onResult;
         rewardEarned = false;
         rewardClosed = false;
-        // The video has its own sound.
-        Singleton<Scene>.Instance.Settings.MuteOverride(true);
         rewardedAd.Show();
     }
 
@@ -164,7 +162,6 @@ public class AdvertManager : MonoBehaviour
             rewardEarned = false;
             rewardedAd = null;
 
-            Singleton<Scene>.Instance.Settings.MuteOverride(false);
             if (callback != null)
             {
                 callback(earned);

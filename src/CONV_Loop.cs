@@ -7,6 +7,9 @@ using UnityEngine;
 /// </summary>
 public class CONV_Loop : ScriptableObject
 {
+    /// <summary>
+    /// A conversation that plays once the tower level reaches RequiredTower.
+    /// </summary>
     [Serializable]
     public struct Trigger
     {

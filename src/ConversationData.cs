@@ -8,12 +8,18 @@ using System;
 [Serializable]
 public class ConversationData
 {
+    /// <summary>
+    /// Who says a line.
+    /// </summary>
     [Serializable]
     public struct Speaker
     {
         public DCharacter Character;
     }
 
+    /// <summary>
+    /// One line: speech, or a command when the speaker is the internal character.
+    /// </summary>
     [Serializable]
     public struct Instance
     {

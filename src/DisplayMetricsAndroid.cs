@@ -35,7 +35,9 @@ public static class DisplayMetricsAndroid
             AndroidJavaObject metrics = new AndroidJavaObject("android.util.DisplayMetrics");
             AndroidJavaObject display = currentActivity.Call<AndroidJavaObject>("getWindowManager").Call<AndroidJavaObject>("getDefaultDisplay");
             display.Call("getMetrics", metrics);
-            return metrics.Get<float>("density");
+            float value = metrics.Get<float>("density");
+            // A density of 0 means the metrics were not filled in.
+            return value > 0f ? value : Screen.dpi / 160f;
         }
         catch (Exception e)
         {

@@ -7,6 +7,9 @@ using UnityEngine;
 /// </summary>
 public class GUIManager : MonoBehaviour
 {
+    /// <summary>
+    /// How the last change of page came about; OTHER (an entry revert) plays no navigation sound.
+    /// </summary>
     public enum NavType
     {
         NAVIGATE,

@@ -8,6 +8,9 @@ using UnityEngine;
 [Serializable]
 public class MultiLang
 {
+    /// <summary>
+    /// The text in one language.
+    /// </summary>
     [Serializable]
     public struct Translation
     {

@@ -7,6 +7,9 @@ using UnityEngine;
 /// </summary>
 public class PurchaseItems : ScriptableObject
 {
+    /// <summary>
+    /// One product: ProductId is what the store reports back; the per-store ids are optional.
+    /// </summary>
     [Serializable]
     public class Item
     {

@@ -17,27 +17,12 @@ namespace UnityEngine
             Print("[log] ", message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Print("[log] ", message);
-        }
-
         public static void LogWarning(object message)
         {
             Print("[warning] ", message);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Print("[warning] ", message);
-        }
-
         public static void LogError(object message)
-        {
-            Print("[error] ", message);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Print("[error] ", message);
         }

@@ -118,7 +118,6 @@ namespace UnityEngine
             Transform old = transformField;
             components.Remove(old);
             AttachTransform(t);
-            old.destroyed = true;
             if (old.parentField != null)
             {
                 int i = old.parentField.children.IndexOf(old);
@@ -132,6 +131,7 @@ namespace UnityEngine
             }
             old.children.Clear();
             t.CopyFrom(old);
+            old.destroyed = true;
         }
 
         public T GetComponent<T>()

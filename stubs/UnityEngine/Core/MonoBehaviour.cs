@@ -7,11 +7,6 @@ namespace UnityEngine
     /// <summary>Base of game scripts: receives the engine's messages, runs Invokes and coroutines.</summary>
     public class MonoBehaviour : Behaviour
     {
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
-
         public void Invoke(string methodName, float time)
         {
             Engine.AddInvoke(this, methodName, time, -1f);

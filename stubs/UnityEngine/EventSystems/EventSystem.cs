@@ -24,12 +24,6 @@ namespace UnityEngine.EventSystems
                     systems.RemoveAt(0);
                 return systems.Count > 0 ? systems[0] : null;
             }
-            set
-            {
-                systems.Remove(value);
-                if (value != null)
-                    systems.Insert(0, value);
-            }
         }
 
         public int pixelDragThreshold

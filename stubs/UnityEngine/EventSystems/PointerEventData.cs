@@ -1,28 +1,11 @@
 // Stand-in for UnityEngine.EventSystems BaseEventData, PointerEventData and RaycastResult (Unity UI).
-using System.Collections.Generic;
-
 namespace UnityEngine.EventSystems
 {
-    /// <summary>Data of an event; Use() marks it as used.</summary>
+    /// <summary>Data of an event sent by an EventSystem.</summary>
     public class BaseEventData
     {
-        readonly EventSystem system;
-
         public BaseEventData(EventSystem eventSystem)
         {
-            system = eventSystem;
-        }
-
-        public bool used { get; private set; }
-
-        public void Use() { used = true; }
-
-        public void Reset() { used = false; }
-
-        public GameObject selectedObject
-        {
-            get { return system != null ? system.currentSelectedGameObject : null; }
-            set { if (system != null) system.SetSelectedGameObject(value); }
         }
     }
 
@@ -30,13 +13,10 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
         public int depth;
         public int sortingOrder;
         public Vector3 worldPosition;
         public Vector2 screenPosition;
-
-        public bool isValid { get { return gameObject != null; } }
     }
 
     /// <summary>The state of one pointer (a finger or the mouse) through press, drag and release.</summary>
@@ -51,13 +31,11 @@ namespace UnityEngine.EventSystems
             useDragThreshold = true;
         }
 
-        public GameObject pointerEnter { get; set; }
         public GameObject lastPress { get; private set; }
         public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
-        public List<GameObject> hovered = new List<GameObject>();
         public bool eligibleForClick { get; set; }
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
@@ -65,7 +43,6 @@ namespace UnityEngine.EventSystems
         public Vector2 pressPosition { get; set; }
         public float clickTime { get; set; }
         public int clickCount { get; set; }
-        public Vector2 scrollDelta { get; set; }
         public bool useDragThreshold { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }

@@ -189,12 +189,6 @@ namespace UnityEngine
             return new AnimatorStateInfo(l.nextHash, l.nextTime, StateLength(l.nextHash), speedValue);
         }
 
-        public bool IsInTransition(int layerIndex)
-        {
-            Sync();
-            return GetLayer(layerIndex).fading;
-        }
-
         /// One clip per current state, named as the state, of the state's length.
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {

@@ -36,9 +36,6 @@ namespace UnityEngine
         public Color color { get { return GetColor(ColorId); } set { SetColor(ColorId, value); } }
         public Texture mainTexture { get { return GetTexture(MainTexId); } set { SetTexture(MainTexId, value); } }
 
-        public bool HasProperty(string name) { return values.ContainsKey(Shader.PropertyToID(name)); }
-        public bool HasProperty(int nameID) { return values.ContainsKey(nameID); }
-
         T Get<T>(int id)
         {
             object v;
@@ -55,11 +52,8 @@ namespace UnityEngine
         public float GetFloat(int nameID) { return Get<float>(nameID); }
         public void SetVector(string name, Vector4 value) { values[Shader.PropertyToID(name)] = value; }
         public void SetVector(int nameID, Vector4 value) { values[nameID] = value; }
-        public Vector4 GetVector(string name) { return Get<Vector4>(Shader.PropertyToID(name)); }
-        public Vector4 GetVector(int nameID) { return Get<Vector4>(nameID); }
         public void SetTexture(string name, Texture value) { values[Shader.PropertyToID(name)] = value; }
         public void SetTexture(int nameID, Texture value) { values[nameID] = value; }
-        public Texture GetTexture(string name) { return Get<Texture>(Shader.PropertyToID(name)); }
         public Texture GetTexture(int nameID) { return Get<Texture>(nameID); }
     }
 }

@@ -8,8 +8,6 @@ namespace UnityEngine
     {
         readonly Dictionary<int, object> values = new Dictionary<int, object>();
 
-        public bool isEmpty { get { return values.Count == 0; } }
-
         public void Clear() { values.Clear(); }
 
         internal void CopyFrom(MaterialPropertyBlock other)

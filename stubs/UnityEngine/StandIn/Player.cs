@@ -206,15 +206,13 @@ namespace UnityEngine.StandIn
             throw new PlayerError("set " + name + ": no active slider, input field or toggle of that name");
         }
 
-        /// <summary>The screen point of a world object: its collider's bounds centre, else its position.</summary>
+        /// <summary>The screen point of a world object (its collider's bounds centre, else its
+        /// position, through the main camera), or of a UI object's centre.</summary>
         static Vector2 WorldPoint(string name)
         {
             List<GameObject> found = Find(name);
             if (found.Count == 0)
                 throw new PlayerError(name + ": no active object of that name");
-            Camera cam = Camera.main;
-            if (cam == null)
-                throw new PlayerError(name + ": no main camera");
             GameObject go = found[0];
             foreach (GameObject g in found)
                 if (EnabledCollider(g) != null)
@@ -223,6 +221,11 @@ namespace UnityEngine.StandIn
                     break;
                 }
             Collider col = EnabledCollider(go);
+            if (col == null && go.transform is RectTransform && go.GetComponentInParent<Canvas>() != null)
+                return ScreenCentre(go);
+            Camera cam = Camera.main;
+            if (cam == null)
+                throw new PlayerError(name + ": no main camera");
             Vector3 s = cam.WorldToScreenPoint(col != null ? col.bounds.center : go.transform.position);
             if (s.z <= 0f)
                 throw new PlayerError(name + ": behind the camera");
@@ -237,7 +240,7 @@ namespace UnityEngine.StandIn
             return null;
         }
 
-        /// <summary>The centre of a UI object on the screen (or of a world object through the main camera).</summary>
+        /// <summary>The centre of a UI object on the screen (of a world object through the main camera).</summary>
         static Vector2 ScreenCentre(GameObject go)
         {
             RectTransform rt = go.transform as RectTransform;
@@ -247,6 +250,7 @@ namespace UnityEngine.StandIn
                 Camera cam = Camera.main;
                 return cam != null ? (Vector2)cam.WorldToScreenPoint(go.transform.position) : Vector2.zero;
             }
+            RefreshUI();
             return RectTransformUtility.WorldToScreenPoint(canvas.EventCamera, rt.TransformPoint(rt.rect.center));
         }
 

@@ -22,7 +22,6 @@ namespace UnityEngine
         [SerializeField] private Camera m_Camera;
         [SerializeField] private float m_PlaneDistance = 100f;
         [SerializeField] private int m_SortingOrder;
-        [SerializeField] private bool m_OverrideSorting;
         [SerializeField] private float m_ScaleFactor = 1f;
 
         public RenderMode renderMode
@@ -47,12 +46,6 @@ namespace UnityEngine
         {
             get { return m_SortingOrder; }
             set { m_SortingOrder = value; }
-        }
-
-        public bool overrideSorting
-        {
-            get { return m_OverrideSorting; }
-            set { m_OverrideSorting = value; }
         }
 
         public float scaleFactor

@@ -6,11 +6,8 @@ namespace UnityEngine.UI
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
 
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private Type m_Type = Type.Simple;
-        [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] private float m_FillAmount = 1f;
 
         public Sprite sprite
@@ -29,12 +26,6 @@ namespace UnityEngine.UI
         {
             get { return m_Type; }
             set { m_Type = value; SetVerticesDirty(); }
-        }
-
-        public FillMethod fillMethod
-        {
-            get { return m_FillMethod; }
-            set { m_FillMethod = value; SetVerticesDirty(); }
         }
 
         public float fillAmount

@@ -11,7 +11,6 @@ namespace UnityEngine
         public Vector4 tangent;
         public Color32 color;
         public Vector4 uv0;
-        public Vector4 uv1;
 
         public static UIVertex simpleVert = new UIVertex
         {
@@ -19,8 +18,7 @@ namespace UnityEngine
             normal = Vector3.back,
             tangent = new Vector4(1f, 0f, 0f, -1f),
             color = new Color32(255, 255, 255, 255),
-            uv0 = Vector4.zero,
-            uv1 = Vector4.zero
+            uv0 = Vector4.zero
         };
     }
 }
@@ -35,8 +33,6 @@ namespace UnityEngine.UI
 
         public int currentVertCount { get { return verts.Count; } }
 
-        public int currentIndexCount { get { return indices.Count; } }
-
         public void Clear()
         {
             verts.Clear();
@@ -49,11 +45,6 @@ namespace UnityEngine.UI
             v.position = position;
             v.color = color;
             v.uv0 = uv0;
-            verts.Add(v);
-        }
-
-        public void AddVert(UIVertex v)
-        {
             verts.Add(v);
         }
 
