@@ -36,13 +36,11 @@ public static partial class MainScene
     static partial void WireContent()
     {
         Technology.Game = Game;
-        if (Tavern != null) // TEMP(s2) until S3 builds
         Technology.Inherit = Tavern.Technology;
         Game.Technology = Technology;
         Game.Coordinator = Coordinator;
         Game.Action.Tech_IdleCollect = Tech_IdleCollect;
         Coordinator.Game = Game;
-        if (TutorialCameras == null) return; // TEMP(s2) until S3 builds
         Coordinator.Tutorial.S0Cam0 = TutorialCameras[0];
         Coordinator.Tutorial.S0Cam1 = TutorialCameras[1];
         Coordinator.Tutorial.S0Cam2 = TutorialCameras[2];
@@ -220,8 +218,8 @@ public static partial class MainScene
 
         DialogManager = SceneKit.Add<DialogManager>("Dialogs", canvasT);
         DialogManager.Container = SceneKit.Stretch("Bubbles", canvasT);
-        var guideBubble = Bubble(-350);
-        var barkeepBubble = Bubble(350);
+        var guideBubble = Bubble(-1);
+        var barkeepBubble = Bubble(1);
         DialogManager.Templates = new SpeechBubble[] { guideBubble, barkeepBubble };
 
         speakInternal = Speaker("Command", null);
@@ -239,18 +237,18 @@ public static partial class MainScene
     }
 
     /// <summary>
-    /// A bubble template (in the prefabs holder), y pixels from the screen's centre; tapping it
-    /// closes the line.
+    /// A bubble template (in the prefabs holder) above the tab bar, the portrait on the left (side
+    /// -1) or right (1); tapping it closes the line.
     /// </summary>
-    static SpeechBubble Bubble(float y)
+    static SpeechBubble Bubble(float side)
     {
-        var rt = SceneKit.Box("Speech", Prefabs, 0, y, 900, 260);
+        var rt = SceneKit.Box("Speech", Prefabs, 0, -600, 900, 240);
         rt.gameObject.AddComponent<Image>().sprite = SceneKit.Blank;
         var bubble = rt.gameObject.AddComponent<SpeechBubble>();
-        bubble.IMG_Portrait = SceneKit.Picture("Portrait", SceneKit.Box("PortraitBox", rt, -360, 0, 160, 160));
+        bubble.IMG_Portrait = SceneKit.Picture("Portrait", SceneKit.Box("PortraitBox", rt, 360 * side, 0, 160, 160));
         bubble.IMG_Portrait.raycastTarget = false;
-        bubble.TXT_Name = Tmp("Name", SceneKit.Box("NameBox", rt, 90, 90, 680, 60));
-        bubble.TXT_Text = Tmp("Text", SceneKit.Box("TextBox", rt, 90, -30, 680, 170));
+        bubble.TXT_Name = Tmp("Name", SceneKit.Box("NameBox", rt, -90 * side, 80, 680, 60));
+        bubble.TXT_Text = Tmp("Text", SceneKit.Box("TextBox", rt, -90 * side, -30, 680, 160));
         return bubble;
     }
 

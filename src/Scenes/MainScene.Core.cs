@@ -172,9 +172,9 @@ public static partial class MainScene
         var achT = Achievements.transform;
         Achievements.Achievements = new Achievement[]
         {
-            Achieve("Merges", achT, "Merger", "Merge {Value} towers", GameStats.StatTypes.Merges, 10, 100, 1000),
-            Achieve("Crates", achT, "Crate Opener", "Open {Value} crates", GameStats.StatTypes.CrateOpens, 10, 100, 1000),
-            Achieve("TowersBought", achT, "Builder", "Buy {Value} towers", GameStats.StatTypes.TotalBuys, 10, 100, 1000),
+            Achieve("Merges", achT, "Merger", "Merge {Value} towers", GameStats.StatTypes.Merges, 1, 25, 250),
+            Achieve("Crates", achT, "Crate Opener", "Open {Value} crates", GameStats.StatTypes.CrateOpens, 3, 30, 300),
+            Achieve("TowersBought", achT, "Builder", "Buy {Value} towers", GameStats.StatTypes.TotalBuys, 5, 50, 500),
             Achieve("Prestiges", achT, "Prestige", "Prestige {Value}x", GameStats.StatTypes.Prestieges, 1, 5, 10),
         };
         Game.Achievements = Achievements;

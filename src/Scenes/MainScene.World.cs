@@ -270,6 +270,12 @@ public static partial class MainScene
             tower.FragmentLocations = new Transform[] { tower.Pivot };
             tower.BakedFragmentData = new BakedFragmentData { Parents = new Transform[] { tower.Pivot } };
             tower.Shadows = new ShadowProject[0];
+            tower._Projectiles = tower.gameObject.AddComponent<TProjectile>();
+            tower._Projectiles.Projectiles = new TProjectile.ProjectileData[]
+            {
+                new TProjectile.ProjectileData { Projectile = WorldKit.Block("Projectile", tower.Pivot, new Vector3(0, 0, size), Vector3.one * 0.2f), VarianceRandom = Vector3.one * 0.2f },
+            };
+            tower._Projectiles.PART_HitParticles = new ParticleSystem[0];
             type.Prefab = tower;
         }
         // As the Pull Towers context command: the children in order, ids from BaseIndex.
@@ -332,9 +338,9 @@ public static partial class MainScene
         var o = TavernOrigin;
         WorldKit.SetField(Tavern, "cameras", new Camera[]
         {
-            WorldKit.Cam("Camera0", tt, o + new Vector3(0, 7, -5), o + new Vector3(0, 0, 2.5f)),
-            WorldKit.Cam("Camera1", tt, o + new Vector3(0, 11, -10), o + new Vector3(0, 0, 0.5f)),
-            WorldKit.Cam("Camera2", tt, o + new Vector3(0, 14, -14), o + new Vector3(0, 0, -1)),
+            WorldKit.Cam("Camera0", tt, o + new Vector3(0, 8, -9), o + new Vector3(0, 1, 3)),
+            WorldKit.Cam("Camera1", tt, o + new Vector3(0, 11, -13), o + new Vector3(0, 0, 1)),
+            WorldKit.Cam("Camera2", tt, o + new Vector3(0, 14, -17), o + new Vector3(0, 0, -1)),
         });
         ShieldCamera = WorldKit.Cam("ShieldCamera", tt, o + new Vector3(0, 4, 2), o + new Vector3(0, 3.5f, 6.5f));
         Tavern.BribeCostOverrides = new ResourceSet[] { new ResourceSet(Currency.Review, 1) };

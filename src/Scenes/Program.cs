@@ -22,8 +22,8 @@ public static class Program
         Resources.Register(PurchaseManager.IAPPath, MainScene.Catalogue());
         SceneManager.Register(0, SplashScene.Name, SplashScene.Build);
         SceneManager.Register(1, MainScene.Name, MainScene.Build);
-        SceneManager.Register(3, SR_DVLMode.SceneName, DevModeScene.Build);
         SceneManager.Register(2, SR_OrcMech.SceneName, OrcMechScene.Build);
+        SceneManager.Register(3, SR_DVLMode.SceneName, DevModeScene.Build);
         SceneManager.Register(4, SR_S4_Castle.SceneName, CastleScene.Build);
         SceneManager.Register(5, SR_Tavern.SceneName, TavernScene.Build);
     }

@@ -35,7 +35,7 @@ public static class TavernScene
             bool bar = i == 0;
             var table = bar ? SceneKit.Add<ETavBar>("Bar", t) : SceneKit.Add<ETavTable>("Table" + i, t);
             var size = bar ? new Vector3(6, 1.2f, 1.2f) : new Vector3(1.6f, 1f, 1.6f);
-            var position = bar ? new Vector3(0, 0, 4) : new Vector3(-4 + 4 * ((i - 1) % 3), 0, -1 - 3.5f * ((i - 1) / 3));
+            var position = bar ? new Vector3(0, 0, 4) : new Vector3(-3.5f + 3.5f * ((i - 1) % 3), 0, -1 - 3.5f * ((i - 1) / 3));
             Generator(table, position);
             WorldKit.Block("Body", table.transform, new Vector3(0, size.y / 2, 0), size);
             table.TapColliders = new Collider[] { WorldKit.Box(table.gameObject, new Vector3(0, size.y / 2 + 0.2f, 0), size + new Vector3(0, 0.4f, 0)) };

@@ -23,16 +23,22 @@ namespace UnityEngine.StandIn
         /// <summary>Loads build index 0 and runs the commands of input until quit or its end, then quits.</summary>
         public static void Run(TextReader input)
         {
-            quitDone = false;
-            Install();
-            SceneManager.LoadScene(0);
-            RunFrames(1);
+            Start();
             string line;
             while (!quitDone && !Engine.QuitRequested && (line = input.ReadLine()) != null)
                 Execute(line);
             if (!quitDone && !Engine.QuitRequested)
                 Engine.Quit();
             quitDone = true;
+        }
+
+        /// <summary>What Run does before reading input: loads build index 0 and runs one frame.</summary>
+        public static void Start()
+        {
+            quitDone = false;
+            Install();
+            SceneManager.LoadScene(0);
+            RunFrames(1);
         }
 
         /// <summary>Runs one command line; errors print a line and are otherwise ignored.</summary>
@@ -254,7 +260,8 @@ namespace UnityEngine.StandIn
             return RectTransformUtility.WorldToScreenPoint(canvas.EventCamera, rt.TransformPoint(rt.rect.center));
         }
 
-        /// <summary>Active objects whose path ends with name's segments (a/b/c), in hierarchy order.</summary>
+        /// <summary>Active objects whose path ends with name's segments (a/b/c), in hierarchy order.
+        /// A segment may end with #N: the N-th active sibling of that name (copies share names).</summary>
         static List<GameObject> Find(string name)
         {
             string[] want = name.Split('/');
@@ -263,12 +270,28 @@ namespace UnityEngine.StandIn
             {
                 Transform t = go.transform;
                 int i = want.Length - 1;
-                for (; i >= 0 && t != null && t.name == want[i]; i--)
+                for (; i >= 0 && t != null && Matches(t, want[i]); i--)
                     t = t.parent;
                 if (i < 0)
                     found.Add(go);
             }
             return found;
+        }
+
+        static bool Matches(Transform t, string segment)
+        {
+            int hash = segment.LastIndexOf('#');
+            int n;
+            if (hash < 0 || !int.TryParse(segment.Substring(hash + 1), out n))
+                return t.name == segment;
+            string name = segment.Substring(0, hash);
+            if (t.name != name || t.parent == null)
+                return false;
+            int ordinal = 0;
+            for (int c = 0; c < t.parent.childCount && t.parent.GetChild(c) != t; c++)
+                if (t.parent.GetChild(c).name == name && t.parent.GetChild(c).gameObject.activeSelf)
+                    ordinal++;
+            return ordinal + 1 == n;
         }
 
         /// <summary>The active objects, depth first from the roots in creation order.</summary>
