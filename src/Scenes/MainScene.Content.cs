@@ -304,15 +304,6 @@ public static partial class MainScene
         return loop;
     }
 
-    /// <summary>
-    /// The "ConvTriggers" counter runs on across prestiges, so a later loop first lists the
-    /// triggers passed before it, without a conversation.
-    /// </summary>
-    static CONV_Loop.Trigger Passed(float towerLevel)
-    {
-        return Trigger(towerLevel, null);
-    }
-
     static CONV_Loop.Trigger Trigger(float towerLevel, Conversation conversation)
     {
         return new CONV_Loop.Trigger { RequiredTower = towerLevel, Conversation = conversation };
@@ -356,23 +347,28 @@ public static partial class MainScene
         };
 
         // One loop per prestige count; triggers fire as the tower level (castle levels count
-        // from 19) rises, after the tutorial's reach.
+        // from 19) rises, after the tutorial's reach. The "ConvTriggers" counter runs on across
+        // prestiges, so a later loop lists the earlier loops' triggers first.
+        var firstLoop = new CONV_Loop.Trigger[]
+        {
+            Trigger(8, Conv("Trigger0_8", g, "Our towers grow strong! Keep merging to reach the castle.")),
+            Trigger(13, Conv("Trigger0_13", g, "Gems buy upgrades that last forever. Have a look at the upgrades.")),
+            Trigger(19, Conv("Trigger0_19", g, "The castle stands! Merge your best towers to level it up.")),
+            Trigger(22, Conv("Trigger0_22", g, "The castle is strong enough. Prestige to earn gems and start again stronger!")),
+        };
         var tavernFirst = Conv("TavernVisit", speakBarkeep, "Welcome to the tavern, commander!", "/taptavern 0", "Buy the bar to open for business.", "/tavernbuild", "/tapcancel", "Cheers! Patrons on the stools pay souls every minute.");
         Coordinator.Loops = new CONV_Loop[]
         {
             Loop("Loop0", null, null,
                 Conv("PrestigeBegin0", g, "Time to ascend! Our scraps turn into gems.", "The towers will be rebuilt, stronger than before."),
                 null,
-                Trigger(8, Conv("Trigger0_8", g, "Our towers grow strong! Keep merging to reach the castle.")),
-                Trigger(13, Conv("Trigger0_13", g, "Gems buy upgrades that last forever. Have a look at the upgrades.")),
-                Trigger(19, Conv("Trigger0_19", g, "The castle stands! Merge your best towers to level it up.")),
-                Trigger(22, Conv("Trigger0_22", g, "The castle is strong enough. Prestige to earn gems and start again stronger!"))),
+                firstLoop),
             Loop("Loop1",
                 Conv("GameStart1", g, "Welcome back, commander!"),
                 tavernFirst,
                 Conv("PrestigeBegin1", g, "Ascending again! More gems this time."),
                 Conv("PrestigeEnd1", g, "A new round begins. Your gems and upgrades remain.", "/tapui NavTavern", "The tavern is open now: visit it from the map."),
-                Passed(8), Passed(13), Passed(19), Passed(22),
+                firstLoop[0], firstLoop[1], firstLoop[2], firstLoop[3],
                 Trigger(19, Conv("Trigger1_19", g, "The castle again! Each prestige needs one more castle level."))),
             Loop("Loop2",
                 Conv("GameStart2", g, "Welcome back, commander!"),
