@@ -95,7 +95,7 @@ public class DLG_IdleIncome : DLG_MessageBox
                 Game.Deliver(new Game.ResourceDelivery(
                     new ResourceSet(Currency.Standard, scrapModif.Amount), 1f, 0.5f)
                     .SetSource(bt).SetSourceRadius(1f)
-                    .SetSound(Sound_Collect));
+                    .SetSound(Sound_Collect), false);
             }
 
             // Release scrap modifier

@@ -522,7 +522,7 @@ public class Game : Singleton<Game>
                     var resr = dtUpdate.DeferredIncomeStd;
                     // The second argument tells the dialog whether the whole idle window was used,
                     // meaning the player was away at least as long as the window.
-                    dlg.Initialise(showDlg, idleTimeStart.DT == idleDuration, dtUpdate);
+                    dlg.Initialise(showDlg, idleTimeStart.DT >= idleDuration - 0.001, dtUpdate);
                     dlg.NavigateToSelf();
                 }
             }

@@ -6,17 +6,25 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class SceneRoot<T> : Singleton<SceneRoot<T>> where T : class
 {
+    private static bool unloaded;
+
+    public void OnDestroy()
+    {
+        unloaded = true;
+    }
+
     /// <summary>
-    /// The load is requested only once per attemptedLoad flag; later calls just report whether the
-    /// root instance exists.
+    /// The load is requested only once per attemptedLoad flag (and again after the root was
+    /// destroyed); later calls just report whether the root instance exists.
     /// </summary>
     protected static bool Require(string name, ref bool attemptedLoad)
     {
-        // Boot this scene if not already loaded.
-        if (!attemptedLoad)
+        // Boot this scene if not already loaded, or again once a restart has unloaded it.
+        if (!attemptedLoad || unloaded)
         {
             SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive);
             attemptedLoad = true;
+            unloaded = false;
         }
 
         // Return whether scene is loaded.

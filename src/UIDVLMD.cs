@@ -89,7 +89,7 @@ public class UIDVLMD : MonoBehaviour
         var val = Singleton<Game>.Instance.GetResource(currency);
         if (val.Amount < min)
         {
-            g.Deliver((Game.ResourceDelivery)new ResourceSet(currency, min), true);
+            g.Deliver((Game.ResourceDelivery)new ResourceSet(currency, min - val.Amount), true);
         }
         else
         {

@@ -341,7 +341,7 @@ public static partial class MainScene
             OpenRank = Conv("OpenRank", g, "/tapui RankBtn", "You ranked up! Tap your rank to pick a bonus."),
             SpendXP = Conv("SpendXP", g, "/tapcancel", "Every rank lets you pick one bonus card. Choose one!"),
             CloseRank = Conv("CloseRank", g, "Good choice! Bonuses stay with you. Close the rank page to carry on."),
-            ToStage0 = Conv("ToStage0", g, "A new stage! Our best towers move up here.", "/tapui StagePrev", "Go back to the first stage with the arrow: new towers start there."),
+            ToStage0 = Conv("ToStage0", g, "A new stage! Our best towers move up here.", "/tapui StagePrev", "Go back to the first stage with the arrow: new towers start there.", "/tapcancel"),
             TavernFinished = Conv("TavernFinished", speakBarkeep, "Every shield is taken. The tavern is complete!", "Thank you for playing, commander.", "/endgamedlg"),
             TavernFinishedReturn = Conv("TavernFinishedReturn", speakBarkeep, "Welcome back! The tavern is still full.", "/endgamereturndlg"),
         };

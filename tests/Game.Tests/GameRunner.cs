@@ -17,6 +17,7 @@ using Xunit;
 public sealed class GameRunner : IDisposable
 {
     static readonly TextWriter console = Console.Out;
+    static readonly string plainDir = Path.Combine(Path.GetTempPath(), "game-test-plain-" + Environment.ProcessId);
     readonly StringWriter output = new StringWriter();
     bool keepDataDir;
 
@@ -28,6 +29,11 @@ public sealed class GameRunner : IDisposable
 
     public Game Game { get { return Singleton<Game>.Instance; } }
     public Scene Scene { get { return Singleton<Scene>.Instance; } }
+
+    static GameRunner()
+    {
+        AppDomain.CurrentDomain.ProcessExit += (sender, e) => DeleteDir(plainDir);
+    }
 
     GameRunner(string dataDir)
     {
@@ -41,6 +47,18 @@ public sealed class GameRunner : IDisposable
         runner.keepDataDir = dataDir != null;
         runner.Start();
         return runner;
+    }
+
+    /// <summary>
+    /// Boots a game whose save says the tutorial is finished (Coordinator.TutorialFinishId): a fresh
+    /// boot, the coordinator's progress set, quit (the game saves), boot again (it loads).
+    /// </summary>
+    public static GameRunner BootPastTutorial()
+    {
+        GameRunner run = Boot();
+        typeof(Coordinator).GetField("tutorialId", BindingFlags.NonPublic | BindingFlags.Instance)
+            .SetValue(run.Game.Coordinator, (short)Coordinator.TutorialFinishId);
+        return run.Restart();
     }
 
     /// <summary>A new empty temporary folder.</summary>
@@ -59,7 +77,11 @@ public sealed class GameRunner : IDisposable
         Player.Start();
         for (int i = 0; i < 900 && !IsBooted(); i++)
             Engine.RunFrame();
-        Assert.True(IsBooted(), "the main scene did not finish loading:\n" + Output);
+        if (!IsBooted())
+        {
+            Dispose();
+            Assert.Fail("the main scene did not finish loading:\n" + Output);
+        }
     }
 
     bool IsBooted()
@@ -96,10 +118,14 @@ public sealed class GameRunner : IDisposable
         return writer.ToString();
     }
 
-    /// <summary>Quits (the game saves, PlayerPrefs are written) and boots again in the same folder.</summary>
-    public GameRunner Restart()
+    /// <summary>
+    /// Quits (the game saves, PlayerPrefs are written; with quit false, as if the process were
+    /// killed), then boots again in the same folder. Use the returned runner from then on.
+    /// </summary>
+    public GameRunner Restart(bool quit = true)
     {
-        Run("quit");
+        if (quit)
+            Run("quit");
         GameRunner next = new GameRunner(DataDir);
         next.keepDataDir = keepDataDir;
         keepDataDir = true;
@@ -108,21 +134,44 @@ public sealed class GameRunner : IDisposable
         return next;
     }
 
-    /// <summary>Stops capturing output and deletes the temporary data folder.</summary>
+    /// <summary>Stops capturing output, destroys the game and deletes the temporary data folder.</summary>
     public void Dispose()
     {
         Console.SetOut(console);
-        if (!keepDataDir && Directory.Exists(DataDir))
-            Directory.Delete(DataDir, true);
+        Engine.Reset();
+        if (!keepDataDir)
+            DeleteDir(DataDir);
+    }
+
+    static void DeleteDir(string dir)
+    {
+        if (Directory.Exists(dir))
+            Directory.Delete(dir, true);
+    }
+
+    /// <summary>A scene-less engine with just a Game and its TechnologyGame (no upgrades) on one object.</summary>
+    public static Game PlainGame()
+    {
+        Reset();
+        GameObject go = new GameObject("Game");
+        go.SetActive(false);
+        Game game = go.AddComponent<Game>();
+        game.Technology = go.AddComponent<TechnologyGame>();
+        game.Technology.DefaultUpgrades = new Upgrade[0];
+        go.SetActive(true);
+        return game;
     }
 
     /// <summary>
     /// A fresh, scene-less engine and game: destroys everything, sets every static field of the
-    /// game and the stand-ins back to its initial value, and points GAME_DATA_DIR at dataDir.
+    /// game and the stand-ins back to its initial value, and points GAME_DATA_DIR at dataDir (else
+    /// at an emptied folder of this process).
     /// </summary>
     public static void Reset(string dataDir = null)
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir ?? NewDataDir());
+        if (dataDir == null)
+            DeleteDir(plainDir);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir ?? plainDir);
         Engine.Reset();
         List<Type> types = new List<Type>();
         foreach (Assembly assembly in new[] { typeof(Game).Assembly, typeof(Engine).Assembly })

@@ -1,0 +1,86 @@
+using Xunit;
+
+public class TechRequirementTests
+{
+    [Fact]
+    public void AParentItemMustBeBoughtBeforeALevelCanBeBought()
+    {
+        using (GameRunner run = GameRunner.Boot())
+        {
+            Game game = run.Game;
+            TechItem parent = game.Technology.GetItem("Income");
+            TechItem.LevelData level = new TechItem.LevelData
+            {
+                Cost = new ResourceSet(Currency.Premium, 1f),
+                Requirements = new TechItem.RequirementData { Parent = parent },
+            };
+            game.Resources[1].Amount = 10f;
+            Assert.False(game.IsAvailable(level));
+            Assert.False(game.CanPurchase(level));
+
+            game.Technology.NotifyPurchased(parent);
+
+            Assert.True(game.IsAvailable(level));
+            Assert.True(game.CanPurchase(level));
+        }
+    }
+
+    [Fact]
+    public void TheTutorialStepAndEveryRequiredStateMustHaveBeenReached()
+    {
+        using (GameRunner run = GameRunner.Boot())
+        {
+            Game game = run.Game;
+            Coordinator coordinator = game.Coordinator;
+            coordinator.DynamicStateNames = new[] { "SawMerchant", "SawTavern" };
+            TechItem.RequirementData req = new TechItem.RequirementData { CoordinatorId = coordinator.TutorialId };
+            Assert.True(game.RequirementsMet(req));
+
+            req.CoordinatorId = coordinator.TutorialId + 1;
+            Assert.False(game.RequirementsMet(req));
+
+            req.CoordinatorId = 0;
+            req.RequiredStates = new[] { "SawMerchant", "SawTavern" };
+            coordinator.SetState("SawTavern", true);
+            Assert.False(game.RequirementsMet(req));
+            coordinator.SetState("SawMerchant", true);
+            Assert.True(game.RequirementsMet(req));
+        }
+    }
+
+    [Fact]
+    public void APrestigeIdHidesTheItemBeforeThatPrestigeAndAsksForItsTowerOnlyAtIt()
+    {
+        using (GameRunner run = GameRunner.Boot())
+        {
+            Game game = run.Game;
+            game.Stats.PrestigeCount = 1;
+            game.Stats.MaxTowerLevel = 4;
+
+            Assert.False(game.RequirementsMet(new TechItem.RequirementData { PrestiegeId = 2 }));
+            Assert.True(game.RequirementsMet(new TechItem.RequirementData { PrestiegeId = 1, TowerId = 4 }));
+            Assert.False(game.RequirementsMet(new TechItem.RequirementData { PrestiegeId = 1, TowerId = 5 }));
+            Assert.True(game.RequirementsMet(new TechItem.RequirementData { PrestiegeId = 0, TowerId = 5 }));
+        }
+    }
+
+    [Fact]
+    public void AnItemCannotBeBoughtPastItsMaxLevel()
+    {
+        using (GameRunner run = GameRunner.Boot())
+        {
+            Game game = run.Game;
+            TechItem discount = game.Technology.GetItem("TowerDiscount");
+            game.Resources[1].Amount = 1000f;
+            for (int i = 0; i < discount.MaxLevels; i++)
+                Assert.True(game.Technology.Purchase(discount));
+            float gems = game.Resources[1].Amount;
+
+            Assert.True(discount.IsComplete);
+            Assert.False(game.Technology.Purchase(discount));
+            Assert.Equal(gems, game.Resources[1].Amount);
+            Assert.Equal(discount.MaxLevels, discount.PurchaseCount);
+            Assert.Equal(UnityEngine.Mathf.Pow(0.9f, discount.MaxLevels), game.Technology.State.TowerCostFactor, 4);
+        }
+    }
+}
