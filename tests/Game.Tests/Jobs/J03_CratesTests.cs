@@ -7,7 +7,7 @@ namespace Jobs
         [Fact]
         public void CratesDropIntoFreeSlotsAndTappingOneOpensItIntoATowerWithXpChargeAndAGem()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 Game game = run.Game;
                 SSlotted stage = (SSlotted)game.Earth.Stages[0];

@@ -60,6 +60,16 @@ namespace Jobs
                 Assert.Equal(12, stage.Towers.Count);
                 Assert.Empty(((SSlotted)stage).Boxes);
                 Assert.Contains(stage.Towers, t => t.Type == stage.TowerTypes.Towers[1]);
+
+                // The globe stage has no slots but room for 16 towers.
+                game.Stats.MaxTowerLevel = 16;
+                game.Resources[0].Amount = 1e12f;
+                run.Run("wait 1", "click BTN_Shop", "wait 1", "click ShopItem(Clone)#13", "wait 1");
+                for (int i = 0; i < 16; i++)
+                    run.Run("click ShopItem(Clone)#13/BTN_Buy");
+                Assert.Equal(16, game.Earth.Stages[2].Towers.Count);
+                Assert.Contains("DLG_GenericMessage/TXT_Title = \"No space!\"", run.Run("click ShopItem(Clone)#13/BTN_Buy", "show"));
+                Assert.Equal(16, game.Earth.Stages[2].Towers.Count);
             }
         }
     }

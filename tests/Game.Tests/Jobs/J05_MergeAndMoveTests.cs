@@ -8,7 +8,7 @@ namespace Jobs
         [Fact]
         public void DraggingMergesSameTiersAndAutoMergesMovesOntoAnEmptySlotAndReturnsFromElsewhere()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 Game game = run.Game;
                 SSlotted stage = (SSlotted)game.Earth.Stages[0];

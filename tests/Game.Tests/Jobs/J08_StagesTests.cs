@@ -8,7 +8,7 @@ namespace Jobs
         [Fact]
         public void PrevNextButtonsAndAVerticalSwipeChangeStageThroughTheStageTransition()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 WEarth earth = run.Game.Earth;
                 run.Game.ForceSpawnTower(6); // the first tower of stage 1 opens it and shows it

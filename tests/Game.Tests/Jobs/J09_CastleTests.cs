@@ -8,7 +8,7 @@ namespace Jobs
         [Fact]
         public void MergingTheTopTierLevelsTheCastleUntilTheDragonHatches()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 Game game = run.Game;
                 SCastle castleStage = (SCastle)game.Earth.Stages[3];

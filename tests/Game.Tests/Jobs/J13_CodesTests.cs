@@ -23,14 +23,15 @@ namespace Jobs
                 Assert.Contains(Msg + "\"You need to unlock the tavern before using this code.\"", run.Run("click BTN_OK", "set INPUT_Code 2SPOOKY4ME", "show"));
                 Assert.Contains("DLG_GenericMessage/TXT_Title = \"Device Id\"", run.Run("click BTN_OK", "set INPUT_Code CHAID", "show"));
                 Assert.Contains(Msg + "\"Test mode set to True\"", run.Run("click BTN_OK", "set INPUT_Code ADTEST", "show"));
-                o = run.Run("click BTN_OK", "set INPUT_Code DVLMD", "wait 1", "show"); System.IO.File.WriteAllText("/tmp/jb/j13.out", run.Output);
-                Assert.NotNull(game.GameUI.DeveloperUI);
-                Assert.True(game.GameUI.DeveloperUI.isActiveAndEnabled);
-                run.Run("wait 1");
+                run.Run("click BTN_OK", "set INPUT_Code DVLMD", "wait 1");
                 Assert.Equal(10f, game.Resources[1].Amount);
 
+                // Back on the world page the developer panel shows.
+                o = run.Run("click DLG_Settings/BTN_Close", "click BTN_Resume", "wait 1", "show");
+                Assert.Contains("UI/UIGame/DVLMD/BTN_Scraps", o);
+
                 // Liking unlocks a code; the codes dialog lists it and shares it.
-                run.Run("click DLG_Settings/BTN_Close", "click BTN_Resume", "click BTN_Offers", "wait 1", "click Tech_Like(Clone)/BTN_Buy", "click TAB_Offers/BTN_Close");
+                run.Run("click BTN_Offers", "wait 1", "click Tech_Like(Clone)/BTN_Buy", "click TAB_Offers/BTN_Close");
                 o = run.Run("click BTN_Codes", "wait 1", "show");
                 string code = game.Technology.GetCodeName(game.Technology.GetRandomCode(0));
                 Assert.Contains("DLG_Codes/CodeItem(Clone)/TXT_Code = \"" + code + "\"", o);

@@ -8,7 +8,7 @@ namespace Jobs
         [Fact]
         public void ABirdFliesByAndTappingItDropsABagOfScrapsOrGems()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 Game game = run.Game;
                 Phoenix bird = null;

@@ -7,7 +7,7 @@ namespace Jobs
         [Fact]
         public void TappingTheMerchantOpensTheMarketTab()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 UITTech market = run.Game.WorldUI.TAB_Offers;
                 string shown = run.Run("tapat Merchant", "wait 1", "show");

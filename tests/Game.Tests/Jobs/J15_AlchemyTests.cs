@@ -1,0 +1,46 @@
+using UnityEngine;
+using Xunit;
+
+namespace Jobs
+{
+    public class J15_AlchemyTests
+    {
+        const string Lab = "UI/UIGame/UIWorld/Tabs/TAB_Stats/";
+
+        [Fact]
+        public void MeltingGemsInAChosenModeTakesItsCostAndUpgradesTheLabAndTheChancePanelSpendsGems()
+        {
+            using (GameRunner run = PastTutorial.Boot())
+            {
+                Game game = run.Game;
+                TechGLab.LaboratoryData lab = game.Technology.Laboratory;
+                game.Resources[1].Amount = 50;
+                string o = run.Run("click BTN_Stats", "wait 1", "show");
+                Assert.Contains(Lab + "BTN_Mode2/TXT_Cost = \"1\"", o);
+                Assert.Contains(Lab + "TXT_Research = \"Research: Income\"", o);
+
+                Random.InitState(2); // rolls 0.77: the large mode's best result, +15%
+                o = run.Run("click BTN_Melt", "wait 5", "show");
+                Assert.Equal(49f, game.Resources[1].Amount);
+                Assert.Equal(1, lab.Level);
+                Assert.Equal(1.15f, game.Technology.State.StandardIncomeFactor, 4);
+                Assert.Contains(Lab + "BTN_Stat0/Text = \"+15%\"", o);
+                Assert.Contains(Lab + "BTN_Mode1/TXT_Cost = \"1\"", o);
+                Assert.Contains(Lab + "BTN_Mode2/TXT_Cost = \"3\"", o);
+
+                Random.InitState(1); // rolls 0.25: the medium result, +5%
+                o = run.Run("click BTN_Mode1", "click BTN_Melt", "wait 5", "show");
+                Assert.Equal(48f, game.Resources[1].Amount);
+                Assert.Equal(2, lab.Level);
+                Assert.Contains(Lab + "BTN_Stat1/Text = \"+5%\"", o);
+
+                // UIChance: a research option takes its gems, the lab bonus after a confirm.
+                run.Run("click BTN_Chance2");
+                Assert.Equal(47f, game.Resources[1].Amount);
+                run.Run("click BTN_LabBonus", "click DLG_GenericConfirm/BTN_OK");
+                Assert.Equal(37f, game.Resources[1].Amount);
+                Assert.Equal(1, lab.BenefitLevel);
+            }
+        }
+    }
+}
