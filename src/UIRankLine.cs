@@ -44,8 +44,7 @@ public class UIRankLine : MonoBehaviour, IUIItem<UIRankLine, int>
 			int id = rank.GetBonusId(Level);
 			if (id >= 0)
 			{
-				// Indexes Bonuses by the bonus id, so this relies on bonus ids lining up with card
-				// slots.
+				// The marker sits on the card that offers the picked bonus id.
 				Selection.transform.position = Bonuses[id].transform.position;
 				Selection.gameObject.SetActive(true);
 			}

@@ -7,7 +7,7 @@ namespace Jobs
         [Fact]
         public void ShopListsUnlockedTypesOpensCardsBuysWithScrapsOrGemsRefusesWithoutSlotsAndGivesOneForAnAd()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 Game game = run.Game;
                 Stage stage = game.Earth.Stages[0];

@@ -10,7 +10,7 @@ namespace Jobs
         [Fact]
         public void HoldingATowerOrTheShopsHelpShowsItsNameCountsCostsAndIncome()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 string o = run.Run("tapat Crate(Clone)", "wait 3", "show");
                 Match at = Regex.Match(o, @"Tower1\(Clone\) @ (\d+),(\d+)");

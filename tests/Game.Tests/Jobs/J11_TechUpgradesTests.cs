@@ -10,7 +10,7 @@ namespace Jobs
         [Fact]
         public void UpgradesTabListsMetItemsSelectsBuysChangesStateShowsMaxHelpAndInsufficient()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 Game game = run.Game;
                 TechnologyGame tech = game.Technology;

@@ -22,7 +22,7 @@ namespace Jobs
         [Fact]
         public void StoreItemsAnswerUnpaidRestoreFailsASaleShowsItsMessageAndAnOfferPaysItsReward()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 Game game = run.Game;
                 string o = run.Run("click BTN_Offers", "wait 1", "click Tech_GemsSmall(Clone)/BTN_Buy", "wait 1");

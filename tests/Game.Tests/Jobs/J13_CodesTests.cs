@@ -9,7 +9,7 @@ namespace Jobs
         [Fact]
         public void SecretTapsShowTheCodeFieldCodesPayOnceDeveloperCodesWorkAndCodesCanBeShared()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 Game game = run.Game;
                 string o = run.Run("click BTN_Menu", "wait 1", "click BTN_Settings", "wait 1", "show");

@@ -17,7 +17,7 @@ namespace Jobs
         [Fact]
         public void WheelSpinsAfterAnAdDeliversItsPrizeOrKeepsItsUpgradeForItsDurationAndKeepOpensOffers()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 Game game = run.Game;
                 run.Run("click BTN_Offers", "wait 1");

@@ -10,7 +10,7 @@ namespace Jobs
         [Fact]
         public void MeltingGemsInAChosenModeTakesItsCostAndUpgradesTheLabAndTheChancePanelSpendsGems()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 Game game = run.Game;
                 TechGLab.LaboratoryData lab = game.Technology.Laboratory;

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 namespace Jobs
@@ -27,14 +28,19 @@ namespace Jobs
                 shown = run.Run("click BTN_LevelUpOK", "wait 1", "click BTN_Rank", "wait 1", "show");
                 Assert.DoesNotContain("OLevelUp", shown);
                 Assert.Contains("TAB_Rank/TXT_Unspent = \"Bonus points: 1\"", shown);
-                Assert.Contains("RankLine(Clone)/Bonus0/TXT_Name = \"Income\"", shown);
-                Assert.Equal(1f, game.Technology.State.StandardIncomeFactor);
+                Assert.Contains("RankLine(Clone)/Bonus1/TXT_Name = \"Prestige\"", shown);
+                Assert.Equal(1f, game.Technology.State.PrestigeDiamondFactor);
 
-                shown = run.Run("click RankLine(Clone)/Bonus0", "wait 1", "show");
-                Assert.Equal(1.05f, game.Technology.State.StandardIncomeFactor, 4);
+                // The middle card: its bonus applies and the selection marker sits on it.
+                run.Run("click RankLine(Clone)/Bonus1", "frames 2");
+                UIRankLine line = System.Array.Find(Object.FindObjectsOfType<UIRankLine>(), l => l.Level == 0);
+                Assert.Equal(line.Bonuses[1].transform.position, line.Selection.transform.position);
+                Assert.Equal(1.05f, game.Technology.State.PrestigeDiamondFactor, 4);
+                Assert.Equal(1f, game.Technology.State.StandardIncomeFactor);
                 Assert.Equal(0, game.Rank.GetUnspentBonusCount());
+                shown = run.Run("wait 2", "show");
                 Assert.Contains("TAB_Rank/TXT_Unspent = \"Bonus points: 0\"", shown);
-                Assert.Contains("Stat0/TXT_Value = \"+5% (1)\"", shown);
+                Assert.Contains("Stat2/TXT_Value = \"+5% (1)\"", shown);
             }
         }
     }

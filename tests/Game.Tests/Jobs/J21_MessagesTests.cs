@@ -10,7 +10,7 @@ namespace Jobs
         [Fact]
         public void LuckyDrawDailyGemsAndSaleIconsShowTheirDialogsAndClaimPays()
         {
-            using (GameRunner run = PastTutorial.Boot())
+            using (GameRunner run = GameRunner.BootPastTutorial())
             {
                 Game game = run.Game;
                 game.Resources[1].Amount = 10;

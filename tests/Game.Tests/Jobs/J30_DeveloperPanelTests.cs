@@ -19,10 +19,11 @@ namespace Jobs
 
                 float souls = game.Resources[2].Amount;
                 Assert.InRange(souls, 0.5f, 99f);
-                run.Run("click BTN_Scraps", "click BTN_Gems", "click BTN_Souls", "click BTN_Tower", "wait 1");
+                run.Run("click BTN_Scraps", "click BTN_Gems", "click BTN_Souls");
                 Assert.Equal(1000f + 500f, game.Resources[0].Amount, 0); // at or above 1000: half again
                 Assert.Equal(10f, game.Resources[1].Amount);              // below 10: topped up to 10
                 Assert.Equal(100f, game.Resources[2].Amount, 3);          // below 100: topped up to 100
+                run.Run("click BTN_Tower", "wait 1");
                 Assert.Contains(game.Earth.Stages[0].Towers, t => t.Type.TowerId == 0);
 
                 float time = Time.time;
