@@ -45,7 +45,7 @@ public class UIRankLine : MonoBehaviour, IUIItem<UIRankLine, int>
 			if (id >= 0)
 			{
 				// The marker sits on the card that offers the picked bonus id.
-				Selection.transform.position = Bonuses[id].transform.position;
+				Selection.transform.position = Array.Find(Bonuses, b => b.BonusId == id).transform.position;
 				Selection.gameObject.SetActive(true);
 			}
 			else

@@ -297,7 +297,6 @@ public static partial class MainScene
             S4.Text("TXT_Rounds", results.transform, 0, 120, 600, 80, "Rounds: {Rounds}"),
             S4.Text("TXT_Gems", results.transform, 0, 20, 600, 80, "Gems: {Gems}"),
             S4.Text("TXT_Scraps", results.transform, 0, -80, 600, 80, "Scraps: {Scraps}"));
-        S4.Btn("BTN_ResultsOK", results.transform, 0, -190, 240, 90, "OK", resultsUI, "Hide");
         results.gameObject.SetActive(false);
         tab.ResultsUI = resultsUI;
         return tab;
