@@ -23,8 +23,6 @@ public class AdvertManager : MonoBehaviour
     private static volatile bool initialised = false;
     private static bool testMode = false;
 
-    private bool enableReward = true;
-
     // Banner.
     private BannerView banner;
     private bool bannerEnabled;
@@ -41,15 +39,11 @@ public class AdvertManager : MonoBehaviour
     /// <summary>
     /// Developer switch: while off, no rewarded ad reports ready.
     /// </summary>
-    public bool EnableReward
-    {
-        get { return enableReward; }
-        set { enableReward = value; }
-    }
+    public bool EnableReward { get; set; } = true;
 
     public bool RewardReady
     {
-        get { return enableReward && rewardCallback == null && rewardedAd != null && rewardedAd.IsLoaded(); }
+        get { return EnableReward && rewardCallback == null && rewardedAd != null && rewardedAd.IsLoaded(); }
     }
 
     public bool BannerVisible { get { return banner != null && bannerLoaded; } }

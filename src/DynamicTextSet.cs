@@ -45,19 +45,15 @@ public class DynamicTextSet
         for (int i = 0; i < Templates.Length; i++)
         {
             string template = Templates[i] ?? string.Empty;
-            int start = template.IndexOf('{');
-            while (start >= 0)
+            int start, end;
+            for (int pos = 0; FindPlaceholder(template, pos, out start, out end); pos = end + 1)
             {
-                int end = template.IndexOf('}', start + 1);
-                if (end < 0)
-                    break;
                 string key = template.Substring(start + 1, end - start - 1);
                 List<MaskableGraphic> list;
                 if (!textsByKey.TryGetValue(key, out list))
                     textsByKey[key] = list = new List<MaskableGraphic>();
                 if (!list.Contains(Texts[i]))
                     list.Add(Texts[i]);
-                start = template.IndexOf('{', end + 1);
             }
         }
     }
@@ -116,28 +112,31 @@ public class DynamicTextSet
             if (string.IsNullOrEmpty(template) || template.IndexOf('{') < 0)
                 continue;
 
-            int pos = 0;
-            while (pos < template.Length)
+            int pos, start, end;
+            for (pos = 0; FindPlaceholder(template, pos, out start, out end); pos = end + 1)
             {
-                int start = template.IndexOf('{', pos);
-                int end = start >= 0 ? template.IndexOf('}', start + 1) : -1;
-                if (end < 0)
-                {
-                    builder.Append(template, pos, template.Length - pos);
-                    break;
-                }
                 builder.Append(template, pos, start - pos);
                 string value;
                 if (values != null && values.TryGetValue(template.Substring(start + 1, end - start - 1), out value))
                     builder.Append(value);
-                pos = end + 1;
             }
+            builder.Append(template, pos, template.Length - pos);
 
             string text = builder.ToString();
             builder.Length = 0;
             if (GetText(Texts[i]) != text)
                 SetText(Texts[i], text);
         }
+    }
+
+    /// <summary>
+    /// The first {key} placeholder of the template at or after pos: the indexes of its braces.
+    /// </summary>
+    static bool FindPlaceholder(string template, int pos, out int start, out int end)
+    {
+        start = template.IndexOf('{', pos);
+        end = start >= 0 ? template.IndexOf('}', start + 1) : -1;
+        return end >= 0;
     }
 
     static string GetText(MaskableGraphic graphic)

@@ -23,8 +23,4 @@ public struct ListOrArray<T>
     public int Count { get { return list != null ? list.Count : array != null ? array.Length : 0; } }
 
     public T this[int i] { get { return list != null ? list[i] : array[i]; } }
-
-    public static implicit operator ListOrArray<T>(List<T> list) { return new ListOrArray<T>(list); }
-
-    public static implicit operator ListOrArray<T>(T[] array) { return new ListOrArray<T>(array); }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Overlay shown when the rank crosses a whole level: it shows the new level and rank name for
 /// Duration seconds (or until its button sends it back) and counts as a camera overlay meanwhile.
 /// </summary>
-public class OLevelUp : UIPage
+public class OLevelUp : OverlayPage
 {
     /// <summary>
     /// Keys: Level, Rank.
@@ -21,14 +21,6 @@ public class OLevelUp : UIPage
         DynamicText.SetDynamic("Level", rank.CurrentLevel);
         DynamicText.SetDynamic("Rank", rank.GetRankName());
         DynamicText.Push();
-
-        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, true);
-    }
-
-    public override void Deactivate()
-    {
-        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, false);
-        base.Deactivate();
     }
 
     public void Update()

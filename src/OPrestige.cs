@@ -5,7 +5,7 @@ using UnityEngine;
 /// PrestigeDelay the game prestiges (gems paid, scraps and towers reset), the prestige-end
 /// conversation plays and the gained gems show for Duration. It blocks navigation until done.
 /// </summary>
-public class OPrestige : UIPage
+public class OPrestige : OverlayPage
 {
     /// <summary>
     /// Key: Gems (the gems the prestige paid).
@@ -34,14 +34,11 @@ public class OPrestige : UIPage
         step = 0;
         stepTime = Time.time;
         conversation = Singleton<Game>.Instance.Coordinator.NotifyPrestigeBegin();
-
-        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, true);
     }
 
     public override void Deactivate()
     {
         EndConversation();
-        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, false);
         base.Deactivate();
     }
 

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -6,7 +5,7 @@ using UnityEngine.UI;
 /// Overlay that shows off a newly made tower type: its name, description and icon appear after an
 /// optional delay (the merge animation) and stay for Duration seconds; a camera overlay meanwhile.
 /// </summary>
-public class OUnlockTurret : UIPage
+public class OUnlockTurret : OverlayPage
 {
     /// <summary>
     /// Keys: Name, Description.
@@ -22,14 +21,10 @@ public class OUnlockTurret : UIPage
 
     public float Duration = 3f;
 
-    [NonSerialized]
-    public ETower Tower;
-
     private float showTime;
 
     public void Initialise(ETower tower)
     {
-        Tower = tower;
         showTime = Time.time;
 
         TowerType.DisplayData display = tower.Type.Display;
@@ -44,19 +39,6 @@ public class OUnlockTurret : UIPage
     public void Delay(float delay)
     {
         showTime = Time.time + delay;
-    }
-
-    public override void Activate()
-    {
-        base.Activate();
-        showTime = Time.time;
-        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, true);
-    }
-
-    public override void Deactivate()
-    {
-        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, false);
-        base.Deactivate();
     }
 
     public void Update()

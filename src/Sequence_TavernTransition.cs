@@ -6,7 +6,7 @@ using UnityEngine;
 /// world is switched halfway through HoldTime, and it fades back in. It blocks its manager and
 /// counts as a camera overlay while it runs.
 /// </summary>
-public class Sequence_TavernTransition : UIPage
+public class Sequence_TavernTransition : OverlayPage
 {
     /// <summary>
     /// The screen tint the fade is drawn on; without it the switch happens unseen.
@@ -37,14 +37,12 @@ public class Sequence_TavernTransition : UIPage
         base.Activate();
         if (Fade != null)
             Fade.AddInstance(Color.black, FadeTime, HoldTime, FadeTime);
-        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, true);
     }
 
     public override void Deactivate()
     {
         // A transition cut short still arrives.
         SwitchWorld();
-        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, false);
         base.Deactivate();
     }
 

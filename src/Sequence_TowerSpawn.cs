@@ -1,11 +1,10 @@
-using System;
 using UnityEngine.UI;
 
 /// <summary>
 /// Shows the tower a free purchase has just placed (its name and icon) for Duration seconds,
 /// blocking its manager and counting as a camera overlay meanwhile.
 /// </summary>
-public class Sequence_TowerSpawn : UIPage
+public class Sequence_TowerSpawn : OverlayPage
 {
     /// <summary>
     /// Key: Name.
@@ -15,9 +14,6 @@ public class Sequence_TowerSpawn : UIPage
     public Image Icon;
 
     public float Duration = 2.5f;
-
-    [NonSerialized]
-    public ETower Tower;
 
     public override bool IsBlocking { get { return IsActive && TimeSinceActivation < Duration; } }
 
@@ -29,25 +25,12 @@ public class Sequence_TowerSpawn : UIPage
         if (tower == null)
             return;
 
-        Tower = tower;
         DynamicText.SetDynamic("Name", tower.Type.Display.Name);
         DynamicText.Push();
         if (Icon != null)
             Icon.sprite = tower.Type.Display.Icon;
 
         NavigateToSelf();
-    }
-
-    public override void Activate()
-    {
-        base.Activate();
-        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, true);
-    }
-
-    public override void Deactivate()
-    {
-        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, false);
-        base.Deactivate();
     }
 
     public void Update()

@@ -3,23 +3,11 @@
 /// manager and counting as a camera overlay, then closes and lets the loop's game-start
 /// conversation begin.
 /// </summary>
-public class Sequence_Welcome : UIPage
+public class Sequence_Welcome : OverlayPage
 {
     public float Duration = 2.5f;
 
     public override bool IsBlocking { get { return IsActive && TimeSinceActivation < Duration; } }
-
-    public override void Activate()
-    {
-        base.Activate();
-        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, true);
-    }
-
-    public override void Deactivate()
-    {
-        Singleton<Scene>.Instance.CameraManager.NotifyOverlay(this, false);
-        base.Deactivate();
-    }
 
     public void Update()
     {

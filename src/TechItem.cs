@@ -210,21 +210,19 @@ public class TechItem : MonoBehaviour, ISerializedItemNotable
     /// </summary>
     public void PushProductData(Product product)
     {
-        string id = product.definition.id;
-        if (Default.IAP.ProductId == id)
-        {
-            Default.IAP.CostStr = product.metadata.localizedPriceString;
-            Default.IAP.IsPurchasable = product.availableToPurchase;
-        }
+        PushProductData(ref Default.IAP, product);
         if (Levels == null)
             return;
         for (int i = 0; i < Levels.Length; i++)
+            PushProductData(ref Levels[i].IAP, product);
+    }
+
+    private static void PushProductData(ref IAPData iap, Product product)
+    {
+        if (iap.ProductId == product.definition.id)
         {
-            if (Levels[i].IAP.ProductId == id)
-            {
-                Levels[i].IAP.CostStr = product.metadata.localizedPriceString;
-                Levels[i].IAP.IsPurchasable = product.availableToPurchase;
-            }
+            iap.CostStr = product.metadata.localizedPriceString;
+            iap.IsPurchasable = product.availableToPurchase;
         }
     }
 

@@ -16,7 +16,7 @@ public static class CastleScene
         var ct = castle.transform;
         castle.Visuals = SceneKit.Go("Visuals", ct).transform;
         castle.Animator = castle.gameObject.AddComponent<Animator>();
-        castle.IncomePivot = WorldKit.Put(SceneKit.Go("IncomePivot", ct).transform, 0, 6, 0);
+        castle.IncomePivot = SceneKit.Put(SceneKit.Go("IncomePivot", ct).transform, 0, 6, 0);
         castle.TXT_Level = SceneKit.Add<TextMeshPro>("Level", ct);
         castle.TXT_Level.transform.localPosition = new Vector3(0, 8, 0);
         // Bigger keeps for levels 0-1, 2-4 and 5 on.
@@ -26,7 +26,7 @@ public static class CastleScene
         {
             castle.TForms[i] = new ECastle.TFormLevelData
             {
-                Transform = WorldKit.Block("Keep" + i, castle.Visuals, new Vector3(0, 1.5f + i, 0), new Vector3(4 + i, 3 + 2 * i, 4 + i)),
+                Transform = SceneKit.Block("Keep" + i, castle.Visuals, new Vector3(0, 1.5f + i, 0), new Vector3(4 + i, 3 + 2 * i, 4 + i)),
                 LevelRanges = new ECastle.TFormLevelData.LevelRange[] { new ECastle.TFormLevelData.LevelRange { Start = starts[i], End = starts[i + 1] } },
             };
         }
@@ -42,10 +42,10 @@ public static class CastleScene
         {
             egg.Stages[i] = new DragonEgg.StageNames { Entry = "Egg" + i + "In", Idle = "Egg" + i, IdleClips = new string[0] };
         }
-        WorldKit.Block("Shell", et, new Vector3(0, 0.5f, 0), new Vector3(0.8f, 1f, 0.8f));
-        egg.EggTop = WorldKit.Block("EggTop", et, new Vector3(0, 1.2f, 0), new Vector3(0.7f, 0.4f, 0.7f)).gameObject;
-        egg.BabyDragon = new GameObject[] { WorldKit.Block("BabyDragon", et, new Vector3(0, 1.3f, 0), new Vector3(0.5f, 0.5f, 0.8f)).gameObject };
-        egg.LightBlast = new GameObject[] { WorldKit.Block("LightBlast", et, new Vector3(0, 1.5f, 0), Vector3.one * 2).gameObject };
+        SceneKit.Block("Shell", et, new Vector3(0, 0.5f, 0), new Vector3(0.8f, 1f, 0.8f));
+        egg.EggTop = SceneKit.Block("EggTop", et, new Vector3(0, 1.2f, 0), new Vector3(0.7f, 0.4f, 0.7f)).gameObject;
+        egg.BabyDragon = new GameObject[] { SceneKit.Block("BabyDragon", et, new Vector3(0, 1.3f, 0), new Vector3(0.5f, 0.5f, 0.8f)).gameObject };
+        egg.LightBlast = new GameObject[] { SceneKit.Block("LightBlast", et, new Vector3(0, 1.5f, 0), Vector3.one * 2).gameObject };
         egg.Castle = castle;
         egg.StageTimers = new float[0];
         var clip = egg.gameObject.AddComponent<ClipEvents>();
@@ -55,9 +55,9 @@ public static class CastleScene
         // A mech walking a loop round the castle; the castle stage moves it under its NonGlobe.
         var mechs = SceneKit.Go("Mechs", rt).transform;
         var mech = SceneKit.Add<MechLogic4>("Mech", mechs);
-        WorldKit.Block("Body", mech.transform, new Vector3(0, 1, 0), new Vector3(1, 2, 1));
+        SceneKit.Block("Body", mech.transform, new Vector3(0, 1, 0), new Vector3(1, 2, 1));
         mech.Barrels = new Transform[0];
-        mech.Pathing = WorldKit.Path("MechPath", mechs, true, new Vector3(-7, 0, -3), new Vector3(0, 0, -6), new Vector3(7, 0, -3), new Vector3(0, 0, 5));
+        mech.Pathing = SceneKit.Path("MechPath", mechs, true, new Vector3(-7, 0, -3), new Vector3(0, 0, -6), new Vector3(7, 0, -3), new Vector3(0, 0, 5));
         root.MechTransform = mechs;
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// The developer scene "DVLMD", loaded additively when developer mode turns on: its root holds
@@ -18,20 +17,15 @@ public static class DevModeScene
         SceneKit.Picture("Background", root).raycastTarget = false;
 
         panel.TXT_FPSCounter = SceneKit.Label("TXT_FPS", SceneKit.Box("FPS", root, -450, 50, 160, 80));
-        Button("BTN_Scraps", root, -290, "Scraps", panel, "GiveScraps");
-        Button("BTN_Gems", root, -140, "Gems", panel, "GiveGems");
-        Button("BTN_Souls", root, 10, "Souls", panel, "GiveSouls");
-        Button("BTN_Tower", root, 160, "Tower", panel, "SpawnTower", 0);
-        Button("BTN_Close", root, 450, "Close", panel, "Close");
+        SceneKit.Button("BTN_Scraps", root, -290, 50, 140, 80, "Scraps", panel, "GiveScraps");
+        SceneKit.Button("BTN_Gems", root, -140, 50, 140, 80, "Gems", panel, "GiveGems");
+        SceneKit.Button("BTN_Souls", root, 10, 50, 140, 80, "Souls", panel, "GiveSouls");
+        SceneKit.Button("BTN_Tower", root, 160, 50, 140, 80, "Tower", panel, "SpawnTower", 0);
+        SceneKit.Button("BTN_Close", root, 450, 50, 140, 80, "Close", panel, "Close");
 
         panel.TGL_AdsEnable = SceneKit.Toggle("TGL_Ads", root, -300, -50, 240, 80, "Ads");
         panel.TGL_AdsEnable.onValueChanged.AddPersistentListener(panel, "SetAdsEnabled");
         panel.TGL_FFwd = SceneKit.Toggle("TGL_FFwd", root, 0, -50, 240, 80, "Fast Forward");
         panel.TGL_FFwd.onValueChanged.AddPersistentListener(panel, "SetFFwd");
-    }
-
-    static void Button(string name, Transform parent, float x, string caption, UIDVLMD panel, string method, object argument = null)
-    {
-        SceneKit.Button(name, parent, x, 50, 140, 80, caption).onClick.AddPersistentListener(panel, method, argument);
     }
 }

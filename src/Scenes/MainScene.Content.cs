@@ -134,8 +134,23 @@ public static partial class MainScene
     /// </summary>
     static TechItem Tech(string name, int mask, string title, string description, string commands, int levels, Currency currency, float cost, float growth, string impulse = "")
     {
-        var item = SceneKit.Add<TechItem>(name, Technology.transform);
-        item.FileId = techFileId++;
+        var item = NewTech(Technology.transform, name, techFileId++, mask, levels, title, description, commands, impulse);
+        for (int i = 0; i < item.Levels.Length; i++)
+        {
+            item.Levels[i].Cost = new ResourceSet(currency, Mathf.Round(cost * Mathf.Pow(growth, i) * 100f) / 100f);
+        }
+        item.Default = item.Levels[item.Levels.Length - 1];
+        return item;
+    }
+
+    /// <summary>
+    /// A tech item under parent with one upgrade for all levels, without costs and Default (the
+    /// caller's).
+    /// </summary>
+    static TechItem NewTech(Transform parent, string name, char fileId, int mask, int levels, string title, string description, string commands, string impulse = "")
+    {
+        var item = SceneKit.Add<TechItem>(name, parent);
+        item.FileId = fileId;
         item.MaskId = mask;
         item.MaxLevels = levels;
         var upgrade = Up(item.gameObject, title, description, commands, impulse);
@@ -143,16 +158,8 @@ public static partial class MainScene
         item.Levels = new TechItem.LevelData[levels >= 1000 ? 1 : levels];
         for (int i = 0; i < item.Levels.Length; i++)
         {
-            item.Levels[i] = new TechItem.LevelData
-            {
-                Name = title,
-                Description = description,
-                Icon = SceneKit.Blank,
-                Cost = new ResourceSet(currency, Mathf.Round(cost * Mathf.Pow(growth, i) * 100f) / 100f),
-                Upgrade = upgrade,
-            };
+            item.Levels[i] = new TechItem.LevelData { Name = title, Description = description, Icon = SceneKit.Blank, Upgrade = upgrade };
         }
-        item.Default = item.Levels[item.Levels.Length - 1];
         return item;
     }
 
@@ -242,8 +249,7 @@ public static partial class MainScene
     /// </summary>
     static SpeechBubble Bubble(float side)
     {
-        var rt = SceneKit.Box("Speech", Prefabs, 0, -600, 900, 240);
-        rt.gameObject.AddComponent<Image>().sprite = SceneKit.Blank;
+        var rt = SceneKit.Image("Speech", Prefabs, 0, -600, 900, 240, true).rectTransform;
         var bubble = rt.gameObject.AddComponent<SpeechBubble>();
         bubble.IMG_Portrait = SceneKit.Picture("Portrait", SceneKit.Box("PortraitBox", rt, 360 * side, 0, 160, 160));
         bubble.IMG_Portrait.raycastTarget = false;

@@ -273,13 +273,7 @@ public static partial class MainScene
         character.Name = name;
         character.Sprite = SceneKit.Blank;
         character.BonusCue = bonusCue;
-        var bonus = character.gameObject.AddComponent<Upgrade>();
-        bonus.Name = name;
-        bonus.Description = "5% " + bonusCue;
-        bonus.Icon = SceneKit.Blank;
-        bonus.Commands = commands;
-        bonus.ImpulseCommands = "";
-        character.Bonus = bonus;
+        character.Bonus = Up(character.gameObject, name, "5% " + bonusCue, commands);
         return character;
     }
 }

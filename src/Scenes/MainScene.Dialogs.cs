@@ -161,8 +161,7 @@ public static partial class MainScene
         s.TGL_Cloud = D.Toggle("TGL_Cloud", cloud, 0, "Cloud save", null);
         s.TGL_Cloud.interactable = false;
         s.TGL_Cloud.GetComponent<Image>().raycastTarget = false;
-        var code = SceneKit.Box("INPUT_Code", s.transform, 0, -390, 600, 100);
-        code.gameObject.AddComponent<Image>().sprite = SceneKit.Blank;
+        var code = SceneKit.Image("INPUT_Code", s.transform, 0, -390, 600, 100, true).rectTransform;
         s.INPUT_Code = code.gameObject.AddComponent<InputField>();
         s.INPUT_Code.textComponent = SceneKit.Label("Text", code);
         code.gameObject.SetActive(false);
@@ -238,7 +237,7 @@ public static partial class MainScene
     }
 
     /// <summary>
-    /// S5's small builders for the dialogs' repeated shapes (blank art, plain texts).
+    /// The dialogs' fixed layouts (800-wide texts, 280x110 buttons) over SceneKit's builders.
     /// </summary>
     static class D
     {
@@ -252,10 +251,9 @@ public static partial class MainScene
         /// </summary>
         public static T Box<T>(string name, float height = 1000) where T : DialogBox
         {
-            var rt = SceneKit.Box(name, Root, 0, 0, 900, height);
-            rt.gameObject.AddComponent<Image>().sprite = SceneKit.Blank;
-            rt.gameObject.SetActive(false);
-            return rt.gameObject.AddComponent<T>();
+            var image = SceneKit.Image(name, Root, 0, 0, 900, height, true);
+            image.gameObject.SetActive(false);
+            return image.gameObject.AddComponent<T>();
         }
 
         /// <summary>
@@ -279,25 +277,17 @@ public static partial class MainScene
 
         public static Text T(string name, Component parent, float y, string text)
         {
-            var t = SceneKit.Box(name, parent.transform, 0, y, 800, 90).gameObject.AddComponent<Text>();
-            t.text = text;
-            t.raycastTarget = false;
-            return t;
+            return SceneKit.Text(name, parent.transform, 0, y, 800, 90, text);
         }
 
         public static TMP_Text Tmp(string name, Component parent, float y)
         {
-            var t = SceneKit.Box(name, parent.transform, 0, y, 800, 90).gameObject.AddComponent<TextMeshProUGUI>();
-            t.raycastTarget = false;
-            return t;
+            return SceneKit.Tmp(name, parent.transform, 0, y, 800, 90);
         }
 
         public static Image I(string name, Component parent, float x, float y, float size)
         {
-            var image = SceneKit.Box(name, parent.transform, x, y, size, size).gameObject.AddComponent<Image>();
-            image.sprite = SceneKit.Blank;
-            image.raycastTarget = false;
-            return image;
+            return SceneKit.Image(name, parent.transform, x, y, size, size);
         }
 
         /// <summary>
@@ -305,16 +295,12 @@ public static partial class MainScene
         /// </summary>
         public static Button B(string name, Component parent, float x, float y, string caption, Object target, string method)
         {
-            var button = SceneKit.Button(name, parent.transform, x, y, 280, 110, caption);
-            button.onClick.AddPersistentListener(target, method);
-            return button;
+            return SceneKit.Button(name, parent.transform, x, y, 280, 110, caption, target, method);
         }
 
         public static Slider Slider(string name, Component parent, float y, string caption, string method)
         {
-            var rt = SceneKit.Box(name, parent.transform, 0, y, 700, 100);
-            rt.gameObject.AddComponent<Image>().sprite = SceneKit.Blank;
-            var slider = rt.gameObject.AddComponent<Slider>();
+            var slider = SceneKit.Image(name, parent.transform, 0, y, 700, 100, true).gameObject.AddComponent<Slider>();
             slider.onValueChanged.AddPersistentListener(parent, method);
             T("TXT_Label", slider, 70, caption);
             return slider;

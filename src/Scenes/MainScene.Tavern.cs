@@ -74,12 +74,9 @@ public static partial class MainScene
     /// </summary>
     static UIButton TavButton(string name, Transform parent, float x, float y, string caption, Object target, string method)
     {
-        var button = D.B(name, parent, x, y, null, target, method);
-        D.T("Text", button, 0, caption);
-        var ui = button.gameObject.AddComponent<UIButton>();
-        ui.Button = button;
-        ui.Items = new UIButton.ItemStates[0];
-        var bounce = button.gameObject.AddComponent<UITavButton>();
+        var ui = UButton(name, parent, x, y, 280, 110, null, target, method);
+        D.T("Text", ui, 0, caption);
+        var bounce = ui.gameObject.AddComponent<UITavButton>();
         bounce.PivotActive = 0.4f;
         bounce.PivotInactive = 0.5f;
         bounce.Button = ui;

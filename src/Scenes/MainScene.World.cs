@@ -47,8 +47,8 @@ public static partial class MainScene
         var s0 = NewStage<SSlotted>(0, new Color(0.8f, 0.7f, 0.5f), birdPaths);
         var cams = new Camera[]
         {
-            WorldKit.Cam("S0Cam0", s0.transform, new Vector3(0, 11, -14.5f), new Vector3(0, 0, -2.6f)),
-            WorldKit.Cam("S0Cam1", s0.transform, new Vector3(0, 13, -14), new Vector3(0, 0, -1.3f)),
+            SceneKit.Cam("S0Cam0", s0.transform, new Vector3(0, 11, -14.5f), new Vector3(0, 0, -2.6f)),
+            SceneKit.Cam("S0Cam1", s0.transform, new Vector3(0, 13, -14), new Vector3(0, 0, -1.3f)),
             s0.Camera,
         };
         s0.Camera.name = "S0Cam2";
@@ -66,7 +66,7 @@ public static partial class MainScene
             EnemyBody(enemy, 3f * Mathf.Pow(4, i), 1f, 0.6f + 0.15f * i);
             sched0.Enemies[i] = enemy;
         }
-        sched0.Pathing = WorldKit.Path("EnemyPath", s0.transform, false, new Vector3(0, 0, 24), new Vector3(0.5f, 0, 16), new Vector3(0, 0, 8));
+        sched0.Pathing = SceneKit.Path("EnemyPath", s0.transform, false, new Vector3(0, 0, 24), new Vector3(0.5f, 0, 16), new Vector3(0, 0, 8));
         Schedule(s0, sched0);
 
         s0.BoxSpawner = SceneKit.Add<BoxSpawner>("BoxSpawner", s0.transform);
@@ -78,17 +78,17 @@ public static partial class MainScene
         box.StaticMesh = SceneKit.Body("Static", boxT);
         box.StaticMesh.transform.localPosition = new Vector3(0, 0.5f, 0);
         box.DynamicMesh = SceneKit.Add<Animator>("Dynamic", boxT);
-        WorldKit.Block("Body", box.DynamicMesh.transform, new Vector3(0, 0.5f, 0), Vector3.one);
+        SceneKit.Block("Body", box.DynamicMesh.transform, new Vector3(0, 0.5f, 0), Vector3.one);
         box.DoorMaterial = new Material(SceneKit.BlankMaterial);
         box.Sound_Open = SceneKit.Sound("Sound_Open", boxT);
-        box.TapColliders = new Collider[] { WorldKit.Box(box.gameObject, new Vector3(0, 0.5f, 0), new Vector3(1.4f, 1f, 1.4f)) };
+        box.TapColliders = new Collider[] { SceneKit.Collider(box.gameObject, new Vector3(0, 0.5f, 0), new Vector3(1.4f, 1f, 1.4f)) };
         s0.BoxSpawner.BoxPrefab = box;
 
         var merchant = SceneKit.Add<EMerchant>("Merchant", s0.transform);
         merchant.transform.localPosition = new Vector3(4.5f, 0, 5.5f);
-        WorldKit.Block("Body", merchant.transform, new Vector3(0, 0.75f, 0), new Vector3(1f, 1.5f, 1f));
+        SceneKit.Block("Body", merchant.transform, new Vector3(0, 0.75f, 0), new Vector3(1f, 1.5f, 1f));
         merchant.Sound_Tap = SceneKit.Sound("Sound_Tap", merchant.transform);
-        merchant.TapColliders = new Collider[] { WorldKit.Box(merchant.gameObject, new Vector3(0, 0.75f, 0), new Vector3(1.4f, 1.6f, 1.4f)) };
+        merchant.TapColliders = new Collider[] { SceneKit.Collider(merchant.gameObject, new Vector3(0, 0.75f, 0), new Vector3(1.4f, 1.6f, 1.4f)) };
         s0.Entities.Add(merchant);
 
         // Stage 1: slots, elephants walking across at intervals.
@@ -101,17 +101,17 @@ public static partial class MainScene
         elephant.Enemies = new GameObject[2];
         for (int i = 0; i < 2; i++)
         {
-            elephant.Enemies[i] = WorldKit.Block("Rider" + i, elephant.transform, new Vector3(0, 1.9f, 0.5f - i), Vector3.one * 0.5f).gameObject;
+            elephant.Enemies[i] = SceneKit.Block("Rider" + i, elephant.transform, new Vector3(0, 1.9f, 0.5f - i), Vector3.one * 0.5f).gameObject;
         }
         sched1.ElephantPrefabs = new EElephant[] { elephant };
-        sched1.Pathing = WorldKit.Path("ElephantPath", s1.transform, false, new Vector3(-16, 0, 9), new Vector3(0, 0, 10), new Vector3(16, 0, 9));
+        sched1.Pathing = SceneKit.Path("ElephantPath", s1.transform, false, new Vector3(-16, 0, 9), new Vector3(0, 0, 10), new Vector3(16, 0, 9));
         Schedule(s1, sched1);
 
         // Stage 2: the globe; the vehicles drive on a sphere, the mech of the OrcMech scene fires at
         // them.
         var s2 = NewStage<SGlobe>(2, new Color(0.5f, 0.6f, 0.9f), birdPaths);
-        var globe = WorldKit.Put(SceneKit.Go("Globe", s2.transform).transform, 0, -10, 0);
-        WorldKit.Block("Body", globe, Vector3.zero, Vector3.one * 20);
+        var globe = SceneKit.Put(SceneKit.Go("Globe", s2.transform).transform, 0, -10, 0);
+        SceneKit.Block("Body", globe, Vector3.zero, Vector3.one * 20);
         var sphere = globe.gameObject.AddComponent<SphereCollider>();
         sphere.radius = 10;
         s2.SphereCollider = sphere;
@@ -122,14 +122,14 @@ public static partial class MainScene
         s2.SkyGradient.SetKeys(
             new GradientColorKey[] { new GradientColorKey(new Color(0.5f, 0.6f, 0.9f), 0f), new GradientColorKey(new Color(0.6f, 0.2f, 0.2f), 1f) },
             new GradientAlphaKey[] { new GradientAlphaKey(1f, 0f) });
-        s2.ExplosionPrefab = WorldKit.Block("Explosion", Prefabs, Vector3.zero, Vector3.one * 1.5f);
+        s2.ExplosionPrefab = SceneKit.Block("Explosion", Prefabs, Vector3.zero, Vector3.one * 1.5f);
         s2.ExplosionPoints = new Transform[3];
         for (int i = 0; i < 3; i++)
         {
-            s2.ExplosionPoints[i] = WorldKit.Put(SceneKit.Go("ExplosionPoint" + i, s2.transform).transform, -2f + 2f * i, 0, 1f + (i % 2));
+            s2.ExplosionPoints[i] = SceneKit.Put(SceneKit.Go("ExplosionPoint" + i, s2.transform).transform, -2f + 2f * i, 0, 1f + (i % 2));
         }
         s2.Sound_Explosion = SceneKit.Sound("Sound_Explosion", s2.transform);
-        var area = WorldKit.Box(SceneKit.Go("PlacementArea", s2.transform), Vector3.zero, Vector3.one);
+        var area = SceneKit.Collider(SceneKit.Go("PlacementArea", s2.transform), Vector3.zero, Vector3.one);
         area.enabled = false;
         area.transform.localPosition = new Vector3(0, 0, 1);
         area.transform.localScale = new Vector3(10, 4, 7);
@@ -145,8 +145,8 @@ public static partial class MainScene
         s3.NonGlobe = SceneKit.Go("NonGlobe", s3.transform).transform;
         s3.Dragon = SceneKit.Add<EDragon>("Dragon", s3.transform);
         s3.Dragon.Animator = s3.Dragon.gameObject.AddComponent<Animator>();
-        WorldKit.Block("Body", s3.Dragon.transform, Vector3.zero, new Vector3(1f, 0.6f, 2f));
-        s3.Dragon.Pathing = WorldKit.Path("DragonPath", s3.transform, true, new Vector3(0, 7, 6), new Vector3(6, 8, 0), new Vector3(0, 9, -5), new Vector3(-6, 8, 0));
+        SceneKit.Block("Body", s3.Dragon.transform, Vector3.zero, new Vector3(1f, 0.6f, 2f));
+        s3.Dragon.Pathing = SceneKit.Path("DragonPath", s3.transform, true, new Vector3(0, 7, 6), new Vector3(6, 8, 0), new Vector3(0, 9, -5), new Vector3(-6, 8, 0));
         s3.Entities.Add(s3.Dragon);
         Schedule(s3, SceneKit.Add<SchedCastle>("Schedule", s3.transform));
 
@@ -169,11 +169,11 @@ public static partial class MainScene
             var transition = SceneKit.Add<StageTransition>("Transition" + i, Earth.StageTransition.transform);
             var tt = transition.transform;
             tt.position = new Vector3(60 * i + 30, 0, 0);
-            transition.Entry = new StageTransition.Interface { Pivot = WorldKit.Put(SceneKit.Go("Entry", tt).transform, -30, 0, 0), Stage = Earth.Stages[i] };
-            transition.Exit = new StageTransition.Interface { Pivot = WorldKit.Put(SceneKit.Go("Exit", tt).transform, 30, 0, 0), Stage = Earth.Stages[i + 1] };
+            transition.Entry = new StageTransition.Interface { Pivot = SceneKit.Put(SceneKit.Go("Entry", tt).transform, -30, 0, 0), Stage = Earth.Stages[i] };
+            transition.Exit = new StageTransition.Interface { Pivot = SceneKit.Put(SceneKit.Go("Exit", tt).transform, 30, 0, 0), Stage = Earth.Stages[i + 1] };
             transition.VisibilityStates = new StageTransition.VisibilityData[]
             {
-                new StageTransition.VisibilityData { Transforms = new Transform[] { WorldKit.Block("Clouds", tt, new Vector3(0, 8, 0), new Vector3(20, 1, 20)) }, StartTime = 0.2f, EndTime = 0.8f },
+                new StageTransition.VisibilityData { Transforms = new Transform[] { SceneKit.Block("Clouds", tt, new Vector3(0, 8, 0), new Vector3(20, 1, 20)) }, StartTime = 0.2f, EndTime = 0.8f },
             };
             Earth.StageTransition.Transitions[i] = transition;
         }
@@ -198,7 +198,7 @@ public static partial class MainScene
         var st = stage.transform;
         st.position = new Vector3(60 * id, 0, 0);
         stage.Entities = new List<Entity>();
-        stage.Camera = WorldKit.Cam("Camera", st, new Vector3(0, 15, -12), new Vector3(0, 0, 1.5f));
+        stage.Camera = SceneKit.Cam("Camera", st, new Vector3(0, 15, -12), new Vector3(0, 0, 1.5f));
         stage.Camera.backgroundColor = sky;
         StageCameras[id] = stage.Camera;
         stage.PlaneCollider = SceneKit.Go("BackPlane", st).transform;
@@ -206,9 +206,9 @@ public static partial class MainScene
         stage.PlaneCollider.localRotation = Quaternion.Euler(0, 180, 0);
         if (!(stage is SGlobe))
         {
-            WorldKit.Block("Ground", st, new Vector3(0, -0.5f, 4), new Vector3(14, 1, 30));
+            SceneKit.Block("Ground", st, new Vector3(0, -0.5f, 4), new Vector3(14, 1, 30));
         }
-        birdPaths[id] = WorldKit.Path("BirdPath", st, false, new Vector3(-14, 4, 5), new Vector3(0, 5, 4), new Vector3(14, 4, 5));
+        birdPaths[id] = SceneKit.Path("BirdPath", st, false, new Vector3(-14, 4, 5), new Vector3(0, 5, 4), new Vector3(14, 4, 5));
         return stage;
     }
 
@@ -223,10 +223,10 @@ public static partial class MainScene
         {
             var slot = SceneKit.Add<ESlot>("Slot" + i, parent);
             slot.transform.localPosition = new Vector3(-3.9f + 2.6f * (i % 4), 0, -2.6f + 2.6f * (i / 4));
-            slot.Model = WorldKit.Block("Model", slot.transform, new Vector3(0, 0.1f, 0), new Vector3(2.2f, 0.2f, 2.2f));
-            slot.Pivot = WorldKit.Put(SceneKit.Go("Pivot", slot.transform).transform, 0, 0.2f, 0);
+            slot.Model = SceneKit.Block("Model", slot.transform, new Vector3(0, 0.1f, 0), new Vector3(2.2f, 0.2f, 2.2f));
+            slot.Pivot = SceneKit.Put(SceneKit.Go("Pivot", slot.transform).transform, 0, 0.2f, 0);
             slot.RandomizeModel90 = true;
-            slot.TapColliders = new Collider[] { WorldKit.Box(slot.gameObject, new Vector3(0, 0.1f, 0), new Vector3(2.2f, 0.2f, 2.2f)) };
+            slot.TapColliders = new Collider[] { SceneKit.Collider(slot.gameObject, new Vector3(0, 0.1f, 0), new Vector3(2.2f, 0.2f, 2.2f)) };
             stage.Entities.Add(slot);
             slots.Add(slot);
         }
@@ -262,18 +262,18 @@ public static partial class MainScene
             var tt = tower.transform;
             tower.Animator = tower.gameObject.AddComponent<Animator>();
             tower.RequireLiftCmd = true;
-            tower.Base = WorldKit.Block("Base", tt, new Vector3(0, 0.15f, 0), new Vector3(1.4f, 0.3f, 1.4f));
-            tower.Pivot = WorldKit.Put(SceneKit.Go("Pivot", tt).transform, 0, 0.3f + size / 2, 0);
-            WorldKit.Block("Body", tower.Pivot, Vector3.zero, new Vector3(size, size, size + 0.3f));
-            tower.IncomePivot = WorldKit.Put(SceneKit.Go("IncomePivot", tt).transform, 0, 1.2f, 0);
-            tower.TapColliders = new Collider[] { WorldKit.Box(tower.gameObject, new Vector3(0, 0.7f, 0), new Vector3(1.6f, 1.4f, 1.6f)) };
+            tower.Base = SceneKit.Block("Base", tt, new Vector3(0, 0.15f, 0), new Vector3(1.4f, 0.3f, 1.4f));
+            tower.Pivot = SceneKit.Put(SceneKit.Go("Pivot", tt).transform, 0, 0.3f + size / 2, 0);
+            SceneKit.Block("Body", tower.Pivot, Vector3.zero, new Vector3(size, size, size + 0.3f));
+            tower.IncomePivot = SceneKit.Put(SceneKit.Go("IncomePivot", tt).transform, 0, 1.2f, 0);
+            tower.TapColliders = new Collider[] { SceneKit.Collider(tower.gameObject, new Vector3(0, 0.7f, 0), new Vector3(1.6f, 1.4f, 1.6f)) };
             tower.FragmentLocations = new Transform[] { tower.Pivot };
             tower.BakedFragmentData = new BakedFragmentData { Parents = new Transform[] { tower.Pivot } };
             tower.Shadows = new ShadowProject[0];
             tower._Projectiles = tower.gameObject.AddComponent<TProjectile>();
             tower._Projectiles.Projectiles = new TProjectile.ProjectileData[]
             {
-                new TProjectile.ProjectileData { Projectile = WorldKit.Block("Projectile", tower.Pivot, new Vector3(0, 0, size), Vector3.one * 0.2f), VarianceRandom = Vector3.one * 0.2f },
+                new TProjectile.ProjectileData { Projectile = SceneKit.Block("Projectile", tower.Pivot, new Vector3(0, 0, size), Vector3.one * 0.2f), VarianceRandom = Vector3.one * 0.2f },
             };
             tower._Projectiles.PART_HitParticles = new ParticleSystem[0];
             type.Prefab = tower;
@@ -293,7 +293,7 @@ public static partial class MainScene
         enemy.Speed = speed;
         enemy.Props = new Enemy.HPProp[0];
         enemy.Animator = SceneKit.Add<Animator>("Animated", enemy.transform);
-        WorldKit.Block("Body", enemy.Animator.transform, new Vector3(0, size / 2, 0), new Vector3(size, size, size * 1.2f));
+        SceneKit.Block("Body", enemy.Animator.transform, new Vector3(0, size / 2, 0), new Vector3(size, size, size * 1.2f));
     }
 
     static void Schedule(Stage stage, ScheduleManager schedule)
@@ -315,8 +315,8 @@ public static partial class MainScene
         var bt = bird.transform;
         bird.Speed = 5f;
         bird.BonusFactor = bonus;
-        bird.Body = WorldKit.Block("Body", bt, Vector3.zero, new Vector3(size * 2, size / 2, size));
-        bird.Bag = WorldKit.Block("Bag", bt, new Vector3(0, -size, 0), Vector3.one * 0.5f);
+        bird.Body = SceneKit.Block("Body", bt, Vector3.zero, new Vector3(size * 2, size / 2, size));
+        bird.Bag = SceneKit.Block("Bag", bt, new Vector3(0, -size, 0), Vector3.one * 0.5f);
         bird.A_BagScale = AnimationCurve.Linear(0f, 1f, 1f, 1.5f);
         bird.Sound_SpawnBird = SceneKit.Sound("Sound_SpawnBird", bt);
         bird.Sound_TapBird = SceneKit.Sound("Sound_TapBird", bt);
@@ -336,13 +336,13 @@ public static partial class MainScene
         Tavern = SceneKit.Add<WTavern>("Tavern");
         var tt = Tavern.transform;
         var o = TavernOrigin;
-        WorldKit.SetField(Tavern, "cameras", new Camera[]
+        SceneKit.SetField(Tavern, "cameras", new Camera[]
         {
-            WorldKit.Cam("Camera0", tt, o + new Vector3(0, 8, -9), o + new Vector3(0, 1, 3)),
-            WorldKit.Cam("Camera1", tt, o + new Vector3(0, 11, -13), o + new Vector3(0, 0, 1)),
-            WorldKit.Cam("Camera2", tt, o + new Vector3(0, 14, -17), o + new Vector3(0, 0, -1)),
+            SceneKit.Cam("Camera0", tt, o + new Vector3(0, 8, -9), o + new Vector3(0, 1, 3)),
+            SceneKit.Cam("Camera1", tt, o + new Vector3(0, 11, -13), o + new Vector3(0, 0, 1)),
+            SceneKit.Cam("Camera2", tt, o + new Vector3(0, 14, -17), o + new Vector3(0, 0, -1)),
         });
-        ShieldCamera = WorldKit.Cam("ShieldCamera", tt, o + new Vector3(0, 4, 2), o + new Vector3(0, 3.5f, 6.5f));
+        ShieldCamera = SceneKit.Cam("ShieldCamera", tt, o + new Vector3(0, 4, 2), o + new Vector3(0, 3.5f, 6.5f));
         Tavern.BribeCostOverrides = new ResourceSet[] { new ResourceSet(Currency.Review, 1) };
         Tavern.Sound_Bribe = SceneKit.Sound("Sound_Bribe", tt);
 
@@ -367,110 +367,13 @@ public static partial class MainScene
         tier.RequiredBarPurchases = required;
         for (int i = 0; i < items.Length; i += 3)
         {
-            var item = SceneKit.Add<TechItem>(items[i], tier.transform);
-            item.FileId = fileId++;
-            item.MaskId = 0x100;
-            item.MaxLevels = 5;
-            var upgrade = item.gameObject.AddComponent<Upgrade>();
-            upgrade.Name = items[i];
-            upgrade.Description = items[i + 1];
-            upgrade.Icon = SceneKit.Blank;
-            upgrade.Commands = items[i + 2];
-            upgrade.ImpulseCommands = "";
-            item.Levels = new TechItem.LevelData[5];
+            var item = NewTech(tier.transform, items[i], fileId++, 0x100, 5, items[i], items[i + 1], items[i + 2]);
             for (int l = 0; l < 5; l++)
             {
-                item.Levels[l] = new TechItem.LevelData { Name = items[i], Description = items[i + 1], Icon = SceneKit.Blank, Cost = new ResourceSet(Currency.Prestige, 10 * (required + 1) * (l + 1)), Upgrade = upgrade };
+                item.Levels[l].Cost = new ResourceSet(Currency.Prestige, 10 * (required + 1) * (l + 1));
             }
             item.Default = item.Levels[4];
         }
         return tier;
-    }
-}
-
-/// <summary>
-/// Small helpers of the world builders (main scene, OrcMech, castle and tavern scenes).
-/// </summary>
-public static class WorldKit
-{
-    /// <summary>
-    /// Sets t's local position and returns t.
-    /// </summary>
-    public static Transform Put(Transform t, float x, float y, float z)
-    {
-        t.localPosition = new Vector3(x, y, z);
-        return t;
-    }
-
-    /// <summary>
-    /// A blank box body at a local position and scale.
-    /// </summary>
-    public static Transform Block(string name, Transform parent, Vector3 position, Vector3 scale)
-    {
-        var t = SceneKit.Body(name, parent).transform;
-        t.localPosition = position;
-        t.localScale = scale;
-        return t;
-    }
-
-    public static BoxCollider Box(GameObject go, Vector3 center, Vector3 size)
-    {
-        var box = go.AddComponent<BoxCollider>();
-        box.center = center;
-        box.size = size;
-        return box;
-    }
-
-    /// <summary>
-    /// A world camera that only lends its pose to the main camera (disabled): at position (in
-    /// parent space) looking at target (world space; parents here are unrotated, unscaled).
-    /// </summary>
-    public static Camera Cam(string name, Transform parent, Vector3 position, Vector3 target)
-    {
-        var cam = SceneKit.Add<Camera>(name, parent);
-        cam.enabled = false;
-        cam.fieldOfView = 60f;
-        cam.transform.localPosition = position;
-        cam.transform.LookAt(parent.TransformPoint(target));
-        return cam;
-    }
-
-    /// <summary>
-    /// A path through points (local to the new Pathing), each node facing along the path; its
-    /// node distances baked as the editor's gizmo pass bakes them. A loop joins the last node to
-    /// the first.
-    /// </summary>
-    public static Pathing Path(string name, Transform parent, bool loop, params Vector3[] points)
-    {
-        var path = SceneKit.Add<Pathing>(name, parent);
-        int n = points.Length;
-        var nodes = new PathNode[n];
-        for (int i = 0; i < n; i++)
-        {
-            nodes[i] = SceneKit.Add<PathNode>("Node" + i, path.transform);
-            nodes[i].transform.localPosition = points[i];
-        }
-        for (int i = 0; i < n; i++)
-        {
-            bool hasNext = loop || i + 1 < n;
-            var next = points[(i + 1) % n];
-            var prev = points[(i + n - 1) % n];
-            var ahead = hasNext ? next : points[i];
-            var behind = loop || i > 0 ? prev : points[i];
-            nodes[i].transform.localRotation = Quaternion.LookRotation(ahead - behind);
-            nodes[i].NextNodes = hasNext ? new PathNode[] { nodes[(i + 1) % n] } : new PathNode[0];
-            nodes[i].Distances = hasNext ? new float[] { Vector3.Distance(points[i], next) } : new float[0];
-        }
-        path.EntryNodes = new PathNode[] { nodes[0] };
-        path.Nodes = nodes;
-        return path;
-    }
-
-    /// <summary>
-    /// Sets a serialized non-public field, as a scene file sets it.
-    /// </summary>
-    public static void SetField(object target, string field, object value)
-    {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
     }
 }

@@ -16,15 +16,15 @@ public static class OrcMechScene
         var mt = mech.transform;
         mt.localPosition = new Vector3(0, 0, 13);
         mt.localRotation = Quaternion.Euler(0, 180, 0);
-        WorldKit.Block("Body", mt, new Vector3(0, 3, 0), new Vector3(3, 4, 2));
+        SceneKit.Block("Body", mt, new Vector3(0, 3, 0), new Vector3(3, 4, 2));
         mech.Barrels = new Transform[2];
         for (int i = 0; i < 2; i++)
         {
-            mech.Barrels[i] = WorldKit.Put(SceneKit.Go("Barrel" + i, mt).transform, -1.5f + 3f * i, 5, 0.5f);
+            mech.Barrels[i] = SceneKit.Put(SceneKit.Go("Barrel" + i, mt).transform, -1.5f + 3f * i, 5, 0.5f);
             mech.Barrels[i].localRotation = Quaternion.Euler(-30, 0, 0);
         }
         mech.TargetPoints = new Transform[0];
-        mech.MissilePrefab = WorldKit.Block("Missile", mt, Vector3.zero, new Vector3(0.3f, 0.3f, 0.8f));
+        mech.MissilePrefab = SceneKit.Block("Missile", mt, Vector3.zero, new Vector3(0.3f, 0.3f, 0.8f));
         SceneKit.Add<ParticleSystem>("Trail", mech.MissilePrefab);
         mech.Animator = mech.gameObject.AddComponent<Animator>();
         mech.Animator.speed = 0.4f;
@@ -57,8 +57,8 @@ public static class OrcMechScene
             {
                 new StripProps.GroupData { Options = new Transform[]
                 {
-                    WorldKit.Block("RockL", props.transform, new Vector3(-5 - i, 10, 0), Vector3.one * (1 + i)),
-                    WorldKit.Block("RockR", props.transform, new Vector3(5 + i, 10, 0), Vector3.one * (1 + i)),
+                    SceneKit.Block("RockL", props.transform, new Vector3(-5 - i, 10, 0), Vector3.one * (1 + i)),
+                    SceneKit.Block("RockR", props.transform, new Vector3(5 + i, 10, 0), Vector3.one * (1 + i)),
                 } },
             };
             strip.Props = new StripProps[] { props };

@@ -1,9 +1,11 @@
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Helpers the scene builders share: plain objects, UI elements, and blank placeholders for the
-/// art (sprites, materials, meshes, sounds) that the Unity project held.
+/// Helpers the scene builders share: plain objects, UI elements, world bodies, colliders, cameras
+/// and paths, and blank placeholders for the art (sprites, materials, meshes, sounds) that the
+/// Unity project held.
 /// </summary>
 public static class SceneKit
 {
@@ -25,11 +27,20 @@ public static class SceneKit
         {
             if (blankSprite == null)
             {
-                blankSprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-                blankSprite.name = "Blank";
+                blankSprite = NewSprite("Blank");
             }
             return blankSprite;
         }
+    }
+
+    /// <summary>
+    /// A new blank sprite of its own (for a look that the code tells apart from Blank).
+    /// </summary>
+    public static Sprite NewSprite(string name)
+    {
+        var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+        sprite.name = name;
+        return sprite;
     }
 
     /// <summary>
@@ -164,18 +175,54 @@ public static class SceneKit
     }
 
     /// <summary>
-    /// A button with a blank image at the given place; caption adds a child text.
+    /// A UI text of the given size centred at position (pixels from the parent's centre).
     /// </summary>
-    public static Button Button(string name, Transform parent, float x, float y, float width, float height, string caption = null)
+    public static Text Text(string name, Transform parent, float x, float y, float width, float height, string text)
     {
-        var rt = Box(name, parent, x, y, width, height);
-        var image = rt.gameObject.AddComponent<Image>();
+        var label = Box(name, parent, x, y, width, height).gameObject.AddComponent<Text>();
+        label.text = text;
+        label.raycastTarget = false;
+        return label;
+    }
+
+    /// <summary>
+    /// A TextMeshPro UI text of the given size centred at position.
+    /// </summary>
+    public static TMP_Text Tmp(string name, Transform parent, float x, float y, float width, float height, string text = "")
+    {
+        var label = Box(name, parent, x, y, width, height).gameObject.AddComponent<TextMeshProUGUI>();
+        label.text = text;
+        label.raycastTarget = false;
+        return label;
+    }
+
+    /// <summary>
+    /// A blank UI image of the given size centred at position; hit makes it a raycast target.
+    /// </summary>
+    public static Image Image(string name, Transform parent, float x, float y, float width, float height, bool hit = false)
+    {
+        var image = Box(name, parent, x, y, width, height).gameObject.AddComponent<Image>();
         image.sprite = Blank;
-        var button = rt.gameObject.AddComponent<Button>();
+        image.raycastTarget = hit;
+        return image;
+    }
+
+    /// <summary>
+    /// A button with a blank image at the given place; caption adds a child text, target makes a
+    /// tap call target.method(argument) as a serialized listener (so prefab copies call their copy).
+    /// </summary>
+    public static Button Button(string name, Transform parent, float x, float y, float width, float height, string caption = null, Object target = null, string method = null, object argument = null)
+    {
+        var image = Image(name, parent, x, y, width, height, true);
+        var button = image.gameObject.AddComponent<Button>();
         button.targetGraphic = image;
         if (caption != null)
         {
-            Label("Text", rt, caption);
+            Label("Text", image.transform, caption);
+        }
+        if (target != null)
+        {
+            button.onClick.AddPersistentListener(target, method, argument);
         }
         return button;
     }
@@ -185,14 +232,12 @@ public static class SceneKit
     /// </summary>
     public static Toggle Toggle(string name, Transform parent, float x, float y, float width, float height, string caption = null)
     {
-        var rt = Box(name, parent, x, y, width, height);
-        var image = rt.gameObject.AddComponent<Image>();
-        image.sprite = Blank;
-        var toggle = rt.gameObject.AddComponent<Toggle>();
+        var image = Image(name, parent, x, y, width, height, true);
+        var toggle = image.gameObject.AddComponent<Toggle>();
         toggle.targetGraphic = image;
         if (caption != null)
         {
-            Label("Text", rt, caption);
+            Label("Text", image.transform, caption);
         }
         return toggle;
     }
@@ -240,5 +285,89 @@ public static class SceneKit
         var renderer = go.AddComponent<MeshRenderer>();
         renderer.sharedMaterial = BlankMaterial;
         return renderer;
+    }
+
+    /// <summary>
+    /// Sets t's local position and returns t.
+    /// </summary>
+    public static Transform Put(Transform t, float x, float y, float z)
+    {
+        t.localPosition = new Vector3(x, y, z);
+        return t;
+    }
+
+    /// <summary>
+    /// A blank box body at a local position and scale.
+    /// </summary>
+    public static Transform Block(string name, Transform parent, Vector3 position, Vector3 scale)
+    {
+        var t = Body(name, parent).transform;
+        t.localPosition = position;
+        t.localScale = scale;
+        return t;
+    }
+
+    /// <summary>
+    /// A box collider on go.
+    /// </summary>
+    public static BoxCollider Collider(GameObject go, Vector3 center, Vector3 size)
+    {
+        var box = go.AddComponent<BoxCollider>();
+        box.center = center;
+        box.size = size;
+        return box;
+    }
+
+    /// <summary>
+    /// A world camera that only lends its pose to the main camera (disabled): at position (in
+    /// parent space) looking at target (world space; parents here are unrotated, unscaled).
+    /// </summary>
+    public static Camera Cam(string name, Transform parent, Vector3 position, Vector3 target)
+    {
+        var cam = Add<Camera>(name, parent);
+        cam.enabled = false;
+        cam.fieldOfView = 60f;
+        cam.transform.localPosition = position;
+        cam.transform.LookAt(parent.TransformPoint(target));
+        return cam;
+    }
+
+    /// <summary>
+    /// A path through points (local to the new Pathing), each node facing along the path; its
+    /// node distances baked as the editor's gizmo pass bakes them. A loop joins the last node to
+    /// the first.
+    /// </summary>
+    public static Pathing Path(string name, Transform parent, bool loop, params Vector3[] points)
+    {
+        var path = Add<Pathing>(name, parent);
+        int n = points.Length;
+        var nodes = new PathNode[n];
+        for (int i = 0; i < n; i++)
+        {
+            nodes[i] = Add<PathNode>("Node" + i, path.transform);
+            nodes[i].transform.localPosition = points[i];
+        }
+        for (int i = 0; i < n; i++)
+        {
+            bool hasNext = loop || i + 1 < n;
+            var next = points[(i + 1) % n];
+            var prev = points[(i + n - 1) % n];
+            var ahead = hasNext ? next : points[i];
+            var behind = loop || i > 0 ? prev : points[i];
+            nodes[i].transform.localRotation = Quaternion.LookRotation(ahead - behind);
+            nodes[i].NextNodes = hasNext ? new PathNode[] { nodes[(i + 1) % n] } : new PathNode[0];
+            nodes[i].Distances = hasNext ? new float[] { Vector3.Distance(points[i], next) } : new float[0];
+        }
+        path.EntryNodes = new PathNode[] { nodes[0] };
+        path.Nodes = nodes;
+        return path;
+    }
+
+    /// <summary>
+    /// Sets a serialized non-public field, as a scene file sets it.
+    /// </summary>
+    public static void SetField(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
     }
 }

@@ -100,6 +100,20 @@ public sealed class GameRunner : IDisposable
         return output.GetStringBuilder().ToString(start, output.GetStringBuilder().Length - start);
     }
 
+    /// <summary>
+    /// Runs the frames of the given seconds, each advancing the game by exactly one frame: the game
+    /// steps by the wall clock and snaps only short gaps to the frame, so on a slow machine "wait"
+    /// may add time.
+    /// </summary>
+    public void WaitSteadily(float seconds)
+    {
+        for (int i = 0; i < Mathf.RoundToInt(seconds * 30); i++)
+        {
+            Game.UpdateTime = DateTime.UtcNow;
+            Run("frames 1");
+        }
+    }
+
     /// <summary>Runs action and returns what it printed.</summary>
     public static string Capture(Action action)
     {

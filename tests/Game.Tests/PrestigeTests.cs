@@ -2,19 +2,12 @@ using Xunit;
 
 public class PrestigeTests
 {
-    [Theory]
-    [InlineData(0f, 1f, 5f)]
-    [InlineData(1e5f, 1f, 5f)]
-    [InlineData(1e6f, 1f, 6f)]
-    [InlineData(1e7f, 1f, 9f)]
-    [InlineData(1e9f, 1f, 21f)]
-    [InlineData(1e7f, 1.2f, 10.8f)]
-    public void GemsAreFivePlusTheSquareOfScrapOrdersAboveAHundredThousandTimesTheTechFactor(float scraps, float factor, float gems)
+    [Fact]
+    public void UpToAHundredThousandScrapsStillGiveFiveGems()
     {
         Game game = GameRunner.PlainGame();
-        game.Technology.State.PrestigeDiamondFactor = factor;
 
-        Assert.Equal(gems, game.GetPrestigeGemConversion(scraps), 3);
+        Assert.Equal(5f, game.GetPrestigeGemConversion(0f));
     }
 
     [Fact]

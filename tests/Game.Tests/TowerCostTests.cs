@@ -12,15 +12,19 @@ public class TowerCostTests
     }
 
     [Fact]
-    public void StandardCostGrowsFifteenPercentPerBuildRoundedDown()
+    public void StandardCostGrowsFifteenPercentPerBuildRoundedDownThenTheDiscountScalesIt()
     {
-        GameRunner.PlainGame();
+        Game game = GameRunner.PlainGame();
         TowerType type = NewType(new TowerType.CostData(new ResourceSet(Currency.Standard, 100f)), default(TowerType.CostData));
 
         Assert.Equal(new ResourceSet(Currency.Standard, 100f), type.GetStandardCost(0));
         Assert.Equal(115f, type.GetStandardCost(1).Amount);
         Assert.Equal(132f, type.GetStandardCost(2).Amount);
         Assert.Equal(201f, type.GetStandardCost(5).Amount);
+
+        // The tower discount scales the rounded cost.
+        game.Technology.State.TowerCostFactor = 0.9f;
+        Assert.Equal(132f * 0.9f, type.GetStandardCost(2).Amount, 3);
     }
 
     [Fact]
@@ -31,16 +35,6 @@ public class TowerCostTests
 
         Assert.Equal(100f, type.GetStandardCost(0).Amount);
         Assert.Equal(115f, type.GetStandardCost(3).Amount);
-    }
-
-    [Fact]
-    public void TowerDiscountScalesTheRoundedStandardCost()
-    {
-        Game game = GameRunner.PlainGame();
-        TowerType type = NewType(new TowerType.CostData(new ResourceSet(Currency.Standard, 100f)), default(TowerType.CostData));
-        game.Technology.State.TowerCostFactor = 0.9f;
-
-        Assert.Equal(132f * 0.9f, type.GetStandardCost(2).Amount, 3);
     }
 
     [Fact]

@@ -29,7 +29,6 @@ namespace UnityEngine
 
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
 
@@ -37,13 +36,6 @@ namespace UnityEngine
         {
             Console.Out.WriteLine("[url] " + url);
             Console.Out.Flush();
-        }
-
-        /// <summary>Sends OnApplicationQuit and marks the quit for the player.</summary>
-        public static void Quit()
-        {
-            Engine.Quit();
-            Engine.QuitRequested = true;
         }
 
         internal static void Reset()

@@ -42,11 +42,6 @@ namespace UnityEngine
         {
             lines = 3;
         }
-
-        public MultilineAttribute(int lines)
-        {
-            this.lines = lines;
-        }
     }
 
     /// <summary>Adds a command to the component's context menu (the stand-in calls such methods directly).</summary>
@@ -66,18 +61,10 @@ namespace UnityEngine
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
 
         public RequireComponent(Type requiredComponent)
         {
             m_Type0 = requiredComponent;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
         }
     }
 

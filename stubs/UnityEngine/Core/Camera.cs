@@ -37,7 +37,6 @@ namespace UnityEngine
         public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
         public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
         public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
-        public Rect rect { get { return m_NormalizedViewPortRect; } set { m_NormalizedViewPortRect = value; } }
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main

@@ -136,7 +136,7 @@ namespace UnityEngine.StandIn
             List<FieldInfo> list = new List<FieldInfo>();
             for (Type t = type; !IsEngineBase(t); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Declared))
-                    if (!f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized
+                    if (!f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute), false)
                         && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializable(f.FieldType))
                         list.Add(f);
             result = list.ToArray();

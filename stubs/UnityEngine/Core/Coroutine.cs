@@ -63,18 +63,6 @@ namespace UnityEngine
             return co;
         }
 
-        internal void Stop()
-        {
-            done = true;
-        }
-
-        internal static void StopMatching(MonoBehaviour owner, IEnumerator routine, string methodName)
-        {
-            foreach (Coroutine co in running)
-                if (co.owner == owner && (routine == null || co.root == routine) && (methodName == null || co.methodName == methodName))
-                    co.done = true;
-        }
-
         /// <summary>Stops the coroutines of a behaviour whose GameObject was deactivated or destroyed.</summary>
         internal static void StopAllOf(Component owner)
         {

@@ -13,7 +13,6 @@ namespace UnityEngine.StandIn
             public MonoBehaviour Target;
             public string Method;
             public double Due;
-            public float Repeat;
             public bool Cancelled;
         }
 
@@ -35,9 +34,6 @@ namespace UnityEngine.StandIn
 
         /// <summary>Called once a frame after scene loads and before Start/Update (the player's input).</summary>
         public static Action InputHook;
-
-        /// <summary>Set when Application.Quit() was called.</summary>
-        public static bool QuitRequested { get; internal set; }
 
         /// <summary>Runs one frame of 1/30 s game time.</summary>
         public static void RunFrame()
@@ -146,7 +142,6 @@ namespace UnityEngine.StandIn
             Input.Reset();
             Application.Reset();
             PlayerPrefs.Load();
-            QuitRequested = false;
             quitSent = false;
         }
 
@@ -271,13 +266,12 @@ namespace UnityEngine.StandIn
                 Coroutine.StopAllOf(c);
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
             InvokeEntry e = new InvokeEntry();
             e.Target = target;
             e.Method = method;
             e.Due = Time.timeExact + time;
-            e.Repeat = repeat;
             invokes.Add(e);
         }
 
@@ -286,14 +280,6 @@ namespace UnityEngine.StandIn
             foreach (InvokeEntry e in invokes)
                 if (ReferenceEquals(e.Target, target) && (method == null || e.Method == method))
                     e.Cancelled = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            foreach (InvokeEntry e in invokes)
-                if (!e.Cancelled && ReferenceEquals(e.Target, target) && (method == null || e.Method == method))
-                    return true;
-            return false;
         }
 
         static void RunInvokes()
@@ -307,10 +293,7 @@ namespace UnityEngine.StandIn
                     e.Cancelled = true;
                     continue;
                 }
-                if (e.Repeat > 0f)
-                    e.Due += e.Repeat;
-                else
-                    e.Cancelled = true;
+                e.Cancelled = true;
                 Messages.Call(e.Target, e.Method, null, true);
             }
             invokes.RemoveAll(x => x.Cancelled);

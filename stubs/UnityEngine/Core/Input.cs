@@ -46,9 +46,7 @@ namespace UnityEngine
 
         public int fingerId { get { return m_FingerId; } set { m_FingerId = value; } }
         public Vector2 position { get { return m_Position; } set { m_Position = value; } }
-        public Vector2 deltaPosition { get { return m_PositionDelta; } set { m_PositionDelta = value; } }
         public TouchPhase phase { get { return m_Phase; } set { m_Phase = value; } }
-        public float deltaTime { get { return Time.unscaledDeltaTime; } }
     }
 
     /// <summary>The read side of input: touches, mouse and keys of the current frame.</summary>

@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         [SerializeField] Mesh m_Mesh;
 
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
-
         internal override bool Intersect(Ray ray, float maxDistance, ref RaycastHit hit)
         {
             if (m_Mesh == null)

@@ -159,14 +159,5 @@ namespace UnityEngine.StandIn
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-
-        internal static void Broadcast(GameObject go, string methodName, object value, SendMessageOptions options)
-        {
-            if (!go.activeInHierarchy)
-                return;
-            Send(go, methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in go.transform.children.ToArray())
-                Broadcast(child.gameObject, methodName, value, options);
-        }
     }
 }

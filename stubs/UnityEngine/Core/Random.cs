@@ -32,19 +32,6 @@ namespace UnityEngine
             return generator.Next(minInclusive, maxExclusive);
         }
 
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector2 v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                    if (v.sqrMagnitude <= 1f)
-                        return v;
-                }
-            }
-        }
-
         public static Vector3 insideUnitSphere
         {
             get
@@ -54,19 +41,6 @@ namespace UnityEngine
                     Vector3 v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
                     if (v.sqrMagnitude <= 1f)
                         return v;
-                }
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector3 v = insideUnitSphere;
-                    if (v.sqrMagnitude > 1e-6f)
-                        return v.normalized;
                 }
             }
         }

@@ -5,13 +5,6 @@ namespace UnityEngine
     /// <summary>A Transform laid out as a rectangle anchored in its parent's rectangle.</summary>
     public sealed class RectTransform : Transform
     {
-        /// <summary>An axis of the rectangle.</summary>
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1
-        }
-
         Vector2 anchorMinField = new Vector2(0.5f, 0.5f);
         Vector2 anchorMaxField = new Vector2(0.5f, 0.5f);
         Vector2 anchoredPositionField;
@@ -82,16 +75,6 @@ namespace UnityEngine
         {
             get { return anchoredPositionField; }
             set { anchoredPositionField = value; }
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get { return new Vector3(anchoredPositionField.x, anchoredPositionField.y, localPositionField.z); }
-            set
-            {
-                anchoredPositionField = new Vector2(value.x, value.y);
-                localPositionField = new Vector3(0f, 0f, value.z);
-            }
         }
 
         public Vector2 sizeDelta
@@ -166,15 +149,6 @@ namespace UnityEngine
             GetLocalCorners(fourCornersArray);
             for (int i = 0; i < 4; i++)
                 fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Rect pr = ParentRect();
-            int i = (int)axis;
-            Vector2 sd = sizeDeltaField;
-            sd[i] = size - (i == 0 ? pr.width : pr.height) * (anchorMaxField[i] - anchorMinField[i]);
-            sizeDeltaField = sd;
         }
     }
 }

@@ -20,11 +20,6 @@ namespace UnityEngine
             return (T)Load(path, typeof(T));
         }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         /// <summary>The asset at path if it is of the type; a GameObject also answers for its component of the type.</summary>
         public static Object Load(string path, Type systemTypeInstance)
         {

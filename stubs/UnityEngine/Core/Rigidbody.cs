@@ -22,10 +22,6 @@ namespace UnityEngine
         Vector3 velocityValue;
         Vector3 pendingAcceleration;
 
-        public float mass { get { return m_Mass; } set { m_Mass = value; } }
-        public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
-        public Vector3 velocity { get { return velocityValue; } set { velocityValue = value; } }
-
         public bool isKinematic
         {
             get { return m_IsKinematic; }

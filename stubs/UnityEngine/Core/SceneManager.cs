@@ -23,15 +23,7 @@ namespace UnityEngine.SceneManagement
         }
 
         internal int handle { get { return m_Handle; } }
-
-        public string name { get { SceneManager.Loaded s = SceneManager.Get(m_Handle); return s == null ? null : s.Name; } }
-        public int buildIndex { get { SceneManager.Loaded s = SceneManager.Get(m_Handle); return s == null ? -1 : s.BuildIndex; } }
         public bool isLoaded { get { SceneManager.Loaded s = SceneManager.Get(m_Handle); return s != null && s.IsLoaded; } }
-
-        public bool IsValid()
-        {
-            return SceneManager.Get(m_Handle) != null;
-        }
 
         public GameObject[] GetRootGameObjects()
         {
@@ -73,8 +65,6 @@ namespace UnityEngine.SceneManagement
             public Loaded Unload;
             public AsyncOperation Operation;
         }
-
-        internal const int DontDestroyHandle = -1;
 
         static readonly List<Registered> registry = new List<Registered>();
         static readonly Dictionary<int, Loaded> scenes = new Dictionary<int, Loaded>();
@@ -121,11 +111,6 @@ namespace UnityEngine.SceneManagement
             return s;
         }
 
-        public static Scene GetActiveScene()
-        {
-            return new Scene(activeHandle);
-        }
-
         public static Scene GetSceneByName(string name)
         {
             foreach (Loaded s in scenes.Values)
@@ -145,11 +130,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
         {
             Queue(Find(sceneBuildIndex, null), mode);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            Queue(Find(-1, sceneName), mode);
         }
 
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
@@ -172,11 +152,6 @@ namespace UnityEngine.SceneManagement
             r.Operation = new AsyncOperation();
             requests.Add(r);
             return r.Operation;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            return UnloadSceneAsync(GetSceneByName(sceneName));
         }
 
         static Registered Find(int buildIndex, string name)

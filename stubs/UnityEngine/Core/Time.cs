@@ -28,7 +28,6 @@ namespace UnityEngine
         }
 
         internal static double timeExact { get { return timeValue; } }
-        internal static double unscaledExact { get { return unscaledValue; } }
 
         internal static void Advance()
         {

@@ -32,8 +32,6 @@ namespace UnityEngine.EventSystems
             set { m_DragThreshold = value; }
         }
 
-        public GameObject currentSelectedGameObject { get { return selected; } }
-
         public void SetSelectedGameObject(GameObject selected)
         {
             this.selected = selected;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events (Unity engine): UnityEvent, UnityEvent<T0>, UnityEvent<T0,T1> and UnityAction.
+// Stand-in for UnityEngine.Events (Unity engine): UnityEvent, UnityEvent<T0> and UnityAction.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -7,7 +7,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>A "serialized" listener: a method called by name on a target object, with a fixed
     /// argument kept by its kind (as the inspector stores it) or, for EventDefined, the event's own.</summary>
@@ -70,29 +69,11 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(call);
         }
 
-        public int GetPersistentEventCount()
-        {
-            return m_PersistentCalls == null ? 0 : m_PersistentCalls.Count;
-        }
-
-        /// <summary>Removes the runtime listeners; persistent ones stay, as in Unity.</summary>
-        public void RemoveAllListeners()
-        {
-            if (runtimeCalls != null)
-                runtimeCalls.Clear();
-        }
-
         protected void AddCall(Delegate call)
         {
             if (runtimeCalls == null)
                 runtimeCalls = new List<Delegate>();
             runtimeCalls.Add(call);
-        }
-
-        protected void RemoveCall(Delegate call)
-        {
-            if (runtimeCalls != null)
-                runtimeCalls.Remove(call);
         }
 
         /// <summary>Calls the persistent listeners and returns a copy of the runtime ones for the
@@ -164,8 +145,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { AddCall(call); }
 
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
-
         public void Invoke()
         {
             foreach (Delegate call in InvokePersistent(new object[0]))
@@ -179,27 +158,10 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
 
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-
         public void Invoke(T0 arg0)
         {
             foreach (Delegate call in InvokePersistent(new object[] { arg0 }))
                 ((UnityAction<T0>)call)(arg0);
-        }
-    }
-
-    /// <summary>A two-argument event.</summary>
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (Delegate call in InvokePersistent(new object[] { arg0, arg1 }))
-                ((UnityAction<T0, T1>)call)(arg0, arg1);
         }
     }
 }

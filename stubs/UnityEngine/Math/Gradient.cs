@@ -23,8 +23,6 @@ namespace UnityEngine
             set { m_AlphaKeys = Sorted(value); }
         }
 
-        public GradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
-
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {
             this.colorKeys = colorKeys;

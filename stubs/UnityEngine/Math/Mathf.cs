@@ -7,8 +7,6 @@ namespace UnityEngine
     public struct Mathf
     {
         public const float PI = (float)Math.PI;
-        public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = PI * 2f / 360f;
         public const float Rad2Deg = 1f / Deg2Rad;
         public static readonly float Epsilon = float.Epsilon;
@@ -16,9 +14,6 @@ namespace UnityEngine
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Tan(float f) { return (float)Math.Tan(f); }
-        public static float Asin(float f) { return (float)Math.Asin(f); }
-        public static float Acos(float f) { return (float)Math.Acos(f); }
-        public static float Atan(float f) { return (float)Math.Atan(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Abs(float f) { return Math.Abs(f); }
@@ -32,40 +27,8 @@ namespace UnityEngine
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
 
-        public static float Min(params float[] values)
-        {
-            if (values.Length == 0) return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-            return m;
-        }
-
-        public static int Min(params int[] values)
-        {
-            if (values.Length == 0) return 0;
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-            return m;
-        }
-
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
-
-        public static float Max(params float[] values)
-        {
-            if (values.Length == 0) return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
-            return m;
-        }
-
-        public static int Max(params int[] values)
-        {
-            if (values.Length == 0) return 0;
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
-            return m;
-        }
 
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
@@ -100,13 +63,6 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
 
-        public static float LerpAngle(float a, float b, float t)
-        {
-            float delta = Repeat(b - a, 360f);
-            if (delta > 180f) delta -= 360f;
-            return a + delta * Clamp01(t);
-        }
-
         public static float InverseLerp(float a, float b, float value)
         {
             if (a != b) return Clamp01((value - a) / (b - a));
@@ -126,109 +82,14 @@ namespace UnityEngine
             return to * t + from * (1f - t);
         }
 
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-        }
-
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-        }
-
-        /// Critically damped spring towards target (closed-form approximation of exp(-omega*dt)).
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float originalTarget = target;
-            float maxChange = maxSpeed * smoothTime;
-            float change = Clamp(current - target, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * decay;
-            float output = target + (change + temp) * decay;
-            if (originalTarget - current > 0f == output > originalTarget)
-            {
-                output = originalTarget;
-                currentVelocity = deltaTime > 0f ? (output - originalTarget) / deltaTime : 0f;
-            }
-            return output;
-        }
-
         public static float Repeat(float t, float length)
         {
             return Clamp(t - Floor(t / length) * length, 0f, length);
         }
 
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Math.Abs(t - length);
-        }
-
-        public static float DeltaAngle(float current, float target)
-        {
-            float delta = Repeat(target - current, 360f);
-            if (delta > 180f) delta -= 360f;
-            return delta;
-        }
-
         public static bool Approximately(float a, float b)
         {
             return Math.Abs(b - a) < Max(1E-06f * Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-        }
-
-        static readonly int[] perm = BuildPermutation();
-
-        static int[] BuildPermutation()
-        {
-            // A fixed shuffle of 0..255 (linear congruential), repeated to 512 entries.
-            int[] p = new int[512];
-            for (int i = 0; i < 256; i++) p[i] = i;
-            uint seed = 1234567u;
-            for (int i = 255; i > 0; i--)
-            {
-                seed = seed * 1664525u + 1013904223u;
-                int j = (int)(seed >> 8) % (i + 1);
-                int t = p[i]; p[i] = p[j]; p[j] = t;
-            }
-            for (int i = 0; i < 256; i++) p[256 + i] = p[i];
-            return p;
-        }
-
-        static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }
-
-        static float Grad(int hash, float x, float y)
-        {
-            switch (hash & 7)
-            {
-                case 0: return x + y;
-                case 1: return -x + y;
-                case 2: return x - y;
-                case 3: return -x - y;
-                case 4: return x;
-                case 5: return -x;
-                case 6: return y;
-                default: return -y;
-            }
-        }
-
-        /// Gradient (Perlin) noise over the plane; about 0.5 on whole coordinates, within 0..1.
-        public static float PerlinNoise(float x, float y)
-        {
-            float fx = Floor(x), fy = Floor(y);
-            int xi = (int)((long)fx & 255), yi = (int)((long)fy & 255);
-            x -= fx; y -= fy;
-            float u = Fade(x), v = Fade(y);
-            int aa = perm[perm[xi] + yi], ab = perm[perm[xi] + yi + 1];
-            int ba = perm[perm[xi + 1] + yi], bb = perm[perm[xi + 1] + yi + 1];
-            float n0 = LerpUnclamped(Grad(aa, x, y), Grad(ba, x - 1f, y), u);
-            float n1 = LerpUnclamped(Grad(ab, x, y - 1f), Grad(bb, x - 1f, y - 1f), u);
-            float n = LerpUnclamped(n0, n1, v);
-            return Clamp01((n + 1f) * 0.5f);
         }
     }
 }

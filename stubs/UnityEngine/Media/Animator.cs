@@ -119,8 +119,6 @@ namespace UnityEngine
         public void Play(string stateName) { Play(StringToHash(stateName), -1, float.NegativeInfinity); }
         public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, float.NegativeInfinity); }
         public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
-        public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
-        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
 
         /// Without a normalised time a state already playing keeps its time; another starts at 0.
         public void Play(int stateNameHash, int layer, float normalizedTime)
@@ -140,11 +138,6 @@ namespace UnityEngine
         public void CrossFade(string stateName, float normalizedTransitionDuration)
         {
             CrossFade(StringToHash(stateName), normalizedTransitionDuration, -1, float.NegativeInfinity);
-        }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer)
-        {
-            CrossFade(StringToHash(stateName), normalizedTransitionDuration, layer, float.NegativeInfinity);
         }
 
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset)
@@ -209,10 +202,6 @@ namespace UnityEngine
         public bool GetBool(string name) { bool v; return bools.TryGetValue(StringToHash(name), out v) && v; }
         public void SetFloat(string name, float value) { floats[StringToHash(name)] = value; }
         public float GetFloat(string name) { float v; floats.TryGetValue(StringToHash(name), out v); return v; }
-        public void SetInteger(string name, int value) { ints[StringToHash(name)] = value; }
-        public int GetInteger(string name) { int v; ints.TryGetValue(StringToHash(name), out v); return v; }
-        public void SetTrigger(string name) { bools[StringToHash(name)] = true; }
-        public void ResetTrigger(string name) { bools[StringToHash(name)] = false; }
 
         internal static bool NameMatches(int hash, string name)
         {
@@ -241,7 +230,6 @@ namespace UnityEngine
         public int shortNameHash { get { return m_Hash; } }
         public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
-        public float speed { get { return m_Speed; } }
 
         public bool IsName(string name)
         {
@@ -258,6 +246,5 @@ namespace UnityEngine
         internal AnimatorClipInfo(AnimationClip clip, float weight) { m_Clip = clip; m_Weight = weight; }
 
         public AnimationClip clip { get { return m_Clip; } }
-        public float weight { get { return m_Weight; } }
     }
 }

@@ -4,8 +4,5 @@ namespace UnityEngine
     /// <summary>The ears of the scene; keeps the global volume.</summary>
     public class AudioListener : Behaviour
     {
-        static float globalVolume = 1f;
-
-        public static float volume { get { return globalVolume; } set { globalVolume = value; } }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Audio.AudioMixer and AudioMixerGroup (Unity engine).
+// Stand-in for UnityEngine.Audio.AudioMixer (Unity engine).
 using System.Collections.Generic;
 
 namespace UnityEngine.Audio
@@ -19,10 +19,5 @@ namespace UnityEngine.Audio
             parameters[name] = value;
             return true;
         }
-    }
-
-    /// <summary>A group of a mixer that audio sources send to.</summary>
-    public class AudioMixerGroup : Object
-    {
     }
 }

@@ -8,24 +8,18 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         [SerializeField] AudioClip m_Clip;
-        [SerializeField] Audio.AudioMixerGroup m_OutputGroup;
         [SerializeField] float m_Volume = 1f;
         [SerializeField] float m_Pitch = 1f;
         [SerializeField] bool m_Loop;
-        [SerializeField] bool m_Mute;
         [SerializeField] bool m_PlayOnAwake = true;
 
         bool playing;
         float startTime;
         float startOffset;
         float oneShotEnd;
-
-        public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
-        public Audio.AudioMixerGroup outputAudioMixerGroup { get { return m_OutputGroup; } set { m_OutputGroup = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         public float pitch { get { return m_Pitch; } set { m_Pitch = Mathf.Clamp(value, -3f, 3f); } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-        public bool mute { get { return m_Mute; } set { m_Mute = value; } }
         public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 
         float ClipPosition
@@ -41,21 +35,6 @@ namespace UnityEngine
                 if (!playing || m_Clip == null) return false;
                 if (m_Loop || m_Pitch == 0f) return true;
                 return ClipPosition < m_Clip.length;
-            }
-        }
-
-        /// Playback position in seconds within the clip.
-        public float time
-        {
-            get
-            {
-                if (!isPlaying || m_Clip == null || m_Clip.length <= 0f) return 0f;
-                return Mathf.Repeat(ClipPosition, m_Clip.length);
-            }
-            set
-            {
-                startOffset = value;
-                startTime = Time.unscaledTime;
             }
         }
 
@@ -75,22 +54,6 @@ namespace UnityEngine
             playing = true;
             startTime = Time.unscaledTime;
             startOffset = 0f;
-        }
-
-        public void PlayDelayed(float delay)
-        {
-            Play();
-            startTime += delay;
-            startOffset = 0f;
-        }
-
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip == null || !isActiveAndEnabled) return;
-            float end = Time.unscaledTime + (m_Pitch != 0f ? clip.length / Mathf.Abs(m_Pitch) : clip.length);
-            if (end > oneShotEnd) oneShotEnd = end;
         }
 
         public void Stop()

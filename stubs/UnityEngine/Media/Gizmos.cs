@@ -9,6 +9,5 @@ namespace UnityEngine
         public static Color color { get { return colorValue; } set { colorValue = value; } }
 
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
     }
 }

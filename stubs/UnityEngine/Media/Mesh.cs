@@ -46,28 +46,7 @@ namespace UnityEngine
 
         public Vector3[] normals { get { return (Vector3[])normalsValue.Clone(); } set { SetChannel(ref normalsValue, value, "normals"); } }
         public Vector2[] uv { get { return (Vector2[])uv0.Clone(); } set { SetChannel(ref uv0, value, "uv"); } }
-        public Vector2[] uv2 { get { return (Vector2[])uv1.Clone(); } set { SetChannel(ref uv1, value, "uv2"); } }
         public Color[] colors { get { return (Color[])colorsValue.Clone(); } set { SetChannel(ref colorsValue, value, "colors"); } }
-
-        public Color32[] colors32
-        {
-            get
-            {
-                Color32[] c = new Color32[colorsValue.Length];
-                for (int i = 0; i < c.Length; i++) c[i] = colorsValue[i];
-                return c;
-            }
-            set
-            {
-                Color[] c = null;
-                if (value != null)
-                {
-                    c = new Color[value.Length];
-                    for (int i = 0; i < c.Length; i++) c[i] = value[i];
-                }
-                SetChannel(ref colorsValue, c, "colors32");
-            }
-        }
 
         void SetChannel<T>(ref T[] channel, T[] value, string channelName)
         {
@@ -82,24 +61,6 @@ namespace UnityEngine
                 return;
             }
             channel = (T[])value.Clone();
-        }
-
-        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-        public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
-        public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
-        public void SetColors(List<Color32> inColors) { colors32 = inColors.ToArray(); }
-
-        public void SetUVs(int channel, List<Vector2> uvs)
-        {
-            if (channel == 0) uv = uvs.ToArray();
-            else if (channel == 1) uv2 = uvs.ToArray();
-            else Debug.LogError("The stand-in Mesh keeps UV channels 0 and 1 only.");
-        }
-
-        public void GetVertices(List<Vector3> vertices)
-        {
-            vertices.Clear();
-            vertices.AddRange(positions);
         }
 
         public int subMeshCount
@@ -148,21 +109,7 @@ namespace UnityEngine
             return topologies[submesh] == MeshTopology.Triangles ? (int[])subMeshes[submesh].Clone() : new int[0];
         }
 
-        public int[] GetIndices(int submesh)
-        {
-            if (submesh < 0 || submesh >= subMeshes.Count)
-            {
-                Debug.LogError("Failed getting indices. Submesh index is out of bounds.");
-                return new int[0];
-            }
-            return (int[])subMeshes[submesh].Clone();
-        }
-
         public void SetTriangles(int[] triangles, int submesh) { SetIndices(triangles, MeshTopology.Triangles, submesh, true); }
-        public void SetTriangles(int[] triangles, int submesh, bool calculateBounds) { SetIndices(triangles, MeshTopology.Triangles, submesh, calculateBounds); }
-        public void SetTriangles(List<int> triangles, int submesh) { SetIndices(triangles.ToArray(), MeshTopology.Triangles, submesh, true); }
-        public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds) { SetIndices(triangles.ToArray(), MeshTopology.Triangles, submesh, calculateBounds); }
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { SetIndices(indices, topology, submesh, true); }
 
         public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds)
         {

@@ -15,26 +15,14 @@ namespace UnityEngine
         [SerializeField] bool m_PlayOnAwake = true;
         [SerializeField] MinMaxCurve m_StartLifetime = 5f;
         [SerializeField] bool m_EmissionEnabled = true;
-        [SerializeField] MinMaxCurve m_RateOverTime = 10f;
         [SerializeField] List<Burst> m_Bursts = new List<Burst>();
 
         bool playing;
         float playTime;
         readonly List<float> particleDeaths = new List<float>();
-
-        public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
 
         public bool isPlaying { get { return playing && (m_Loop || Time.time < playTime + m_Duration); } }
-
-        public int particleCount
-        {
-            get
-            {
-                particleDeaths.RemoveAll(t => t <= Time.time);
-                return particleDeaths.Count;
-            }
-        }
 
         void OnEnable()
         {
@@ -58,22 +46,11 @@ namespace UnityEngine
             if (withChildren) ForChildren(ps => ps.Play(false));
         }
 
-        public void Stop() { Stop(true, ParticleSystemStopBehavior.StopEmitting); }
-        public void Stop(bool withChildren) { Stop(withChildren, ParticleSystemStopBehavior.StopEmitting); }
-
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
         {
             playing = false;
             if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) particleDeaths.Clear();
             if (withChildren) ForChildren(ps => ps.Stop(false, stopBehavior));
-        }
-
-        public void Clear() { Clear(true); }
-
-        public void Clear(bool withChildren)
-        {
-            particleDeaths.Clear();
-            if (withChildren) ForChildren(ps => ps.Clear(false));
         }
 
         /// Emits count particles at once (also when not playing), as Unity does.
@@ -89,19 +66,6 @@ namespace UnityEngine
                 if (ps != this) action(ps);
         }
 
-        /// <summary>The main module: duration, looping, play on awake, start lifetime.</summary>
-        public struct MainModule
-        {
-            readonly ParticleSystem system;
-
-            internal MainModule(ParticleSystem system) { this.system = system; }
-
-            public float duration { get { return system.m_Duration; } set { system.m_Duration = value; } }
-            public bool loop { get { return system.m_Loop; } set { system.m_Loop = value; } }
-            public bool playOnAwake { get { return system.m_PlayOnAwake; } set { system.m_PlayOnAwake = value; } }
-            public MinMaxCurve startLifetime { get { return system.m_StartLifetime; } set { system.m_StartLifetime = value; } }
-        }
-
         /// <summary>The emission module: enabled, rate over time and bursts.</summary>
         public struct EmissionModule
         {
@@ -110,36 +74,15 @@ namespace UnityEngine
             internal EmissionModule(ParticleSystem system) { this.system = system; }
 
             public bool enabled { get { return system.m_EmissionEnabled; } set { system.m_EmissionEnabled = value; } }
-            public MinMaxCurve rateOverTime { get { return system.m_RateOverTime; } set { system.m_RateOverTime = value; } }
-            public int burstCount { get { return system.m_Bursts.Count; } }
 
             public Burst GetBurst(int index) { return system.m_Bursts[index]; }
-
-            public void SetBurst(int index, Burst burst)
-            {
-                while (system.m_Bursts.Count <= index) system.m_Bursts.Add(new Burst(0f, 0));
-                system.m_Bursts[index] = burst;
-            }
-
-            public void SetBursts(Burst[] bursts) { system.m_Bursts = new List<Burst>(bursts); }
         }
 
         /// <summary>A number of particles emitted at a time of the system's cycle.</summary>
         [Serializable]
         public struct Burst
         {
-            [SerializeField] float m_Time;
             [SerializeField] MinMaxCurve m_Count;
-
-            public Burst(float _time, short _count) : this(_time, new MinMaxCurve(_count)) { }
-
-            public Burst(float _time, MinMaxCurve _count)
-            {
-                m_Time = _time;
-                m_Count = _count;
-            }
-
-            public float time { get { return m_Time; } set { m_Time = value; } }
             public MinMaxCurve count { get { return m_Count; } set { m_Count = value; } }
         }
 
@@ -161,31 +104,6 @@ namespace UnityEngine
                 m_CurveMultiplier = 0f;
                 m_Curve = null;
             }
-
-            public MinMaxCurve(float min, float max)
-            {
-                m_Mode = ParticleSystemCurveMode.TwoConstants;
-                m_ConstantMin = min;
-                m_ConstantMax = max;
-                m_CurveMultiplier = 0f;
-                m_Curve = null;
-            }
-
-            public MinMaxCurve(float multiplier, AnimationCurve curve)
-            {
-                m_Mode = ParticleSystemCurveMode.Curve;
-                m_ConstantMin = 0f;
-                m_ConstantMax = 0f;
-                m_CurveMultiplier = multiplier;
-                m_Curve = curve;
-            }
-
-            public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
-            public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
-            public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
-            public AnimationCurve curve { get { return m_Curve; } set { m_Curve = value; } }
 
             public float Evaluate(float time) { return Evaluate(time, 1f); }
 

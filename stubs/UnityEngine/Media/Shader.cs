@@ -32,6 +32,5 @@ namespace UnityEngine
 
         public static void EnableKeyword(string keyword) { globalKeywords.Add(keyword); }
         public static void DisableKeyword(string keyword) { globalKeywords.Remove(keyword); }
-        public static bool IsKeywordEnabled(string keyword) { return globalKeywords.Contains(keyword); }
     }
 }

@@ -5,10 +5,6 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         [SerializeField] Mesh m_Mesh;
-        [SerializeField] Transform[] m_Bones = new Transform[0];
-
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
-        public Transform[] bones { get { return (Transform[])m_Bones.Clone(); } set { m_Bones = value != null ? (Transform[])value.Clone() : new Transform[0]; } }
 
         /// Copies the shared mesh (in its bind pose) into mesh.
         public void BakeMesh(Mesh mesh)

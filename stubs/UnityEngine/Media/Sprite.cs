@@ -11,13 +11,6 @@ namespace UnityEngine
 
         Sprite() { }
 
-        public Texture2D texture { get { return textureValue; } }
-        public Rect rect { get { return rectValue; } }
-
-        /// The pivot in pixels from the rect's lower left corner.
-        public Vector2 pivot { get { return pivotValue; } }
-        public float pixelsPerUnit { get { return pixelsPerUnitValue; } }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             return Create(texture, rect, pivot, 100f);

@@ -6,9 +6,6 @@ namespace UnityEngine
     {
         internal int widthValue;
         internal int heightValue;
-
-        public virtual int width { get { return widthValue; } }
-        public virtual int height { get { return heightValue; } }
     }
 
     /// <summary>A 2D texture; the stand-in keeps only its size.</summary>

@@ -25,9 +25,9 @@ namespace UnityEngine.StandIn
         {
             Start();
             string line;
-            while (!quitDone && !Engine.QuitRequested && (line = input.ReadLine()) != null)
+            while (!quitDone && (line = input.ReadLine()) != null)
                 Execute(line);
-            if (!quitDone && !Engine.QuitRequested)
+            if (!quitDone)
                 Engine.Quit();
             quitDone = true;
         }
@@ -69,7 +69,7 @@ namespace UnityEngine.StandIn
                     case "pause": Engine.Pause(true); break;
                     case "resume": Engine.Pause(false); break;
                     case "quit":
-                        if (!quitDone && !Engine.QuitRequested)
+                        if (!quitDone)
                             Engine.Quit();
                         quitDone = true;
                         break;
@@ -125,7 +125,7 @@ namespace UnityEngine.StandIn
 
         static void RunFrames(int n)
         {
-            for (int i = 0; i < n && !Engine.QuitRequested; i++)
+            for (int i = 0; i < n; i++)
                 Engine.RunFrame();
         }
 

@@ -11,8 +11,6 @@ namespace UnityEngine.UI
     {
         static readonly HashSet<Graphic> dirty = new HashSet<Graphic>();
         static readonly VertexHelper vertexHelper = new VertexHelper();
-
-        [SerializeField] protected Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private bool m_RaycastTarget = true;
 
@@ -32,12 +30,6 @@ namespace UnityEngine.UI
         {
             get { return m_RaycastTarget; }
             set { m_RaycastTarget = value; }
-        }
-
-        public virtual Material material
-        {
-            get { return m_Material; }
-            set { m_Material = value; }
         }
 
         public virtual Texture mainTexture { get { return null; } }

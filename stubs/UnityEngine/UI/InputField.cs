@@ -25,12 +25,6 @@ namespace UnityEngine.UI
             set { m_TextComponent = value; }
         }
 
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set { m_CharacterLimit = Mathf.Max(0, value); }
-        }
-
         public string text
         {
             get { return m_Text; }
@@ -46,12 +40,6 @@ namespace UnityEngine.UI
                     m_TextComponent.text = value;
                 m_OnValueChanged.Invoke(m_Text);
             }
-        }
-
-        public OnChangeEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
 
         public SubmitEvent onEndEdit

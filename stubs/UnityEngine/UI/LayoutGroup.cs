@@ -13,10 +13,6 @@ namespace UnityEngine.UI
 
         [System.NonSerialized] private List<RectTransform> m_RectChildren = new List<RectTransform>();
 
-        protected RectTransform rectTransform { get { return transform as RectTransform; } }
-
-        protected List<RectTransform> rectChildren { get { return m_RectChildren; } }
-
         /// <summary>Collects the active RectTransform children.</summary>
         public virtual void CalculateLayoutInputHorizontal()
         {

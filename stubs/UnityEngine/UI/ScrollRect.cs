@@ -15,12 +15,6 @@ namespace UnityEngine.UI
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 
-        public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-
-        public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-
         RectTransform ViewRect { get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; } }
 
         public virtual void OnInitializePotentialDrag(PointerEventData eventData)

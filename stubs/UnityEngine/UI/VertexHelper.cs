@@ -31,8 +31,6 @@ namespace UnityEngine.UI
         readonly List<UIVertex> verts = new List<UIVertex>();
         readonly List<int> indices = new List<int>();
 
-        public int currentVertCount { get { return verts.Count; } }
-
         public void Clear()
         {
             verts.Clear();
@@ -62,14 +60,6 @@ namespace UnityEngine.UI
             this.verts.AddRange(verts);
             foreach (int i in indices)
                 this.indices.Add(start + i);
-        }
-
-        /// <summary>The mesh as a triangle list, one vertex per index.</summary>
-        public void GetUIVertexStream(List<UIVertex> stream)
-        {
-            stream.Clear();
-            foreach (int i in indices)
-                stream.Add(verts[i]);
         }
     }
 }

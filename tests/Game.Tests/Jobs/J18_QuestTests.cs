@@ -17,8 +17,9 @@ namespace Jobs
 
                 game.Quest.ChargeFull(); // 50 crates' worth (the component's own "Charge Full" command)
                 float gems = game.Resources[1].Amount, scraps = game.Resources[0].Amount;
+                run.Run("frames 1");
                 UnityEngine.Random.InitState(0); // this run: 3 rounds, the hero falls to the 2nd enemy of the last
-                run.Run("frames 1", "click BTN_BeginQuest");
+                run.Run("click BTN_BeginQuest");
                 Assert.Equal(0f, game.Quest.Charge);
                 Assert.Equal(2, quest.Run.EndRound);
                 Assert.Equal(1, quest.Run.EndBattle);

@@ -45,7 +45,7 @@ namespace Jobs
                 Assert.InRange(souls - game.Resources[2].Amount, 8.9f, 10f); // 10 souls (less a stool's pay)
 
                 souls = game.Resources[2].Amount;
-                run.Run("wait 60"); // each of the 3 stools pays once a minute, 1.1 souls with the bar
+                run.WaitSteadily(60); // each of the 3 stools pays once a minute, 1.1 souls with the bar
                 Assert.Equal(souls + 3.3f, game.Resources[2].Amount, 2);
 
                 Assert.Contains("TAB_Prestige/TXT_PCount = \"Prestiges: 1\"", run.Run("tapat Shield1", "wait 1", "show"));

@@ -15,7 +15,5 @@ namespace GooglePlayGames.BasicApi.SavedGame
         string Description { get; }
 
         TimeSpan TotalTimePlayed { get; }
-
-        DateTime LastModifiedTimestamp { get; }
     }
 }
