@@ -91,7 +91,7 @@ public sealed class GameRunner : IDisposable
             && !UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(0).isLoaded;
     }
 
-    /// <summary>Runs player command lines (see /work/notes/player.md) and returns what they printed.</summary>
+    /// <summary>Runs player command lines (see the README's "The player's commands") and returns what they printed.</summary>
     public string Run(params string[] lines)
     {
         int start = output.GetStringBuilder().Length;

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 namespace UnityEngine.StandIn
 {
     /// <summary>Reads console commands (frames, waits, clicks, touches, back, pause, show) and runs
-    /// the engine's frames with that input. See /work/notes/player.md for the commands.</summary>
+    /// the engine's frames with that input. See the README's "The player's commands" for the commands.</summary>
     public static partial class Player
     {
         const float FrameTime = 1f / 30f;
