@@ -79,19 +79,6 @@ public class IdleIncomeTests
     }
 
     [Fact]
-    public void IdleDialogShowsWhatWasEarnedWhileAway()
-    {
-        using (GameRunner run = BootWithTowers(true))
-        {
-            float earned = ComeBackAfter(run.Game, TimeSpan.FromMinutes(10));
-            string shown = run.Run("wait 3", "show");
-
-            Assert.Contains("DLG_IdleIncome/TXT_Text = \"You got " + new ResourceSet(Currency.Standard, earned) + " while away!\"", shown);
-            Assert.Contains("DLG_IdleIncome/TXT_Earned = \"+" + UIGame.StringifyValueLarge(earned) + "\"", shown);
-        }
-    }
-
-    [Fact]
     public void IdleDialogHintsAtAnAffordableUpgradeWhenTheWholeWindowWasUsed()
     {
         using (GameRunner run = BootWithTowers(true))
@@ -102,21 +89,6 @@ public class IdleIncomeTests
                 ComeBackAfter(run.Game, TimeSpan.FromMinutes(30 + i));
                 Assert.Contains("while away!\\nUpgrade scrap collectors for more\"", run.Run("wait 1", "show"));
             }
-        }
-    }
-
-    [Fact]
-    public void ClaimingTheIdleDialogPaysTheEarnedScrapsOnce()
-    {
-        using (GameRunner run = BootWithTowers(true))
-        {
-            float earned = ComeBackAfter(run.Game, TimeSpan.FromMinutes(30));
-            run.Run("wait 3");
-            float beforeClaim = run.Game.Resources[0].Amount;
-            run.Run("click BTN_Claim", "wait 3");
-
-            // Paid on return already; the claim only adds the towers' income of these 3 s.
-            Assert.InRange(run.Game.Resources[0].Amount - beforeClaim, 0f, earned / 10f);
         }
     }
 

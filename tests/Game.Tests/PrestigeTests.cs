@@ -3,7 +3,7 @@ using Xunit;
 public class PrestigeTests
 {
     [Fact]
-    public void UpToAHundredThousandScrapsStillGiveFiveGems()
+    public void NoScrapsStillGiveFiveGems()
     {
         Game game = GameRunner.PlainGame();
 

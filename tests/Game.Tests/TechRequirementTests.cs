@@ -63,24 +63,4 @@ public class TechRequirementTests
             Assert.True(game.RequirementsMet(new TechItem.RequirementData { PrestiegeId = 0, TowerId = 5 }));
         }
     }
-
-    [Fact]
-    public void AnItemCannotBeBoughtPastItsMaxLevel()
-    {
-        using (GameRunner run = GameRunner.Boot())
-        {
-            Game game = run.Game;
-            TechItem discount = game.Technology.GetItem("TowerDiscount");
-            game.Resources[1].Amount = 1000f;
-            for (int i = 0; i < discount.MaxLevels; i++)
-                Assert.True(game.Technology.Purchase(discount));
-            float gems = game.Resources[1].Amount;
-
-            Assert.True(discount.IsComplete);
-            Assert.False(game.Technology.Purchase(discount));
-            Assert.Equal(gems, game.Resources[1].Amount);
-            Assert.Equal(discount.MaxLevels, discount.PurchaseCount);
-            Assert.Equal(UnityEngine.Mathf.Pow(0.9f, discount.MaxLevels), game.Technology.State.TowerCostFactor, 4);
-        }
-    }
 }

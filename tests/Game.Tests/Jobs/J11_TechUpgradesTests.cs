@@ -42,6 +42,7 @@ namespace Jobs
                 Assert.Equal("Maxed", ((Image)buy.targetGraphic).sprite.name);
                 run.Run("click Tech_CrateSwipe(Clone)/BTN_Buy");
                 Assert.Equal(30f, game.Resources[1].Amount);
+                Assert.Equal(1, swipe.PurchaseCount);
 
                 o = run.Run("click Tech_Income(Clone)/BTN_Help", "show");
                 Assert.Contains("DLG_TechItem/TXT_Name = \"Scrap Income\"", o);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Jobs
@@ -37,7 +38,9 @@ namespace Jobs
                 string shown = run.Run("wait 3", "show");
                 Assert.Contains("DLG_IdleIncome/TXT_Text = \"You got ", shown);
                 Assert.Contains(" Scraps while away!\"", shown);
-                Assert.Contains("DLG_IdleIncome/TXT_Earned = \"+", shown);
+                // The shown amount is the time away's; earned also holds the towers' income of the start's frames.
+                float shownEarned = float.Parse(Regex.Match(shown, "DLG_IdleIncome/TXT_Earned = \"\\+([0-9,]+)\"").Groups[1].Value.Replace(",", ""));
+                Assert.InRange(shownEarned, earned - earned / 10, earned + 1); // + 1: shown rounded
                 Assert.True(earned > 500, "earned " + earned);
                 before = run.Game.Resources[0].Amount;
                 Assert.DoesNotContain("DLG_IdleIncome", run.Run("click DLG_IdleIncome/BTN_Claim", "wait 3", "show"));

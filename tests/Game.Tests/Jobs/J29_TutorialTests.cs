@@ -58,6 +58,7 @@ namespace Jobs
                 // A tower on stage 1 opens it; going there and back ends the tutorial.
                 ETower d = game.ForceSpawnTower(5), e = game.ForceSpawnTower(5);
                 run.Run("wait 1", "dragto " + at(d) + " " + at(e), "wait 3");
+                Assert.Equal(6, game.Earth.Stages[1].Towers.Single().Type.TowerId);
                 Assert.Contains(say("A new stage!"), run.Run("click BTN_StageNext", "wait 3", "show"));
                 Assert.Contains(say("Go back to the first stage"), run.Run("click Speech", "wait 1", "show"));
                 shown = run.Run("click BTN_StagePrev", "wait 3", "show");

@@ -6,7 +6,7 @@ namespace Jobs
     public class J33_AdsTests
     {
         [Fact]
-        public void TheBannerShowsUntilTurnedOffAndARewardedAdDoublesTheIdleIncome()
+        public void TheBannerShowsUntilTurnedOffAndTheIdleDialogsDoubleWaitsForARewardedAd()
         {
             using (GameRunner run = GameRunner.Boot())
             {
@@ -20,8 +20,8 @@ namespace Jobs
                 Assert.Contains("[ads] banner hidden", run.Run("click BTN_BannerAds", "wait 1", "click BTN_Resume", "wait 1"));
                 Assert.False(g.Technology.HasAdvertBonus);
 
-                // Ten minutes away with idle collection: the idle dialog's Double waits for a ready ad,
-                // plays it and pays the earnings a second time.
+                // Ten minutes away with idle collection: the idle dialog's Double waits for a ready ad
+                // (J20 plays it and checks the second payment).
                 g.Technology.NotifyPurchased(g.Action.Tech_IdleCollect);
                 g.UpdateTime = DateTime.UtcNow.AddMinutes(-10);
                 run.Scene.AdvertManager.EnableReward = false;
@@ -30,9 +30,6 @@ namespace Jobs
                 Assert.Contains("DLG_IdleIncome/BTN_Double (not interactable)", shown);
                 run.Scene.AdvertManager.EnableReward = true;
                 Assert.DoesNotContain("BTN_Double (not interactable)", run.Run("frames 2", "show"));
-                float before = g.Resources[0].Amount;
-                Assert.Contains("[ads] rewarded video", run.Run("click BTN_Double", "wait 2"));
-                Assert.InRange(g.Resources[0].Amount - before, 800f, 810f);
             }
         }
     }
