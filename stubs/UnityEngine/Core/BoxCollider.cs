@@ -29,13 +29,5 @@ namespace UnityEngine
                 return b;
             }
         }
-
-        public override Vector3 ClosestPoint(Vector3 position)
-        {
-            Vector3 p = transform.InverseTransformPoint(position);
-            Vector3 min = m_Center - m_Size * 0.5f;
-            Vector3 max = m_Center + m_Size * 0.5f;
-            return transform.TransformPoint(Vector3.Min(Vector3.Max(p, min), max));
-        }
     }
 }

@@ -6,25 +6,18 @@ namespace UnityEngine
     public struct RaycastHit
     {
         internal Vector3 m_Point;
-        internal Vector3 m_Normal;
         internal float m_Distance;
-        internal Collider m_Collider;
 
         public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
-        public Collider collider { get { return m_Collider; } }
-        public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
     }
 
     /// <summary>Base of the colliders: a shape that rays can hit.</summary>
     public class Collider : Component
     {
         [SerializeField] bool m_Enabled = true;
-        [SerializeField] bool m_IsTrigger;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
         /// <summary>The world-space box around the collider.</summary>
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
@@ -35,16 +28,7 @@ namespace UnityEngine
             hitInfo = new RaycastHit();
             if (!m_Enabled || !gameObject.activeInHierarchy)
                 return false;
-            if (!Intersect(ray, maxDistance, ref hitInfo))
-                return false;
-            hitInfo.m_Collider = this;
-            return true;
-        }
-
-        /// <summary>The point of the collider nearest to position (position itself when inside).</summary>
-        public virtual Vector3 ClosestPoint(Vector3 position)
-        {
-            return bounds.ClosestPoint(position);
+            return Intersect(ray, maxDistance, ref hitInfo);
         }
 
         internal virtual bool Intersect(Ray ray, float maxDistance, ref RaycastHit hit)
@@ -61,7 +45,6 @@ namespace UnityEngine
             Vector3 max = center + size * 0.5f;
             float tEnter = float.NegativeInfinity, tExit = float.PositiveInfinity;
             int axis = -1;
-            float sign = 0f;
             for (int i = 0; i < 3; i++)
             {
                 if (System.Math.Abs(d[i]) < 1e-12f)
@@ -72,30 +55,24 @@ namespace UnityEngine
                 }
                 float t1 = (min[i] - o[i]) / d[i];
                 float t2 = (max[i] - o[i]) / d[i];
-                float s = -1f;
                 if (t1 > t2)
                 {
                     float tmp = t1;
                     t1 = t2;
                     t2 = tmp;
-                    s = 1f;
                 }
                 if (t1 > tEnter)
                 {
                     tEnter = t1;
                     axis = i;
-                    sign = s;
                 }
                 if (t2 < tExit)
                     tExit = t2;
             }
             if (axis < 0 || tEnter > tExit || tEnter < 0f || tEnter > maxDistance)
                 return false;
-            Vector3 n = Vector3.zero;
-            n[axis] = sign / (t.lossyScale[axis] == 0f ? 1f : t.lossyScale[axis]);
             hit.m_Distance = tEnter;
             hit.m_Point = ray.origin + ray.direction * tEnter;
-            hit.m_Normal = t.TransformDirection(n).normalized;
             return true;
         }
     }

@@ -105,11 +105,6 @@ namespace UnityEngine
             return button == 0 && mouseHeld && !mouseHeldBefore;
         }
 
-        public static bool GetMouseButtonUp(int button)
-        {
-            return button == 0 && !mouseHeld && mouseHeldBefore;
-        }
-
         public static bool GetKeyDown(KeyCode key)
         {
             return keysDown.Contains(key);

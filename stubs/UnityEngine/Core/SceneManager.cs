@@ -34,8 +34,6 @@ namespace UnityEngine.SceneManagement
             return roots.ToArray();
         }
 
-        public static bool operator ==(Scene lhs, Scene rhs) { return lhs.m_Handle == rhs.m_Handle; }
-        public static bool operator !=(Scene lhs, Scene rhs) { return lhs.m_Handle != rhs.m_Handle; }
         public override bool Equals(object other) { return other is Scene && ((Scene)other).m_Handle == m_Handle; }
         public override int GetHashCode() { return m_Handle; }
     }

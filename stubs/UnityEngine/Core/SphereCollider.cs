@@ -38,7 +38,6 @@ namespace UnityEngine
                 return false;
             hit.m_Distance = t;
             hit.m_Point = ray.origin + ray.direction * t;
-            hit.m_Normal = (hit.m_Point - c).normalized;
             return true;
         }
 
@@ -47,7 +46,7 @@ namespace UnityEngine
             get { float r = WorldRadius; return new Bounds(WorldCenter, new Vector3(r, r, r) * 2f); }
         }
 
-        public override Vector3 ClosestPoint(Vector3 position)
+        public Vector3 ClosestPoint(Vector3 position)
         {
             Vector3 c = WorldCenter;
             Vector3 d = position - c;

@@ -123,13 +123,6 @@ namespace UnityEngine
             return m;
         }
 
-        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
-        {
-            return lhs.GetColumn(0) == rhs.GetColumn(0) && lhs.GetColumn(1) == rhs.GetColumn(1) && lhs.GetColumn(2) == rhs.GetColumn(2) && lhs.GetColumn(3) == rhs.GetColumn(3);
-        }
-
-        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) { return !(lhs == rhs); }
-
         public override bool Equals(object other) { return other is Matrix4x4 && Equals((Matrix4x4)other); }
 
         public bool Equals(Matrix4x4 other)

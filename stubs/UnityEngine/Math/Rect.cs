@@ -45,11 +45,8 @@ namespace UnityEngine
             return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         }
 
-        public static bool operator ==(Rect lhs, Rect rhs) { return lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height; }
-        public static bool operator !=(Rect lhs, Rect rhs) { return !(lhs == rhs); }
-
         public override bool Equals(object other) { return other is Rect && Equals((Rect)other); }
-        public bool Equals(Rect other) { return this == other; }
+        public bool Equals(Rect other) { return x == other.x && y == other.y && width == other.width && height == other.height; }
         public override int GetHashCode() { return x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1); }
 
         public override string ToString()

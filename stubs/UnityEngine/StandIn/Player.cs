@@ -119,7 +119,6 @@ namespace UnityEngine.StandIn
         static void RefreshUI()
         {
             Canvas.UpdateAll();
-            LayoutGroup.LayoutAll();
             Graphic.RebuildDirty();
         }
 
