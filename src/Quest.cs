@@ -6,7 +6,7 @@ public class Quest : MonoBehaviour
 	[NonSerialized]
 	public float Charge;
 
-	public bool HasCharge => Charge >= 1f;
+	public bool HasCharge => Charge >= 1f || Mathf.Approximately(Charge, 1f); // 50 crates of 0.02f sum to 0.9999996f
 
 	public struct RunOutcome
 	{

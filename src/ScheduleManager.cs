@@ -92,7 +92,7 @@ public class ScheduleManager : MonoBehaviour{
 		float[] toffs = tower.Type.ShootOffsets;
 		// attackId indexes as interval number times offset count plus offset. For example, with 2
 		// offsets, id 5 is interval 2, offset 1. Integer division is intended.
-		return tower.ShootPhase + attackId / toffs.Length * tower.Type.ShootInterval + toffs[attackId % toffs.Length];
+		return tower.ShootPhase + attackId / toffs.Length * (double)tower.Type.ShootInterval + toffs[attackId % toffs.Length];
 	}
     private int GetAttackId(double tphase, float[] toffs, double tintr, double time) {
 		// Starts one interval early so that offsets above the interval length are still found.

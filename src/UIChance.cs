@@ -20,6 +20,8 @@ public class UIChance : MonoBehaviour
     static float[] Chances = { 1f, 0.8f, 0.6f };
     Color TXT_StatsCol, TXT_OutcomeCol;
     float levelUpTime = -100, benefitUpTime = -100;
+    int researchMode = -1; // the mode paid for and waiting for its roll
+    const float ResearchTime = 4f; // as long as the silence Upgrade begins
     
     public float TimeSinceLevelUp { get { return Time.time - levelUpTime; } }
     public float TimeSinceBenefit { get { return Time.time - benefitUpTime; } }
@@ -35,6 +37,20 @@ public class UIChance : MonoBehaviour
         benefitUpTime = -100;
     }
     
+    public void Update()
+    {
+        if (researchMode < 0)
+            return;
+        SLD_Progress.value = TimeSinceLevelUp / ResearchTime;
+        if (TimeSinceLevelUp < ResearchTime)
+            return;
+        // A success gives the lab's current item the best melt result.
+        if (UnityEngine.Random.value < Chances[researchMode])
+            Game.Technology.Laboratory_LevelUpgrade(-1, Game.Technology.Laboratory_GetUpgradePercentage(2));
+        researchMode = -1;
+        UpdateButtons(true);
+    }
+
     public int GetLevel() { return Game.Technology.Laboratory.Level; }
     public int GetUpgradeItemId() { return Game.Technology.Laboratory_GetUpgradeId(-1); }
 
@@ -77,6 +93,7 @@ public class UIChance : MonoBehaviour
 
         Scene.Instance.AudioManager.BeginSilence(4, 0.2f);
         levelUpTime = Time.time;
+        researchMode = mode;
     }
 
     ResourceSet GetBenefitLevelCost()

@@ -140,6 +140,7 @@ public static partial class MainScene
         row.gameObject.SetActive(false);
         var rowT = row.transform;
         var item = row.gameObject.AddComponent<UITechItem>();
+        item.TechUI = tab; // serialized as in a prefab: rows listed while the tab is closed sleep until it opens
         row.gameObject.AddComponent<Button>().onClick.AddPersistentListener(item, "Select");
         item.ICO_Icon = SceneKit.Image("ICO_Icon", rowT, -390, 0, 150, 150);
         item.ICO_Notification = SceneKit.Image("ICO_Notification", rowT, -450, 80, 40, 40).gameObject.AddComponent<UINotificationIcon>();

@@ -266,12 +266,14 @@ public static class SceneKit
     }
 
     /// <summary>
-    /// A sound: an AudioSourceRandomizer with one blank AudioSource child.
+    /// A sound: an AudioSourceRandomizer with one blank AudioSource child, its Sources serialized as
+    /// the scene would hold them (a copy made while asleep has them before its Awake).
     /// </summary>
     public static AudioSourceRandomizer Sound(string name, Transform parent)
     {
         var sound = Add<AudioSourceRandomizer>(name, parent);
         Add<AudioSource>("Source", sound.transform).playOnAwake = false;
+        sound.Sources = sound.GetComponentsInChildren<AudioSource>(true);
         return sound;
     }
 

@@ -57,9 +57,9 @@ public static class TavernScene
 
         for (int i = 0; i < 3; i++)
         {
-            var shield = SceneKit.Add<EShield>("Shield" + i, t);
+            var shield = SceneKit.Body("Shield" + i, t).gameObject.AddComponent<EShield>(); // its mesh on itself, as Pull expects
             shield.transform.localPosition = new Vector3(-3 + 3 * i, 3f, 6.8f);
-            shield.Renderer = SceneKit.Block("Body", shield.transform, Vector3.zero, new Vector3(1.5f, 2f, 0.2f)).GetComponent<MeshRenderer>();
+            shield.Renderer = shield.GetComponent<MeshRenderer>();
             shield.TapColliders = new Collider[] { SceneKit.Collider(shield.gameObject, Vector3.zero, new Vector3(1.5f, 2f, 0.4f)) };
             tavern.Shields.Add(shield);
             tavern.Entities.Add(shield);

@@ -35,11 +35,19 @@ namespace Jobs
                 Assert.Contains(Lab + "BTN_Stat1/Text = \"+5%\"", o);
 
                 // UIChance: a research option takes its gems, the lab bonus after a confirm.
-                run.Run("click BTN_Chance2");
-                Assert.Equal(47f, game.Resources[1].Amount);
                 run.Run("click BTN_LabBonus", "click DLG_GenericConfirm/BTN_OK");
-                Assert.Equal(37f, game.Resources[1].Amount);
+                Assert.Equal(38f, game.Resources[1].Amount);
                 Assert.Equal(1, lab.BenefitLevel);
+                TechGLab.LaboratoryItem item = lab.Items[game.Technology.Laboratory_GetUpgradeId()];
+                float factor = item.Factor;
+                o = run.Run("click BTN_Chance0", "wait 2", "show"); // the sure option: -6 + 8 x level 2 gems
+                Assert.Equal(28f, game.Resources[1].Amount);
+                Assert.Contains(Lab + "Chance/BTN_Chance2 (not interactable)", o);
+                Assert.Contains(Lab + "Chance/SLD_Chance = 0.5", o);
+                o = run.Run("wait 2.1", "show"); // after the 4 s wait, the best result for the lab's item
+                Assert.Equal(3, lab.Level);
+                Assert.Equal(factor + 0.15f * 1.1f, item.Factor, 4); // with the lab bonus's 10%
+                Assert.DoesNotContain("BTN_Chance2 (not interactable)", o);
             }
         }
     }

@@ -15,9 +15,10 @@ namespace Jobs
                 Assert.Contains("TAB_Quest/BTN_BeginQuest (not interactable)", run.Run("tapat Crate(Clone)", "click BTN_Quest", "wait 1", "show"));
                 Assert.Equal(0.02f, game.Quest.Charge, 4);
 
-                game.Quest.ChargeFull(); // 50 crates' worth (the component's own "Charge Full" command)
+                for (int i = 0; i < 49; i++)
+                    game.NotifyCrateOpened(null); // 50 crates in all fill the charge
                 float gems = game.Resources[1].Amount, scraps = game.Resources[0].Amount;
-                run.Run("frames 1");
+                Assert.DoesNotContain("BTN_BeginQuest (not interactable)", run.Run("frames 1", "show"));
                 UnityEngine.Random.InitState(0); // this run: 3 rounds, the hero falls to the 2nd enemy of the last
                 run.Run("click BTN_BeginQuest");
                 Assert.Equal(0f, game.Quest.Charge);

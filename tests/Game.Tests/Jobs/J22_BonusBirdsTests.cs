@@ -33,5 +33,27 @@ namespace Jobs
                     "scraps " + scraps + " -> " + game.Resources[0].Amount + ", gems " + gems + " -> " + game.Resources[1].Amount);
             }
         }
+
+        [Fact]
+        public void BirdsSpawnedWhileTheNextStageIsStillAsleepFlyToTheirPathsEndAndAreRemoved()
+        {
+            using (GameRunner run = GameRunner.BootPastTutorial())
+            {
+                run.Scene.Settings.SetPowerSave(false); // else the idle game sleeps 16 ms a frame (Scene.LateUpdate)
+                run.Game.ForceSpawnTower(6); // stage 1 opens and shows
+                PhoenixManager birds = Object.FindObjectOfType<PhoenixManager>();
+                birds.SpawnIntervalMin = birds.SpawnIntervalMax = 0; // after the next bird, one every frame
+                for (int i = 0; i < 630 && Object.FindObjectOfType<Phoenix>() == null; i++)
+                    run.Run("frames 1");
+                run.Run("click BTN_StagePrev");
+                Assert.False(run.Game.World.Stage.gameObject.activeInHierarchy);
+                run.Run("frames 1");
+                birds.SpawnIntervalMin = birds.SpawnIntervalMax = 1000;
+
+                string o = run.Run("wait 60");
+                Assert.DoesNotContain("[exception]", o);
+                Assert.Empty(Object.FindObjectsOfType<Phoenix>()); // all flew off and were destroyed
+            }
+        }
     }
 }

@@ -38,6 +38,10 @@ namespace Jobs
                 Assert.Equal(HandPointer.Actions.Drag, crumbs.Hand.Action);
 
                 run.Run("dragto " + at(stage.Towers[0]) + " " + at(stage.Towers[1]), "wait 6", "click Speech", "wait 1", "click Speech", "wait 1");
+                // Tapped away, the step comes again; meanwhile the upgrades are listed with their tab closed.
+                shown = run.Run("tap 540 300", "wait 2", "show");
+                Assert.Contains(say("Open the upgrades."), shown);
+                Assert.DoesNotContain("[exception]", shown);
                 Assert.Contains(say("Buy Crate Drop"), run.Run("click BTN_Upgrades", "wait 1", "show"));
                 Assert.Contains(say("Crates now drop on their own."), run.Run("click Tech_CrateDrop(Clone)/BTN_Buy", "wait 2", "show"));
                 Assert.Equal(12f, game.Technology.State.BoxInterval);

@@ -39,6 +39,29 @@ namespace Jobs
             Assert.Equal(new[] { 13, 12 }, new[] { a.TowerId, b.TowerId });
         }
 
+        [Fact]
+        public void PullOnATavernShieldTakesTheMeshRendererOnItsOwnObject()
+        {
+            GameRunner run = GameRunner.BootPastTutorial();
+            try
+            {
+                run.Game.Stats.PrestigeCount = 1; // the tavern opens after the first prestige (J19)
+                run = run.Restart();
+                run.Run("wait 2", "click BTN_Tavern", "wait 3");
+                EShield shield = Object.FindObjectOfType<EShield>();
+                MeshRenderer body = shield.Renderer;
+
+                shield.Editor_Pull();
+
+                Assert.NotNull(shield.Renderer);
+                Assert.Same(body, shield.Renderer);
+            }
+            finally
+            {
+                run.Dispose();
+            }
+        }
+
         static MeshRenderer Renderer(Mesh mesh, Color colour)
         {
             GameObject go = new GameObject("Part");
