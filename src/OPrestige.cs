@@ -33,7 +33,11 @@ public class OPrestige : OverlayPage
 
         step = 0;
         stepTime = Time.time;
-        conversation = Singleton<Game>.Instance.Coordinator.NotifyPrestigeBegin();
+        Game game = Singleton<Game>.Instance;
+        // The previewed gems show until the prestige pays them.
+        DynamicText.SetDynamic("Gems", UIGame.StringifyValue(game.GetPrestigeGemConversion((float)game.Resources[0])));
+        DynamicText.Push();
+        conversation = game.Coordinator.NotifyPrestigeBegin();
     }
 
     public override void Deactivate()

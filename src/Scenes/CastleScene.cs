@@ -50,7 +50,11 @@ public static class CastleScene
         egg.StageTimers = new float[0];
         var clip = egg.gameObject.AddComponent<ClipEvents>();
         clip.Animator = egg.Animator;
-        clip.Events = new ClipEvents.ClipEvent[] { ClipEvents.Event("Egg2In", 0.8f, egg, "Hatch") };
+        clip.Events = new ClipEvents.ClipEvent[]
+        {
+            ClipEvents.Event("Egg2In", 0.8f, egg, "Hatch"),
+            ClipEvents.Exit("Egg0In", "Egg0"), ClipEvents.Exit("Egg1In", "Egg1"), ClipEvents.Exit("Egg2In", "Egg2"),
+        };
 
         // A mech walking a loop round the castle; the castle stage moves it under its NonGlobe.
         var mechs = SceneKit.Go("Mechs", rt).transform;

@@ -17,6 +17,10 @@ namespace Jobs
                     game.ForceSpawnTower(17);
                     game.ForceSpawnTower(17);
                     string shown = run.Run("wait 1", "dragto Stage2/Tower18(Clone) Stage2/Tower18(Clone)#2", "wait 2", "show");
+                    run.Run("wait 3"); // the egg's entry has played: a closed egg, then the baby, then hatched and empty
+                    DragonEgg egg = Object.FindObjectOfType<DragonEgg>();
+                    Assert.Equal(level <= 2, egg.EggTop.activeSelf);
+                    Assert.Equal(level == 3, egg.BabyDragon[0].activeSelf);
 
                     Assert.Equal(level, game.Stats.CastleLevel);
                     Assert.Equal(3, game.Earth.StageId); // the castle stage is shown

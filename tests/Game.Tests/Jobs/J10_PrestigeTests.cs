@@ -24,8 +24,10 @@ namespace Jobs
                 Assert.Contains("DLG_Prestige/TXT_Gems = \"Gems: +30\"", shown);
                 game.Rank.LevelF = 1.5f;
 
-                // The overlay plays the prestige-begin lines, then prestiges and shows the gems.
-                shown = run.Run("click BTN_Accept", "wait 1", "click Speech", "wait 1", "click Speech", "wait 2", "show");
+                // The overlay plays the prestige-begin lines with the previewed gems, then prestiges and
+                // shows the gems paid.
+                Assert.Contains("OPrestige/TXT_Gems = \"+30\"", run.Run("click BTN_Accept", "wait 1", "show"));
+                shown = run.Run("click Speech", "wait 1", "click Speech", "wait 2", "show");
                 Assert.Equal(1, game.Stats.PrestigeCount);
                 float gems = game.Resources[1].Amount;
                 Assert.InRange(gems, 30f, 30.1f); // ((log10 scraps - 5)^2 + 5) x 1
