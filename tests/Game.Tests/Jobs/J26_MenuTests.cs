@@ -5,15 +5,12 @@ namespace Jobs
     public class J26_MenuTests
     {
         [Fact]
-        public void MenuButtonsToggleBannerLogOutAndInOpenThePlatformPagesLinksAndCloudThenResume()
+        public void MenuButtonsLogOutAndInOpenThePlatformPagesLinksAndCloudThenResume()
         {
             using (GameRunner run = GameRunner.Boot())
             {
-                Assert.Contains("BTN_BannerAds/TXT_BannerAds = \"OFF\"", run.Run("wait 3", "click BTN_Menu", "wait 1", "show"));
-                // The banner itself is J33's; the menu's own part is the toggle's label.
-                Assert.Contains("BTN_BannerAds/TXT_BannerAds = \"ON\"", run.Run("click BTN_BannerAds", "wait 1", "show"));
-
-                string o = run.Run("click BTN_Login", "click DLG_GenericConfirm/BTN_OK", "wait 1", "show");
+                // The banner toggle is J33's.
+                string o = run.Run("wait 3", "click BTN_Menu", "wait 1", "click BTN_Login", "click DLG_GenericConfirm/BTN_OK", "wait 1", "show");
                 Assert.Contains("[gpg] signed out", o);
                 Assert.Contains("BTN_Login/TXT_Login = \"Login\"", o);
                 Assert.Contains("BTN_Login/TXT_Login = \"root\"", run.Run("click BTN_Login", "wait 1", "show"));

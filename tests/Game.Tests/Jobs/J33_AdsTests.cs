@@ -13,8 +13,10 @@ namespace Jobs
                 Game g = run.Game;
                 run.Run("wait 2", "click Speech", "wait 1", "tapat Crate(Clone)", "wait 2");
                 float income = g.EstimateIncomePerSecond();
-                string o = run.Run("click BTN_Menu", "click BTN_BannerAds", "wait 1");
+                Assert.Contains("BTN_BannerAds/TXT_BannerAds = \"OFF\"", run.Run("click BTN_Menu", "wait 1", "show"));
+                string o = run.Run("click BTN_BannerAds", "wait 1", "show");
                 Assert.Contains("[ads] banner shown", o);
+                Assert.Contains("BTN_BannerAds/TXT_BannerAds = \"ON\"", o);
                 Assert.True(g.Technology.HasAdvertBonus);
                 Assert.True(g.EstimateIncomePerSecond() > income);
                 Assert.Contains("[ads] banner hidden", run.Run("click BTN_BannerAds", "wait 1", "click BTN_Resume", "wait 1"));
