@@ -35,8 +35,7 @@ public class OPrestige : OverlayPage
         stepTime = Time.time;
         Game game = Singleton<Game>.Instance;
         // The previewed gems show until the prestige pays them.
-        DynamicText.SetDynamic("Gems", UIGame.StringifyValue(game.GetPrestigeGemConversion((float)game.Resources[0])));
-        DynamicText.Push();
+        ShowGems(game.GetPrestigeGemConversion((float)game.Resources[0]));
         conversation = game.Coordinator.NotifyPrestigeBegin();
     }
 
@@ -68,8 +67,7 @@ public class OPrestige : OverlayPage
             float gems = game.GetPrestigeGemConversion((float)game.Resources[0]);
             game.Prestige();
 
-            DynamicText.SetDynamic("Gems", UIGame.StringifyValue(gems));
-            DynamicText.Push();
+            ShowGems(gems);
 
             EndConversation();
             conversation = game.Coordinator.NotifyPrestigeEnd();
@@ -82,6 +80,12 @@ public class OPrestige : OverlayPage
             step = 2;
             SendBack();
         }
+    }
+
+    private void ShowGems(float gems)
+    {
+        DynamicText.SetDynamic("Gems", UIGame.StringifyValue(gems));
+        DynamicText.Push();
     }
 
     private void EndConversation()

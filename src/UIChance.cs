@@ -21,7 +21,7 @@ public class UIChance : MonoBehaviour
     Color TXT_StatsCol, TXT_OutcomeCol;
     float levelUpTime = -100, benefitUpTime = -100;
     int researchMode = -1; // the mode paid for and waiting for its roll
-    const float ResearchTime = 4f; // as long as the silence Upgrade begins
+    const float ResearchTime = 4f; // the wait for the roll, silenced by Upgrade
     
     public float TimeSinceLevelUp { get { return Time.time - levelUpTime; } }
     public float TimeSinceBenefit { get { return Time.time - benefitUpTime; } }
@@ -91,7 +91,7 @@ public class UIChance : MonoBehaviour
         if(!Game.Consume(cost))
             return;
 
-        Scene.Instance.AudioManager.BeginSilence(4, 0.2f);
+        Scene.Instance.AudioManager.BeginSilence(ResearchTime, 0.2f);
         levelUpTime = Time.time;
         researchMode = mode;
     }
