@@ -40,7 +40,10 @@ public class UIChance : MonoBehaviour
     public void Update()
     {
         if (researchMode < 0)
+        {
+            UpdateButtons(true); // the buttons follow the lab's level while no research waits
             return;
+        }
         SLD_Progress.value = TimeSinceLevelUp / ResearchTime;
         if (TimeSinceLevelUp < ResearchTime)
             return;

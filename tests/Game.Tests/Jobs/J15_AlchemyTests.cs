@@ -18,6 +18,7 @@ namespace Jobs
                 string o = run.Run("click BTN_Stats", "wait 1", "show");
                 Assert.Contains(Lab + "BTN_Mode2/TXT_Cost = \"1\"", o);
                 Assert.Contains(Lab + "TXT_Research = \"Research: Income\"", o);
+                Assert.Contains(Lab + "Chance/BTN_Chance1 (not interactable)", o); // opens at level 1
 
                 Random.InitState(2); // rolls 0.77: the large mode's best result, +15%
                 o = run.Run("click BTN_Melt", "wait 5", "show");
