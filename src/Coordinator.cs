@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;
@@ -147,7 +148,7 @@ public class Coordinator : MonoBehaviour
 				// The frameCount check means a delay never holds on frame 0.
 				if (instance.Text.StartsWith ("delay ") && Time.frameCount > 0) {
 					var s = instance.Text.Substring ("delay ".Length);
-					if (Time.time - itemBeginTime < float.Parse (s))
+					if (Time.time - itemBeginTime < float.Parse (s, CultureInfo.InvariantCulture))
 						return true;
 				}
 				if (instance.Text.StartsWith ("tavern")) {
@@ -594,6 +595,7 @@ public class Coordinator : MonoBehaviour
 	{
 		if (triggeredConv != null) {
 			triggeredConv.Dispose ();
+			triggeredConv = null;
 		}
 		if (conversation != null) {
 			triggeredConv = new ConversationExecution (this, conversation, cancelable);
@@ -1160,7 +1162,7 @@ public class Coordinator : MonoBehaviour
 	float TakeFloat (ref string str, float def)
 	{
 		var s = TakeWord (ref str, true);
-		return string.IsNullOrEmpty (s) ? def : float.Parse (s);
+		return string.IsNullOrEmpty (s) ? def : float.Parse (s, CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>

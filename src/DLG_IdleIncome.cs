@@ -246,7 +246,8 @@ public class DLG_IdleIncome : DLG_MessageBox
         float glowDoubledAmount = (0.6f + 0.4f * glowTime) * Mathf.InverseLerp(0f, 0.5f, TimeSinceDouble);
         if (doubleTime < 0f)
         {
-            glowDoubledAmount *= Mathf.InverseLerp(0f, 0.3f, Time.time - doubleTime);
+            // No rewarded ad yet: the double button is disabled and does not glow.
+            glowDoubledAmount = 0f;
         }
 
         // During close the chosen button's glow grows to triple scale and fades over 0.1 to 0.8
@@ -320,7 +321,10 @@ public class DLG_IdleIncome : DLG_MessageBox
         // Request ad award
         Singleton<Scene>.Instance.AdvertManager.ShowRewardedAd((result) =>
         {
-            // Deliver non-doubled scrap again, meaning we have effectively doubled
+            // Deliver non-doubled scrap again once the ad was watched, meaning we have effectively
+            // doubled
+            if (!result)
+                return;
             ResourceSet scrapAmount = simTime.DeferredIncomeStd;
             ResourceSet scrapPlus = scrapAmount;
             Game.Deliver(scrapPlus, true);

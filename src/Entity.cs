@@ -108,8 +108,9 @@ public class Entity : MonoBehaviour
 		this.MaxSimUpdateDelay = interval;
 		bool cur = this.RequiresSimUpdate;
 
-		// Register only on a real change, since the container lists allow duplicates.
-		if (Container != null && old != cur) {
+		// Register only on a real change, since the container lists allow duplicates, and only while
+		// initialised (Initialise registers what is on).
+		if (Container != null && this.enabled && old != cur) {
 			Container.RegisterUpdatable(this, cur);
 		}
 	}
@@ -131,7 +132,7 @@ public class Entity : MonoBehaviour
 		}
 
 		IsTapInteractable = interactive;
-		if (Container != null) {
+		if (Container != null && this.enabled) {
 			Container.RegisterTapInteractable(this, interactive);
 		}
 	}

@@ -253,7 +253,7 @@ public class Game : Singleton<Game>
             dlgBox = sprite ? DialogBoxes.DLG_GenericConfirmImg : DialogBoxes.DLG_GenericConfirm;
         }
 
-        dlgBox.Initialise(title, msg, null);
+        dlgBox.Initialise(title, msg, sprite);
         dlgBox.Show(onResult);
     }
 

@@ -5,12 +5,12 @@ public class SchedBoss : ScheduleManager {
 		base.SimUpdate(ref dt); Game game = Singleton<Game>.Instance;
 		for (int i = 0; i < this.towers.Count; i++) {
             LaneData laneData = this.towers[i];
-			// Frames longer than 3 seconds pay IncomePerSecond times dt and reset the pending
-			// shot, so no shot timing or animation runs.
+			// Frames longer than 3 seconds pay IncomePerSecond times dt and the tech factor, and reset
+			// the pending shot, so no shot timing or animation runs.
 			if (dt.DT > 3) {
 				// Skipped many iterations, deliver income in bulk and skip
 				TowerType t = laneData.Tower.Type;
-				dt.Deliver(t.IncomePerSecond * (float)dt.DT, game);
+				dt.Deliver(t.IncomePerSecond * (float)dt.DT * game.Technology.State.StandardIncomeFactor, game);
 				laneData.NextShootTime = -1;
 				continue;
 			}

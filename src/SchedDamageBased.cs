@@ -130,7 +130,7 @@ public class SchedDamageBased : ScheduleManager {
 		// Steps over 1 second drop all enemies and pay the estimated income instead of simulating.
 		if (dt > 1) {
 			this.Clear();
-			resources += new ResourceSet(Currency.Standard, this.EstimateIncomePerSecond() * (float)(double)dt);
+			resources += new ResourceSet(Currency.Standard, this.EstimateIncomePerSecond() * (float)(double)dt * this.Stage.Game.Technology.State.StandardIncomeFactor);
 		}
 		else {
 			this.ApplyDamages(ref dt);
@@ -155,12 +155,13 @@ public class SchedDamageBased : ScheduleManager {
 			// A due output with no spawned enemy stays queued without paying.
 			if (spawnId >= this.spawns.Count)
 				continue;
+			// ApplyDamage removes the spawn when this hit takes its remaining HP.
+			bool kills = this.spawns[spawnId].HPRemaining <= laneData.Damage;
 			ResourceSet delta = this.ApplyDamage(spawnId, laneId, this.dmgOutputs[towerStart].Time);
 			ESlot slot = laneData.Tower.Stage.TryGetSlotForEntity(laneData.Tower);
 			if (slot != null) {
 				slot.Stats.Damage += laneData.Damage;
-				// A positive delta counts as a kill here, although ApplyDamage pays per hit.
-				if (delta.Amount > 0) slot.Stats.Kills++;
+				if (kills) slot.Stats.Kills++;
 			}
 			
 			dt.Deliver(delta, Stage.Game);

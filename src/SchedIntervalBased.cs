@@ -93,8 +93,8 @@ public class SchedIntervalBased : ScheduleManager {
 			if (atk > 0) {
 				Game game = Singleton<Game>.Instance;
 				ResourceSet incomePerHit = tower.Type.IncomePerShot * (float)game.Technology.State.StandardIncomeFactor;
-				// Pays one shot's income even when several attacks fall within the step.
-				dt.Deliver(incomePerHit, Singleton<Game>.Instance);
+				// Pays each attack that falls within the step.
+				dt.Deliver(incomePerHit * atk, Singleton<Game>.Instance);
 				if (canEarn && IsVisible) {
 					double est;
 					Enemy target = this.GetNextEnemy(tower, (float)dt.OldTime, out est);

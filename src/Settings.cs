@@ -120,7 +120,13 @@ public class Settings : MonoBehaviour
 
     public void MuteOverride(bool mute)
     {
-        // -80 dB matches NrmToDB(0); unmuting reapplies the saved volumes.
+        // -80 dB matches NrmToDB(0); unmuting reapplies the saved volumes, so muting saves them
+        // first (unsaved ones would be read back from the muted mixer).
+        if (mute)
+        {
+            SetMusicVolume(GetMusicVolume());
+            SetSoundVolume(GetSoundVolume());
+        }
         MasterMixer.SetFloat("musicVol", mute ? -80f : NrmToDB(GetMusicVolume()));
         MasterMixer.SetFloat("soundVol", mute ? -80f : NrmToDB(GetSoundVolume()));
     }

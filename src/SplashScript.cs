@@ -57,37 +57,25 @@ public class SplashScript : MonoBehaviour
             {
                 BeginLoad();
             }
-            else
-            {
-                t -= 2;
-            }
+            t -= 2;
 
             if (t >= 0 && t < 1)
             {
                 AdvertManager.PreloadStep(t);
             }
-            else
-            {
-                t -= 1;
-            }
+            t -= 1;
 
             if (t >= 0 && t < 1)
             {
                 PurchaseManager.BeginPreload();
             }
-            else
-            {
-                t -= 1;
-            }
+            t -= 1;
 
             if (t >= 0 && t < 1)
             {
                 GPGames.BeginPreload();
             }
-            else
-            {
-                t -= 1;
-            }
+            t -= 1;
         }
 
         if (RT_LoadBar != null)

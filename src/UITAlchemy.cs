@@ -23,7 +23,7 @@ public class UITAlchemy : UITab
 
 	/// <summary>
 	/// Each entry is indexed by mode id. Chances_1[m] is the chance of result 0, Chances_2[m] the
-	/// chance of result 2, and result 1 takes the rest. For mode 0 that is 0.3 / 0.55 / 0.15.
+	/// chance of result 2, and result 1 takes the rest. For mode 0 that is 0.3 / 0.6 / 0.1.
 	/// </summary>
 	public static readonly float[] Chances_1 = new float[] { 0.3f, 0.15f, 0f };
 	public static readonly float[] Chances_2 = new float[] { 0.10f, 0.15f, 0.4f };

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class Upgrade : MonoBehaviour
@@ -135,22 +136,22 @@ public class Upgrade : MonoBehaviour
         switch (op)
         {
             case "=":
-                variable = float.Parse(value);
+                variable = float.Parse(value, CultureInfo.InvariantCulture);
                 break;
             case "+=":
-                variable += (float.Parse(value)*multiplier);
+                variable += (float.Parse(value, CultureInfo.InvariantCulture)*multiplier);
                 break;
             case "-=":
-                variable -= (float.Parse(value)*multiplier);
+                variable -= (float.Parse(value, CultureInfo.InvariantCulture)*multiplier);
                 break;
             case "*=":
-                variable *= MulM(float.Parse(value), multiplier);
+                variable *= MulM(float.Parse(value, CultureInfo.InvariantCulture), multiplier);
                 break;
             case "/=":
-                variable /= MulM(float.Parse(value), multiplier);
+                variable /= MulM(float.Parse(value, CultureInfo.InvariantCulture), multiplier);
                 break;
             case ">=":
-                variable = Mathf.Max(variable, float.Parse(value));
+                variable = Mathf.Max(variable, float.Parse(value, CultureInfo.InvariantCulture));
                 break;
             default:
                 throw new NotImplementedException();
@@ -204,7 +205,7 @@ public class Upgrade : MonoBehaviour
 
     private static bool IsOp(char c)
     {
-        return c == '+' || c == '=' || c == '-' || c == '*' || c == '/';
+        return c == '+' || c == '=' || c == '-' || c == '*' || c == '/' || c == '>';
     }
 
     public void Activate(Game game, Technology technology, float multiplier, IUpgradeIntercept intercept)
@@ -296,6 +297,7 @@ public class Upgrade : MonoBehaviour
                 case "StandardIncomeFactor": return GetMeta(ref state.StandardIncomeFactor, cmd, op, value);
                 case "PremiumIncomeFactor": return GetMeta(ref state.PremiumIncomeFactor, cmd, op, value);
                 case "PremiumCostFactor": return GetMeta(ref state.PremiumCostFactor, cmd, op, value);
+                case "TowerCostFactor": return GetMeta(ref state.TowerCostFactor, cmd, op, value);
                 case "PremiumPerDay": return GetMeta(ref state.PremiumPerDay, cmd, op, value);
                 case "StartingScrap": return GetMeta(ref state.StartingScrap, cmd, op, value);
                 case "AutoMergeCount": return GetMeta(ref state.AutoMergeCount, cmd, op, value);

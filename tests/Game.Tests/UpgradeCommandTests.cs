@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -21,9 +22,9 @@ public class UpgradeCommandTests
     }
 
     [Fact]
-    public void EachLineAssignsAddsSubtractsMultipliesOrDividesItsField()
+    public void EachLineAssignsAddsSubtractsMultipliesDividesOrRaisesItsField()
     {
-        Upgrade upgrade = NewUpgrade("StartingScrap=500\nPremiumPerDay+=2\r\nTowerCostFactor*=0.5\nBoxInterval-=1\nAlchemyPower/=4");
+        Upgrade upgrade = NewUpgrade("StartingScrap=500\nPremiumPerDay+=2\r\nTowerCostFactor*=0.5\nBoxInterval-=1\nAlchemyPower/=4\nBoxTowerLevel>=2\nPhoenixChance>=0.1");
 
         Upgrade.StateData state = upgrade.Apply(Upgrade.StateData.Identity);
 
@@ -32,6 +33,25 @@ public class UpgradeCommandTests
         Assert.Equal(0.5f, state.TowerCostFactor);
         Assert.Equal(-1f, state.BoxInterval);
         Assert.Equal(0.25f, state.AlchemyPower);
+        Assert.Equal(2, state.BoxTowerLevel);
+        Assert.Equal(0.2f, state.PhoenixChance); // the larger stays
+    }
+
+    [Fact]
+    public void DecimalValuesReadWithAPointOnADeviceWithADecimalComma()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Upgrade upgrade = NewUpgrade("StandardIncomeFactor*=1.25");
+
+            Assert.Equal(1.25f, upgrade.Apply(Upgrade.StateData.Identity).StandardIncomeFactor);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -55,6 +55,15 @@ namespace Jobs
                 Assert.Contains("[ads] rewarded video", o);
                 Assert.InRange(run.Game.Resources[0].Amount - before, earned * 0.9f, earned * 1.1f);
 
+                // Double, but the ad turns out not ready when shown (the developer panel's ad switch): nothing more.
+                run = ComeBackAfter(run, TimeSpan.FromMinutes(10));
+                run.Run("wait 3");
+                run.Scene.AdvertManager.EnableReward = false;
+                before = run.Game.Resources[0].Amount;
+                run.Run("click DLG_IdleIncome/BTN_Double", "wait 3");
+                Assert.InRange(run.Game.Resources[0].Amount - before, 0f, earned / 10);
+                run.Scene.AdvertManager.EnableReward = true;
+
                 // Upgrades: the dialog closes onto the upgrades tab with the scrap collectors.
                 run = ComeBackAfter(run, TimeSpan.FromMinutes(10));
                 shown = run.Run("wait 3", "click DLG_IdleIncome/BTN_Upgrades", "wait 2", "show");
