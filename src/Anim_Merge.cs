@@ -120,7 +120,8 @@ public class Anim_Merge : MonoBehaviour
     {
         if (tracks != null)
             for (int i = 0; i < tracks.Length; i++)
-                ReturnFragment(tracks[i].Fragment);
+                if (tracks[i].Fragment != null)
+                    ReturnFragment(tracks[i].Fragment);
 
         if (NewTower != null && NewTower.Pivot != null && NewTower.enabled)
         {
@@ -232,10 +233,11 @@ public class Anim_Merge : MonoBehaviour
                     xf = NewTower.GetFragmentLocation(trd.NewFragment);
 
                 // Fragments hide once the merge time passes, when the front tower's stage is
-                // inactive, or when the location has no name.
+                // inactive, or when the location has no name (its track has no fragment).
                 bool vis = TimeSinceMerge < mergeDur && frontTowerExists && xf.Name != null;
 
-                ft.gameObject.SetActive(vis);
+                if (ft != null)
+                    ft.gameObject.SetActive(vis);
                 if (!vis)
                     continue;
 
@@ -509,7 +511,7 @@ public class Anim_Merge : MonoBehaviour
                         delta = (fi.Position - fj.Position).sqrMagnitude;
                         if (fi.Name != fj.Name)
                         {
-                            int cmn = Math.Min(fi.Name.Length, fj.Name.Length);
+                            int cmn = Math.Min(fi.Name?.Length ?? 0, fj.Name?.Length ?? 0);
                             int sameLetters = 0;
                             for (; sameLetters < cmn; sameLetters++)
                                 if (fi.Name[sameLetters] != fj.Name[sameLetters])

@@ -7,6 +7,7 @@ public class BakeVColor : MonoBehaviour
     public class Bake
     {
         public Color Color;
+        public Mesh Source;
         public Mesh Mesh;
     }
 
@@ -26,16 +27,17 @@ public class BakeVColor : MonoBehaviour
             MeshFilter filter = rend.GetComponent<MeshFilter>();
             Mesh source = filter.sharedMesh;
             Mesh mesh = null;
-            // Reuse is keyed on colour alone, so a second renderer with that colour gets the first
-            // renderer's geometry.
+            // Reuse is keyed on colour and source mesh, so renderers share a bake only when both
+            // match.
             for (int j = 0; j < bakes.Count; j++)
-                if (bakes[j].Color == col)
+                if (bakes[j].Color == col && bakes[j].Source == source)
                     mesh = bakes[j].Mesh;
 
             if (mesh == null)
             {
                 mesh = new Mesh { name = $"{source.name} {col}" };
                 mesh.vertices = source.vertices;
+                mesh.normals = source.normals;
                 mesh.uv = source.uv;
                 Color[] colors = new Color[mesh.vertices.Length];
                 for (int j = 0; j < colors.Length; j++)
@@ -49,6 +51,7 @@ public class BakeVColor : MonoBehaviour
                 bakes.Add(new Bake
                 {
                     Color = col,
+                    Source = source,
                     Mesh  = mesh
                 });
             }

@@ -26,9 +26,9 @@ public class TowerFragmentData : MonoBehaviour {
 				Rotation = transform.rotation * item.Rotation;
 				// Per-axis world scale is the length of each rotated local axis after the parent
 				// transform, multiplied by the item's own scale.
-				Scale = Vector3.Scale(new Vector3(transform.TransformVector(Rotation * Vector3.right).magnitude,
-					transform.TransformVector(Rotation * Vector3.up).magnitude,
-					transform.TransformVector(Rotation * Vector3.forward).magnitude), item.Scale);
+				Scale = Vector3.Scale(new Vector3(transform.TransformVector(item.Rotation * Vector3.right).magnitude,
+					transform.TransformVector(item.Rotation * Vector3.up).magnitude,
+					transform.TransformVector(item.Rotation * Vector3.forward).magnitude), item.Scale);
 			} else {
 				Position = Vector3.zero;
 				Rotation = Quaternion.identity;

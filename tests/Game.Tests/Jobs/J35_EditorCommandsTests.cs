@@ -77,12 +77,16 @@ namespace Jobs
             GameRunner.Reset();
             Mesh source = new Mesh { name = "Quad" };
             source.vertices = new[] { Vector3.zero, Vector3.right, Vector3.up, Vector3.one };
+            source.normals = new[] { Vector3.back, Vector3.back, Vector3.back, Vector3.back };
             source.uv = new[] { Vector2.zero, Vector2.right, Vector2.up, Vector2.one };
             source.subMeshCount = 2;
             source.SetTriangles(new[] { 0, 1, 2 }, 0);
             source.SetTriangles(new[] { 1, 3, 2 }, 1);
             BakeVColor bake = new GameObject("Model").AddComponent<BakeVColor>();
-            bake.MeshRenderers = new[] { Renderer(source, Color.white), Renderer(source, Color.red), Renderer(source, Color.red), Renderer(source, Color.blue) };
+            Mesh other = new Mesh { name = "Tri" };
+            other.vertices = new[] { Vector3.zero, Vector3.right, Vector3.up };
+            other.SetTriangles(new[] { 0, 1, 2 }, 0);
+            bake.MeshRenderers = new[] { Renderer(source, Color.white), Renderer(source, Color.red), Renderer(source, Color.red), Renderer(source, Color.blue), Renderer(other, Color.red) };
 
             bake.BakeColor();
 
@@ -93,6 +97,8 @@ namespace Jobs
             Assert.Equal(new[] { Color.blue, Color.blue, Color.blue, Color.blue }, meshes[3].colors);
             Assert.Equal(source.vertices, meshes[3].vertices);
             Assert.Equal(source.uv, meshes[3].uv);
+            Assert.Equal(source.normals, meshes[3].normals);
+            Assert.Equal(other.vertices, meshes[4].vertices); // same colour, its own shape
             Assert.Equal(new[] { 1, 3, 2 }, meshes[3].GetTriangles(1));
         }
 
