@@ -123,7 +123,7 @@ public class BulletBatch : MonoBehaviour
                     for (int i = 0; i < Splats.Length; i++)
                     {
                         ParticleSystem splats = Splats[i];
-                        splats.transform.position = collide.XZ().Y(0.1f);
+                        splats.transform.position = transform.TransformPoint(collide).XZ().Y(0.1f);
                         splats.Emit(5);
                     }
                 }

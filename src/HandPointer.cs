@@ -224,7 +224,7 @@ public class HandPointer : MonoBehaviour
             }
             float t2 = Easing.StatefulPowerInOut(num11, Time.deltaTime / 0.3f, 1f, 2f);
             transform.localScale = Vector3.Lerp(transform.localScale, Vector3.one, t2);
-            transform.localPosition = Vector3.Lerp(transform.localPosition, Vector3.one, t2);
+            transform.localPosition = Vector3.Lerp(transform.localPosition, Vector2.zero.Z(transform.localPosition.z), t2);
         }
         if (HandSprite != null)
         {

@@ -46,10 +46,9 @@ public class Pathing : MonoBehaviour
 					Vector3 a = Interpolate(node, nextNode, t);
 					Vector3 b = Interpolate(node, nextNode, t + 0.1f);
 					
-					Gizmos.DrawLine(a, b);
-				
 					using (GizmosExt.GizmosColor gc = new GizmosExt.GizmosColor(Color.red))
 					{
+						Gizmos.DrawLine(a, b);
 					}
 				}
 			}

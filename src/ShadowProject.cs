@@ -48,7 +48,7 @@ public class ShadowProject : MonoBehaviour {
 					}
 					targetHeight /= _directions.Length;
 				} else {
-					targetHeight = Raycast.SampleHeight(transform.position);
+					targetHeight = Raycast.SampleHeight(pos);
 				}
 				// Clamping to zero means targetHeight can never be -1 here, so the check below
 				// always passes.

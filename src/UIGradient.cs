@@ -63,8 +63,9 @@ public class UIGradient : Graphic{
                 if (bottomH > bottomY){
                     float θ = Mathf.Deg2Rad*Mathf.Lerp(BottomAngFrom, BottomAngTo, ti);
                     // Maps the cosine into 0..BottomArcHeight, e.g. from -90 to 90 degrees the
-                    // centre column rises by the full height and the ends stay at 0.
-                    bottom.y += BottomArcHeight*(Mathf.Cos(θ)-bottomY)/(bottomH-bottomY);
+                    // centre column rises by the full height and the ends stay at 0; the rise
+                    // fades out towards the top row, which stays flat.
+                    bottom.y += (1-t)*BottomArcHeight*(Mathf.Cos(θ)-bottomY)/(bottomH-bottomY);
                 }
                 verts.Add(new UIVertex(){
                     position = r.Lerp(ti, t) + bottom,
