@@ -58,8 +58,8 @@ public class DLG_Codes : DialogBox
         }
         for (int i = 0; i < CodeItems.Length; i++)
         {
-            // Code indexes not drawn are set to an empty name.
-            CodeItems[i].Initialise(codeNum.Contains(i) ? technology.GetCodeName(i) : string.Empty);
+            // Item i shows the i-th drawn code; items beyond the drawn codes get an empty name.
+            CodeItems[i].Initialise(i < codeNum.Count ? technology.GetCodeName(codeNum[i]) : string.Empty);
         }
 
         base.Activate();

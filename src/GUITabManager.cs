@@ -323,8 +323,8 @@ public class GUITabManager : GUISubManager{
         if (oldButton != null) oldButton.SetState(true, true);
         if (newButton != null) newButton.SetState(true, false);
 
-        if (this.SelectedMarker != null && newPage is UITab){
-            this.SelectedMarker.position = ((UITab)newPage).Button.transform.position;
+        if (this.SelectedMarker != null && newButton != null){
+            this.SelectedMarker.position = newButton.transform.position;
         }
 
         if (TabMask != null) TabMask.enabled = true;

@@ -14,10 +14,9 @@ public class ProxyEnable : MonoBehaviour
 	}
 	private void SetEnable(bool enable)
 	{
-		// Children follow this object's own active flag, not the value passed in.
 		for(int i = 0; i < Others.Length; i ++)
 		{
-			Others[i].SetActive(gameObject.activeSelf);
+			Others[i].SetActive(enable);
 		}
 	}
 }

@@ -129,7 +129,7 @@ public class SGlobe : Stage
             // below.
             a.transform.position = a.transform.position + repulsor + Vector3.Scale(repulse, new Vector3(0, 1, 1)) * dt;
 
-            Vector3 normal = a.transform.position - SphereCollider.transform.position;
+            Vector3 normal = SphereCollider != null ? a.transform.position - SphereCollider.transform.position : Vector3.up;
             // Orients the tower upright on the sphere surface, then blends its yaw toward the
             // steer angle.
             Quaternion landedRot = Quaternion.LookRotation(Vector3.Cross(Vector3.right, normal), normal);

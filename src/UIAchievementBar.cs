@@ -114,6 +114,8 @@ public class UIAchievementBar : MonoBehaviour
         for (int i = 0; i < stars.Count; i++)
         {
             var si = stars[i];
+            // Stars kept from an achievement with more values are hidden.
+            si.gameObject.SetActive(i < Achievement.Values.Length);
             si.color = i <= starIdx ? Star_FilledC : Star_EmtpyC;
             if(i == starIdx)
             {

@@ -35,9 +35,9 @@ public class UIDVLMD : MonoBehaviour
 
         frameTimes.Add(Time.realtimeSinceStartup);
 
-        // Frame count divided by the elapsed time over up to 30 samples. On the first frame the
-        // span is zero, giving infinity or NaN.
-        float averageFPS = frameTimes.Count / (frameTimes[frameTimes.Count - 1] - frameTimes[0]);
+        // Frame intervals (samples minus one) divided by the elapsed time over up to 30 samples.
+        // On the first frame both are zero, giving NaN.
+        float averageFPS = (frameTimes.Count - 1) / (frameTimes[frameTimes.Count - 1] - frameTimes[0]);
 
         TXT_FPSCounter.text = averageFPS.ToString("0.0") + " fps";
     }

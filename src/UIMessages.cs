@@ -77,6 +77,13 @@ public class UIMessages : MonoBehaviour
 					instance.IsActive = true;
 					instance.ActivateTime = Time.time;
 				}
+				else if (!instance.IsActive)
+				{
+					// An icon pushed out by newer messages that regains a slot before it is
+					// destroyed grows back.
+					instance.IsActive = true;
+					instance.ActivateTime = Time.time;
+				}
 			}
 			else
 			{

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 namespace Jobs
@@ -31,10 +32,14 @@ namespace Jobs
                 Assert.Contains("UI/UIGame/DVLMD/BTN_Scraps", o);
 
                 // Liking unlocks a code; the codes dialog lists it and shares it.
+                // A game started on 2024-01-01 draws code 2 first; the first item shows it.
+                game.Stats.GameEpoch = new System.DateTime(2024, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
                 run.Run("click BTN_Offers", "wait 1", "click Tech_Like(Clone)/BTN_Buy", "click TAB_Offers/BTN_Close");
                 o = run.Run("click BTN_Codes", "wait 1", "show");
                 string code = game.Technology.GetCodeName(game.Technology.GetRandomCode(0));
+                Assert.Equal("COINAGE", code);
                 Assert.Contains("DLG_Codes/CodeItem(Clone)/TXT_Code = \"" + code + "\"", o);
+                Assert.Equal(code, Object.FindObjectOfType<DLG_Codes>().CodeItems[0].Item);
                 Assert.Contains("putExtra(null, \"Use code " + code + " for ", run.Run("click BTN_Share"));
             }
         }

@@ -19,7 +19,8 @@ namespace Jobs
 
                 // A day later (with a sale starting) and the lucky draw's timer run out.
                 J12_OffersTests.SaleStartsNow(game);
-                typeof(Game).GetField("nextWildcardTimer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, -0.5f);
+                FieldInfo timer = typeof(Game).GetField("nextWildcardTimer", BindingFlags.NonPublic | BindingFlags.Instance);
+                timer.SetValue(game, -0.5f);
                 string o = run.Run("frames 2", "show");
                 Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(o, "button UI/UIGame/Messages/Message\\(Clone\\)").Count);
 
@@ -39,6 +40,16 @@ namespace Jobs
                 run.Run("click BTN_Claim", "wait 2");
                 Assert.True(game.Resources[0].Amount >= scraps + 160);
                 Assert.Empty(game.GameUI.MessagesUI.Instances);
+
+                // Three lucky draws; the newest is claimed, and a fourth 0.6 s later pushes the
+                // oldest icon out; once the claimed icon is gone, the oldest one shows again.
+                for (int i = 0; i < 3; i++) { timer.SetValue(game, -0.5f); run.Run("frames 2"); }
+                run.Run("wait 1", "click Message(Clone)#3", "click BTN_Claim", "wait 0.6");
+                timer.SetValue(game, -0.5f);
+                o = run.Run("wait 2", "show");
+                Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(o, "button UI/UIGame/Messages/Message\\(Clone\\)").Count);
+                foreach (UIMessages.Instance m in game.GameUI.MessagesUI.Instances)
+                    Assert.Equal(1f, m.ItemUI.transform.localScale.x, 3);
             }
         }
     }
