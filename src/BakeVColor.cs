@@ -38,6 +38,7 @@ public class BakeVColor : MonoBehaviour
                 mesh = new Mesh { name = $"{source.name} {col}" };
                 mesh.vertices = source.vertices;
                 mesh.normals = source.normals;
+                mesh.tangents = source.tangents;
                 mesh.uv = source.uv;
                 Color[] colors = new Color[mesh.vertices.Length];
                 for (int j = 0; j < colors.Length; j++)

@@ -282,7 +282,9 @@ public class PurchaseManager : Singleton<PurchaseManager>, IPurchaseInterface
     /// </summary>
     private void UpdateProducts(Product[] products)
     {
-        if (products == null)
+        // A store that reports before Initialise1 has gathered the items gets its products pushed
+        // by Initialise1.
+        if (products == null || Items == null)
         {
             return;
         }

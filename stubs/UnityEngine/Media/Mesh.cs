@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     /// <summary>
-    /// Vertex data (positions, normals, two UV sets, colours) and index lists per submesh, with
+    /// Vertex data (positions, normals, tangents, two UV sets, colours) and index lists per submesh, with
     /// Unity's checks and copies: getters return new arrays, channels must match the vertex count,
     /// setting triangles recalculates the bounds.
     /// </summary>
@@ -13,6 +13,7 @@ namespace UnityEngine
     {
         Vector3[] positions = new Vector3[0];
         Vector3[] normalsValue = new Vector3[0];
+        Vector4[] tangentsValue = new Vector4[0];
         Vector2[] uv0 = new Vector2[0];
         Vector2[] uv1 = new Vector2[0];
         Color[] colorsValue = new Color[0];
@@ -36,6 +37,7 @@ namespace UnityEngine
                 if (v.Length != positions.Length)
                 {
                     if (normalsValue.Length > 0) Array.Resize(ref normalsValue, v.Length);
+                    if (tangentsValue.Length > 0) Array.Resize(ref tangentsValue, v.Length);
                     if (uv0.Length > 0) Array.Resize(ref uv0, v.Length);
                     if (uv1.Length > 0) Array.Resize(ref uv1, v.Length);
                     if (colorsValue.Length > 0) Array.Resize(ref colorsValue, v.Length);
@@ -45,6 +47,7 @@ namespace UnityEngine
         }
 
         public Vector3[] normals { get { return (Vector3[])normalsValue.Clone(); } set { SetChannel(ref normalsValue, value, "normals"); } }
+        public Vector4[] tangents { get { return (Vector4[])tangentsValue.Clone(); } set { SetChannel(ref tangentsValue, value, "tangents"); } }
         public Vector2[] uv { get { return (Vector2[])uv0.Clone(); } set { SetChannel(ref uv0, value, "uv"); } }
         public Color[] colors { get { return (Color[])colorsValue.Clone(); } set { SetChannel(ref colorsValue, value, "colors"); } }
 
@@ -149,6 +152,7 @@ namespace UnityEngine
         {
             positions = new Vector3[0];
             normalsValue = new Vector3[0];
+            tangentsValue = new Vector4[0];
             uv0 = new Vector2[0];
             uv1 = new Vector2[0];
             colorsValue = new Color[0];
@@ -203,6 +207,7 @@ namespace UnityEngine
         {
             positions = (Vector3[])source.positions.Clone();
             normalsValue = (Vector3[])source.normalsValue.Clone();
+            tangentsValue = (Vector4[])source.tangentsValue.Clone();
             uv0 = (Vector2[])source.uv0.Clone();
             uv1 = (Vector2[])source.uv1.Clone();
             colorsValue = (Color[])source.colorsValue.Clone();

@@ -78,6 +78,8 @@ namespace Jobs
             Mesh source = new Mesh { name = "Quad" };
             source.vertices = new[] { Vector3.zero, Vector3.right, Vector3.up, Vector3.one };
             source.normals = new[] { Vector3.back, Vector3.back, Vector3.back, Vector3.back };
+            Vector4 tangent = new Vector4(1, 0, 0, 1);
+            source.tangents = new[] { tangent, tangent, tangent, tangent };
             source.uv = new[] { Vector2.zero, Vector2.right, Vector2.up, Vector2.one };
             source.subMeshCount = 2;
             source.SetTriangles(new[] { 0, 1, 2 }, 0);
@@ -98,6 +100,7 @@ namespace Jobs
             Assert.Equal(source.vertices, meshes[3].vertices);
             Assert.Equal(source.uv, meshes[3].uv);
             Assert.Equal(source.normals, meshes[3].normals);
+            Assert.Equal(source.tangents, meshes[3].tangents);
             Assert.Equal(other.vertices, meshes[4].vertices); // same colour, its own shape
             Assert.Equal(new[] { 1, 3, 2 }, meshes[3].GetTriangles(1));
         }
