@@ -84,24 +84,23 @@ public class UIMenu : UIPage
         Container.offsetMin = Container.offsetMin.OY(IsActive ? Easing.PowerOut(-1300f, 0f, 3f, Mathf.InverseLerp(0f, 0.3f, TimeSinceActivation)) : Easing.PowerIn(0f, -1300f, 3f, Mathf.InverseLerp(0f, 0.3f, TimeSinceDeactivation)));
 
         Container.localScale = Vector3.one / (IsActive ? Easing.PowerOut(0.5f, 1f, 3f, Mathf.InverseLerp(0f, 0.3f, TimeSinceActivation)) : Easing.PowerIn(1f, 0.5f, 3f, Mathf.InverseLerp(0f, 0.3f, TimeSinceDeactivation)));
-        float num = (IsActive ? Easing.PowerIn(0f, 1f, 2f, Mathf.InverseLerp(0f, 0.1f, TimeSinceActivation)) : Easing.PowerInOut(1f, 0f, 3f, Mathf.InverseLerp(0.1f, 0.3f, TimeSinceDeactivation)));
-        Background.color = Background.color.SetA(num);
+        float backgroundAlpha = (IsActive ? Easing.PowerIn(0f, 1f, 2f, Mathf.InverseLerp(0f, 0.1f, TimeSinceActivation)) : Easing.PowerInOut(1f, 0f, 3f, Mathf.InverseLerp(0.1f, 0.3f, TimeSinceDeactivation)));
+        Background.color = Background.color.SetA(backgroundAlpha);
         // The camera is only told the UI is opaque once the background reaches 95% alpha.
-        Singleton<Scene>.Instance.CameraManager.NotifyOpaqueUI(this, num >= 0.95f);
+        Singleton<Scene>.Instance.CameraManager.NotifyOpaqueUI(this, backgroundAlpha >= 0.95f);
         float timeSinceActivation = base.TimeSinceActivation;
         // The first social button bubbles in between 0.2 s and 1.2 s; the rest slide out from 0.7
         // s on.
         Socials[0].transform.localScale = Vector3.one * Easing.BubbleEase2(0f, 1f, 0.2f, 5f, Mathf.InverseLerp(0.2f, 1.2f, timeSinceActivation));
         for (int i = 1; i < Socials.Length; i++)
         {
-            Graphic graphic = Socials[i];
-            float num2 = Mathf.InverseLerp(0.7f, 1.2f, timeSinceActivation);
-            graphic.gameObject.SetActive(num2 > 0f);
-            Transform transform = Socials[i].transform;
+            float slide = Mathf.InverseLerp(0.7f, 1.2f, timeSinceActivation);
+            Socials[i].gameObject.SetActive(slide > 0f);
+            Transform tr = Socials[i].transform;
             // Item 1 slides 300 units left and every other item slides 300 units right; X is
             // overwritten on each frame.
-            transform.localPosition = transform.localPosition.YZ().X(Easing.PowerOut(0f, 300 * ((i != 1) ? 1 : (-1)), 5f, num2));
-            transform.localScale = Vector3.one * Easing.PowerOut(0.5f, 1f, 2f, num2);
+            tr.localPosition = tr.localPosition.YZ().X(Easing.PowerOut(0f, 300 * ((i != 1) ? 1 : (-1)), 5f, slide));
+            tr.localScale = Vector3.one * Easing.PowerOut(0.5f, 1f, 2f, slide);
         }
         Settings settings = Singleton<Scene>.Instance.Settings;
         if (IMG_BannerAds != null)
@@ -116,14 +115,14 @@ public class UIMenu : UIPage
         {
             // Each sparkle gets its own period, 5 + 0.3·j² s, so they drift out of sync; j=2 gives
             // 6.2 s.
-            float num3 = Time.time % (5f + (float)(j * j) * 0.3f);
+            float sparkleTime = Time.time % (5f + j * j * 0.3f);
             Image image = Sparkles[j];
             // Fades in over the first 0.5 s, then fades out by 4 s and stays invisible for the
             // rest of the period.
-            image.color = image.color.SetA((num3 < 0.5f) ? Easing.PowerIn(0f, 1f, 2f, Mathf.InverseLerp(0f, 0.5f, num3)) : Easing.PowerOut(1f, 0f, 2f, Mathf.InverseLerp(0.5f, 4f, num3)));
-            RectTransform rectTransform = image.rectTransform;
-            rectTransform.localRotation = Quaternion.AngleAxis(180f * num3 * (1f + (float)j * 0.2f), Vector3.forward);
-            rectTransform.localPosition = sparklePos[j] + sparkleFwd[j] * (num3 * 14f);
+            image.color = image.color.SetA((sparkleTime < 0.5f) ? Easing.PowerIn(0f, 1f, 2f, Mathf.InverseLerp(0f, 0.5f, sparkleTime)) : Easing.PowerOut(1f, 0f, 2f, Mathf.InverseLerp(0.5f, 4f, sparkleTime)));
+            RectTransform rt = image.rectTransform;
+            rt.localRotation = Quaternion.AngleAxis(180f * sparkleTime * (1f + j * 0.2f), Vector3.forward);
+            rt.localPosition = sparklePos[j] + sparkleFwd[j] * (sparkleTime * 14f);
         }
     }
 
@@ -202,8 +201,7 @@ public class UIMenu : UIPage
     /// </summary>
     private void OpenTask(Currency task)
     {
-        string paymentURL = Game.GetPaymentURL(task);
-        Game.InvokeURL(paymentURL);
+        Game.InvokeURL(Game.GetPaymentURL(task));
         Analytics.CustomEvent("url", new Dictionary<string, object>
         {
             {
