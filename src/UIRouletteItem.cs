@@ -22,11 +22,11 @@ public class UIRouletteItem : MonoBehaviour
 		TXT_Duration.color = color;
 	}
 	
-	public void SetData(TechnologyGame.RouletteActivation itemId)
+	public void SetData(TechnologyGame.RouletteActivation activation)
 	{
 		TechnologyGame tech = Singleton<Game>.Instance.Technology;
 		// ItemId indexes RouletteItems directly, so it must be in range.
-		RouletteItem data = tech.RouletteItems[itemId.ItemId];
+		RouletteItem data = tech.RouletteItems[activation.ItemId];
 
 		TXT_Title.text = data.Title;
 		TXT_Effect.text = data.Effect;

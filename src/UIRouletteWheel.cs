@@ -35,15 +35,15 @@ public class UIRouletteWheel : UIPage, IUpgradeIntercept
 	/// <summary>
 	/// The angle starts at minus half an arc so the pointer rests in the middle of a segment.
 	/// </summary>
-	float spinStartAng = -(Arc - (Arc / 2));
-	float spinEndAng = -(Arc - (Arc / 2));
+	float spinStartAng = -Arc / 2;
+	float spinEndAng = -Arc / 2;
 	/// <summary>
 	/// spinTime is -1 for no spin, -2 once claimed, and otherwise the Time.time when the spin
 	/// started.
 	/// </summary>
 	float spinTime = -1;
-	int spinI = -1;
-	float spinT = -1;
+	int tickSegment = -1;
+	float tickTime = -1;
 	Vector3 startPos;
 	public AudioSourceRandomizer Sound_TapButton;
 	public AudioSourceRandomizer Sound_WheelTick;
@@ -94,11 +94,11 @@ public class UIRouletteWheel : UIPage, IUpgradeIntercept
 	
 	string GetDurString(float dur) => dur >= 0.0f
 		? " for " + UIGame.StringifyTime(System.TimeSpan.FromSeconds(dur)) : string.Empty;
-	string GetItemString(TechnologyGame.RouletteActivation activ, string defStr = "")
+	string GetItemString(TechnologyGame.RouletteActivation activation, string defStr = "")
 	{
 		RouletteItem[] items = Singleton<Game>.Instance.Technology.RouletteItems;
-		return activ.ItemId >= 0
-			? items[activ.ItemId].Description + GetDurString(activ.Duration) : defStr;
+		return activation.ItemId >= 0
+			? items[activation.ItemId].Description + GetDurString(activation.Duration) : defStr;
 	}
 	
 	public void PushText(DynamicTextSet dynamicText)
@@ -117,7 +117,7 @@ public class UIRouletteWheel : UIPage, IUpgradeIntercept
 
 	public void LateUpdate()
 	{
-		float acv = TimeSinceActivation;
+		float timeSinceActivation = TimeSinceActivation;
 
 		// Push wheel info.
 		wheelInfo.Apply(WheelContainer, 1f);
@@ -134,23 +134,23 @@ public class UIRouletteWheel : UIPage, IUpgradeIntercept
 		WheelContainer.anchorMax = Vector2.Lerp(WheelReady.anchorMax, WheelHold.anchorMax, v);
 		// The wheel slides in from the source button's position over the first half second after
 		// activation.
-		WheelContainer.transform.position = Vector3.LerpUnclamped(startPos, WheelContainer.transform.position, Easing.PowerInOut(0, 1, 3, Mathf.InverseLerp(0, SpinStartTime, acv)));
+		WheelContainer.transform.position = Vector3.LerpUnclamped(startPos, WheelContainer.transform.position, Easing.PowerInOut(0, 1, 3, Mathf.InverseLerp(0, SpinStartTime, timeSinceActivation)));
 
 		if (BTN_Spin != null && BTN_Spin.targetGraphic != null)
 			BTN_Spin.targetGraphic.color = Singleton<Scene>.Instance.AdvertManager.RewardReady ? Color.white : new Color(1, 0, 0.2f);
 
 		// Apply dynamics.
-		var max = (WheelContainer.offsetMin + WheelContainer.offsetMax) / 2.0f;
-		float t = Mathf.InverseLerp(0.5f, 1.5f, acv);
+		var centre = (WheelContainer.offsetMin + WheelContainer.offsetMax) / 2.0f;
+		float t = Mathf.InverseLerp(0.5f, 1.5f, timeSinceActivation);
 		// The container pops in with a bounce between 0.5 and 1.5 seconds after activation,
 		// shrinking toward its centre.
 		float sz = Easing.BubbleEase(Mathf.Lerp(0.2f, 0.8f, Mathf.InverseLerp(0.0f, 0.15f, t)), 1.0f, 1.0f, 5.0f, t);
-		WheelContainer.offsetMin = Vector2.LerpUnclamped(max, WheelContainer.offsetMin, sz);
-		WheelContainer.offsetMax = Vector2.LerpUnclamped(max, WheelContainer.offsetMax, sz);
-		WheelContainer.transform.localScale = Vector3.one * Easing.PowerOut(0.9f, 1f, 2f, Mathf.InverseLerp(0f, 0.2f, acv));
+		WheelContainer.offsetMin = Vector2.LerpUnclamped(centre, WheelContainer.offsetMin, sz);
+		WheelContainer.offsetMax = Vector2.LerpUnclamped(centre, WheelContainer.offsetMax, sz);
+		WheelContainer.transform.localScale = Vector3.one * Easing.PowerOut(0.9f, 1f, 2f, Mathf.InverseLerp(0f, 0.2f, timeSinceActivation));
 		// BackOut overshoots slightly before settling on the chosen angle, with the spin running
 		// from 0.5 to 7 seconds.
-		WheelSpinner.localRotation = Quaternion.AngleAxis(-Easing.BackOut(spinStartAng, spinEndAng, 0.1f, Mathf.InverseLerp(0.5f, 7.0f, TimeSinceSpin)), Vector3.forward);
+		WheelSpinner.localRotation = Quaternion.AngleAxis(-Easing.BackOut(spinStartAng, spinEndAng, 0.1f, Mathf.InverseLerp(SpinStartTime, SpinEndTime, TimeSinceSpin)), Vector3.forward);
 
 		// Update graphics.
 		UpdateGraphics(Graphics, TimeSinceActivation - 0.3f, TimeSinceDeactivation);
@@ -158,24 +158,24 @@ public class UIRouletteWheel : UIPage, IUpgradeIntercept
 		UpdateGraphics(ResultGraphics, spinTime >= 0 ? TimeSinceSpin - RaiseEndTime : -1f, TimeSinceDeactivation, true, true);
 
 		// Calculate ticker rotation.
-		float tn = Mathf.Atan2(WheelSpinner.up.x, WheelSpinner.up.y) * Mathf.Rad2Deg;
-		// The 7 degree offset puts the tick just before each segment edge; tr is the signed
+		float wheelAng = Mathf.Atan2(WheelSpinner.up.x, WheelSpinner.up.y) * Mathf.Rad2Deg;
+		// The 7 degree offset puts the tick just before each segment edge; edgeDist is the signed
 		// distance to the nearest edge.
-		float tr = (tn + 7f) - (Mathf.Round((tn + 7f) / Arc) * Arc);
-		int tnr = Mathf.FloorToInt((tn + 7f) / Arc);
+		float edgeDist = (wheelAng + 7f) - (Mathf.Round((wheelAng + 7f) / Arc) * Arc);
+		int segment = Mathf.FloorToInt((wheelAng + 7f) / Arc);
 		// Crossing into a new segment restarts the ticker's kick and plays one tick.
-		if (tnr != spinI)
+		if (segment != tickSegment)
 		{
-			spinI = tnr;
-			spinT = Time.time;
+			tickSegment = segment;
+			tickTime = Time.time;
 			Sound_WheelTick.PlayOrNull();
 		}
-		float tt = Easing.BubbleEase(25, 0, 1, 5, Mathf.InverseLerp(0, 3, Time.time - spinT));
-		if (tr < 0)
-			tt = Mathf.Lerp(Arc, tt, 6f * -tr / Arc);
+		float tickerAng = Easing.BubbleEase(25, 0, 1, 5, Mathf.InverseLerp(0, 3, Time.time - tickTime));
+		if (edgeDist < 0)
+			tickerAng = Mathf.Lerp(Arc, tickerAng, 6f * -edgeDist / Arc);
 		else
-			tt = Mathf.Lerp(Arc, tt, 6f * +tr / Arc);
-		IMG_Ticker.transform.localRotation = Quaternion.AngleAxis(tt, Vector3.forward);
+			tickerAng = Mathf.Lerp(Arc, tickerAng, 6f * +edgeDist / Arc);
+		IMG_Ticker.transform.localRotation = Quaternion.AngleAxis(tickerAng, Vector3.forward);
 
 		// Handle stop.
 		var lastT = TimeSinceSpin - Time.deltaTime;
@@ -203,7 +203,7 @@ public class UIRouletteWheel : UIPage, IUpgradeIntercept
 				mat = Mat_Dim;
 			}
 
-			Color col = mat == Mat_Dim ? Col_Dim : mat == Mat_Lit ? Col_Lit : Color.Lerp(Col_Lit, Col_Result, Mathf.InverseLerp(0f, 0.2f, Time.time - spinT));
+			Color col = mat == Mat_Dim ? Col_Dim : mat == Mat_Lit ? Col_Lit : Color.Lerp(Col_Lit, Col_Result, Mathf.InverseLerp(0f, 0.2f, Time.time - tickTime));
 			item.SetMaterial(mat, col);
 		}
 	}
@@ -325,11 +325,11 @@ public class UIRouletteWheel : UIPage, IUpgradeIntercept
 	public void Intercept(ResourceSet set)
 	{
 		// Delivered resources animate from the landed item's effect text.
-		int rl = GetRouletteItem(false);
+		int landed = GetRouletteItem(false);
 
 		Game.ResourceDelivery delivery = new Game.ResourceDelivery(set)
 			.MakeAnimated(0.7f)
-			.SetSource(Items[rl].TXT_Effect.rectTransform);
+			.SetSource(Items[landed].TXT_Effect.rectTransform);
 		Singleton<Game>.Instance.Deliver(delivery);
 	}
 }
