@@ -159,14 +159,14 @@ public class UITShop : UITab
             // unbound before it is destroyed, so the slot is empty for the new one.
             if (slot == null && free)
             {
-                ESlot delete = ss.GetWorthlessSlot();
-                if (delete != null)
+                ESlot worthless = ss.GetWorthlessSlot();
+                if (worthless != null)
                 {
-                    Entity tower = delete.BoundItem;
-                    delete.Bind(null);
+                    Entity tower = worthless.BoundItem;
+                    worthless.Bind(null);
                     tower.Destroy();
                 }
-                slot = delete;
+                slot = worthless;
             }
             if (slot == null)
             {
@@ -193,10 +193,10 @@ public class UITShop : UITab
         {
             return null;
         }
-        ETower tower2 = stage.CreateTower(item.Item, cost.ResourceId);
+        ETower newTower = stage.CreateTower(item.Item, cost.ResourceId);
         if (slot != null)
-            slot.Bind(tower2);
-        return tower2;
+            slot.Bind(newTower);
+        return newTower;
     }
 
     public bool ShouldShowPremiumWarning(TowerType tower)

@@ -69,16 +69,16 @@ public class UITTech : UITab
         UpdateList();
     }
 
-    bool requird;
+    bool required;
     /// <summary>
     /// Runs once per instance and collects the tech items already placed in the hierarchy. Inactive
     /// items and items with no TechItem are left out.
     /// </summary>
     void Require()
     {
-        if (requird)
+        if (required)
             return;
-        requird = true;
+        required = true;
         UITechItem[] itemsInHierarchy = GetComponentsInChildren<UITechItem>(true);
         for (int i = 0; i < itemsInHierarchy.Length; i++)
         {
@@ -274,9 +274,7 @@ public class UITTech : UITab
     }
     public void Input_CheckCode(string value)
     {
-        bool result = CheckCodeField(value, CodeField.transform);
-
-        if (result)
+        if (CheckCodeField(value, CodeField.transform))
         {
             // The field is only cleared when CheckCodeField returns true.
             CodeField.text = string.Empty;
@@ -287,7 +285,7 @@ public class UITTech : UITab
         Game game = Game.Instance;
         // Codes are matched case-insensitively by converting them to upper case first.
         value = value.ToUpperInvariant();
-        bool result = false;
+        bool unknownCode = false;
         switch (value)
         {
             case "DVLMD":
@@ -324,12 +322,12 @@ public class UITTech : UITab
                 }
                 else
                 {
-                    // An unknown code sets result, which flips to a false return; every known code
-                    // returns true, even one that was rejected.
-                    result = true;
+                    // An unknown code sets unknownCode, which flips to a false return; every known
+                    // code returns true, even one that was rejected.
+                    unknownCode = true;
                 }
                 break;
         }
-        return !result;
+        return !unknownCode;
     }
 }

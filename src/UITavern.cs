@@ -101,20 +101,20 @@ public class UITavern : UIPage
 			IMG_BribeCost.sprite = Game.GetResourceIcon(bribeGemCost);
 
 		// Both values are built from TimeSinceActivation; the review appears one second in.
-		float time = Time.time - TimeSinceActivation;
+		float activationTime = Time.time - TimeSinceActivation;
 		float reviewTime = TimeSinceActivation - 1f;
 
-		int looper = Mathf.Max(Mathf.FloorToInt(reviewTime / 10f), 0);
+		int reviewIndex = Mathf.Max(Mathf.FloorToInt(reviewTime / 10f), 0);
 		// The index changes every 10 s, and within that span 21 times a second, scaled by the
 		// cycle count.
-		looper	+= Mathf.FloorToInt(time * 21) * (looper + 1);
-		string review = tavern.Reviews[looper % tavern.Reviews.Length];
+		reviewIndex	+= Mathf.FloorToInt(activationTime * 21) * (reviewIndex + 1);
+		string review = tavern.Reviews[reviewIndex % tavern.Reviews.Length];
 
 		// The review will slide over the top of a 10 second interval
-		float ttime = Mathf.Repeat(reviewTime, 10f);
+		float cycleTime = Mathf.Repeat(reviewTime, 10f);
 		// Types the review out at 30 characters a second, then fades it out over the last second
 		// of each 10 s cycle.
-		review	= review.Substring(0, Mathf.FloorToInt(Mathf.Clamp(ttime*30f, 0f, review.Length)));
+		review	= review.Substring(0, Mathf.FloorToInt(Mathf.Clamp(cycleTime*30f, 0f, review.Length)));
 
 		// Set review visibility
 		if (reviewTime < 0f)
@@ -125,7 +125,7 @@ public class UITavern : UIPage
 
 		var texts = dynReview.GetTextItems();
 		for (int i = 0; i < texts.Count; i++)
-			texts[i].color = texts[i].color.SetA(Mathf.InverseLerp(10f, 9f, ttime));
+			texts[i].color = texts[i].color.SetA(Mathf.InverseLerp(10f, 9f, cycleTime));
 
 		DynamicText.Push();
 
