@@ -8,11 +8,11 @@ public class UIMaxed : MonoBehaviour
 
     public Image Dim;
 
-    private float activTime = -1f;
+    private float activationTime = -1f;
 
     public float TimeSinceActivation
     {
-        get { return activTime == -1f ? -1f : Time.time - activTime; }
+        get { return activationTime == -1f ? -1f : Time.time - activationTime; }
     }
 
     public bool IsComplete
@@ -47,7 +47,7 @@ public class UIMaxed : MonoBehaviour
     [ContextMenu("Activte")]
     public void Activate()
     {
-        activTime = Time.time;
+        activationTime = Time.time;
     }
 
     public Vector2 GetParentPivotOffset()

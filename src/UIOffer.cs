@@ -19,17 +19,15 @@ public class UIOffer : MonoBehaviour
         TimeSpan waitTime = TimeSpan.FromHours(3);
         TimeSpan openTime = TimeSpan.FromHours(12);
 
-        TimeSpan daysSinceOffer = TimeSinceOffer;
+        int periodsOffered = (int) (TimeSinceOffer.Ticks / openTime.Ticks);
+        DateTime beginTime = lastOfferTime + new TimeSpan(openTime.Ticks * periodsOffered) + waitTime;
+        DateTime expireTime = lastOfferTime + new TimeSpan(openTime.Ticks * (periodsOffered +1));
 
-        int daysOffered = (int) (daysSinceOffer.Ticks / openTime.Ticks);
-        DateTime beginTime = lastOfferTime + new TimeSpan(openTime.Ticks * daysOffered) + waitTime;
-        DateTime expireTime = lastOfferTime + new TimeSpan(openTime.Ticks * (daysOffered +1));
-
-        int seedding = (int) (lastOfferTime.Ticks / 10000L * (daysOffered + 1) * (daysOffered + 2));
+        int seed = (int) (lastOfferTime.Ticks / 10000L * (periodsOffered + 1) * (periodsOffered + 2));
 		
-		ResourceSet cost = Costs[Select(Costs.Length, seedding, 1)];
+		ResourceSet cost = Costs[Select(Costs.Length, seed, 1)];
 
-		TechItem reward = Rewards[Select(Rewards.Length, seedding, 1)];
+		TechItem reward = Rewards[Select(Rewards.Length, seed, 1)];
 
         return new OfferData() { Reward = reward, Cost = cost, Begin = beginTime, Expire = expireTime };
     }

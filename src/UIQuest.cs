@@ -82,28 +82,28 @@ public class UIQuest : MonoBehaviour {
 		SetStageId (stageId + 1);
 	}
 
-	private void SetStageId(int _stageId)
+	private void SetStageId(int newStageId)
 	{
-		if (stageId == _stageId) {
+		if (stageId == newStageId) {
 			return;
 		}
 
-		if (IsPassing (stageId, _stageId, 1)) {
+		if (IsPassing (stageId, newStageId, 1)) {
 			Singleton<Game>.Instance.Deliver (new Game.ResourceDelivery (new ResourceSet (Currency.Standard, 100f), -1f, 0f), true);
 		}
 
-		if (IsPassing (stageId, _stageId, 2)) {
+		if (IsPassing (stageId, newStageId, 2)) {
 			SetEnabled (false);
 		}
 
-		stageId = _stageId;
+		stageId = newStageId;
 
 		stageIdTime = Time.time;
 	}
 
-	private bool IsPassing(int osid, int nsid, int sid)
+	private bool IsPassing(int oldStageId, int newStageId, int stage)
 	{
-		return osid < sid && nsid >= sid;
+		return oldStageId < stage && newStageId >= stage;
 	}
 
 }

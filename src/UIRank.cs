@@ -124,16 +124,16 @@ public class UIRank : UITab
 			if (IMG_RankGlow.enabled)
 			{
 				// This *won't* be the new level, it might be the one we've just completed though
-				int bowId = rank.GetBonusId(rankLines[0].Level), bowIndex = -1;
+				int pickedId = rank.GetBonusId(rankLines[0].Level), pickedIndex = -1;
 				for (int i = 0; i < rankLines[0].Bonuses.Length; i++)
 				{
-					if (rankLines[0].Bonuses[i].BonusId == bowId)
-						bowIndex = i;
+					if (rankLines[0].Bonuses[i].BonusId == pickedId)
+						pickedIndex = i;
 				}
 
-				if (bowIndex >= 0)
+				if (pickedIndex >= 0)
 				{
-					Transform rt = rankLines[0].Bonuses[bowIndex].transform;
+					Transform rt = rankLines[0].Bonuses[pickedIndex].transform;
 					IMG_RankGlow.transform.position = rt.position;
 					IMG_RankGlow.color = IMG_RankGlow.color.SetA(Easing.PowerOut(0.3f, 0f, 2f, Mathf.InverseLerp(0.1f, 0.8f, animPoints)));
 					IMG_RankGlow.transform.localScale = Vector3.one * 1.15f * Easing.PowerOut(1f, 1.3f, 2f, Mathf.InverseLerp(0.1f, 0.8f, animPoints));
@@ -147,7 +147,7 @@ public class UIRank : UITab
 			UIRankLine line = rankLines[i];
 			int lineIndex = i;
 
-			bool isIndexOne = line.Level < currentLevel;
+			bool isCompleted = line.Level < currentLevel;
 			RectTransform tr = (RectTransform)line.transform;
 
 			// While a point animates, the first line takes index -1 (select animation) and the
@@ -164,7 +164,7 @@ public class UIRank : UITab
 			}
 			else if (lineIndex < 2)
 			{
-				if (line.AnimateIn(animPoints - 1f - 0.3f*lineIndex, lineIndex, isIndexOne ? 0f : 0.6f))
+				if (line.AnimateIn(animPoints - 1f - 0.3f*lineIndex, lineIndex, isCompleted ? 0f : 0.6f))
 					isLayoutChanging = true;
 				continue;
 			}

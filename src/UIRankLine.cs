@@ -108,19 +108,19 @@ public class UIRankLine : MonoBehaviour, IUIItem<UIRankLine, int>
 	}
 
 	/// <summary>
-	/// Slides each card in from one row below, 0.1 s apart, over 0.5 s; itmI pushes lower rows
+	/// Slides each card in from one row below, 0.1 s apart, over 0.5 s; lineIndex pushes lower rows
 	/// further down and dims them more.
 	/// </summary>
-	public bool AnimateIn(float atime, int itmI, float dim)
+	public bool AnimateIn(float atime, int lineIndex, float dim)
 	{
 		bool isActive = false;
 		for (int i = 0; i < Bonuses.Length; i++)
 		{
 			RectTransform tr = (RectTransform)Bonuses[i].transform;
 			float timeIn = Easing.PowerInOut(1f, 0f, 2f, Mathf.InverseLerp(0f, 0.5f, atime - i*0.1f));
-			tr.pivot = new Vector2(0.5f, 0.5f - 1.2f*(itmI + timeIn));
+			tr.pivot = new Vector2(0.5f, 0.5f - 1.2f*(lineIndex + timeIn));
 
-			Bonuses[i].SetDim(dim + Mathf.Lerp(0f, 1f, (timeIn + itmI) * 0.5f));
+			Bonuses[i].SetDim(dim + Mathf.Lerp(0f, 1f, (timeIn + lineIndex) * 0.5f));
 
 			if (timeIn > float.Epsilon)
 				isActive = true;
