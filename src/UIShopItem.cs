@@ -101,9 +101,9 @@ public class UIShopItem : MonoBehaviour, IUIItem<UIShopItem, TowerType>
         if (TXT_CostP != null) { AvailableColorP = TXT_CostP.color; }
     }
 
-    public void Initialise(TowerType upgrade)
+    public void Initialise(TowerType item)
     {
-        Item = upgrade;
+        Item = item;
 
         if (GetIsAvailable())
         {
@@ -162,7 +162,7 @@ public class UIShopItem : MonoBehaviour, IUIItem<UIShopItem, TowerType>
             unlockTime = -1f;
         }
 
-        float unlockRatio = TimeSinceUnlock;
+        float timeSinceUnlock = TimeSinceUnlock;
 
         string costString = isAvailable ? UIGame.StringifyValue(cost.Amount, false) : "???";
         string costStringPremium = isAvailable ? UIGame.StringifyValue(costPremium.Amount, false) : "???";
@@ -183,7 +183,7 @@ public class UIShopItem : MonoBehaviour, IUIItem<UIShopItem, TowerType>
         
         DynamicText.SetDynamic("IncomePerSecond", UIGame.StringifyValue(Game.EstimateIncomePerSecond(Item), true));
         
-        DynamicText.SetDynamic("UnlockLevel", unlockRatio >= 0 ? string.Empty : (isAvailable ? "Unlocked" : "Locked"));
+        DynamicText.SetDynamic("UnlockLevel", timeSinceUnlock >= 0 ? string.Empty : (isAvailable ? "Unlocked" : "Locked"));
 
         DynamicText.Push();
 
@@ -208,15 +208,15 @@ public class UIShopItem : MonoBehaviour, IUIItem<UIShopItem, TowerType>
         
         if (IMG_Locked != null && IMG_Locked.gameObject.activeSelf)
         {
-            IMG_Locked.gameObject.SetActive(unlockRatio < UL_End);
+            IMG_Locked.gameObject.SetActive(timeSinceUnlock < UL_End);
 
             IMG_Locked.sprite = isAvailable ? SPR_Unlocked : SPR_Locked;
 
             RectTransform lockTransform = IMG_Locked.rectTransform;
 
-            lockTransform.localScale = Vector3.one / Easing.PowerOut(1f, 0.5f, 2f, Mathf.InverseLerp(UL_Pulse, UL_End, unlockRatio));
+            lockTransform.localScale = Vector3.one / Easing.PowerOut(1f, 0.5f, 2f, Mathf.InverseLerp(UL_Pulse, UL_End, timeSinceUnlock));
 
-            float delta = Mathf.InverseLerp(0f, UL_Pulse, unlockRatio);
+            float delta = Mathf.InverseLerp(0f, UL_Pulse, timeSinceUnlock);
 
             float intensity = delta * delta;
 
@@ -224,7 +224,7 @@ public class UIShopItem : MonoBehaviour, IUIItem<UIShopItem, TowerType>
             
             lockTransform.pivot = new Vector2(0.5f + intensity * 0.04f * Mathf.Sin(delta * 30f), 0.5f + intensity * 0.02f * Mathf.Sin(delta * 40f));
 
-            IMG_Locked.color = IMG_Locked.color.SetA(Mathf.InverseLerp(UL_End, UL_Pulse, unlockRatio));
+            IMG_Locked.color = IMG_Locked.color.SetA(Mathf.InverseLerp(UL_End, UL_Pulse, timeSinceUnlock));
         }
 
         if (IMG_Background != null)
@@ -252,9 +252,9 @@ public class UIShopItem : MonoBehaviour, IUIItem<UIShopItem, TowerType>
         {
             AdvertManager ad = Singleton<Scene>.Instance.AdvertManager;
 
-            BTN_BuyAdvert.SetActive(unlockRatio > UL_End && Game.IsAdvertAvailable(Item) && ad.RewardReady);
+            BTN_BuyAdvert.SetActive(timeSinceUnlock > UL_End && Game.IsAdvertAvailable(Item) && ad.RewardReady);
 
-            BTN_BuyAdvert.transform.localScale = Vector3.one * Easing.BubbleEase2(0f, 1f, 0.03f, 5f, Mathf.InverseLerp(0f, 1f, unlockRatio - UL_End));
+            BTN_BuyAdvert.transform.localScale = Vector3.one * Easing.BubbleEase2(0f, 1f, 0.03f, 5f, Mathf.InverseLerp(0f, 1f, timeSinceUnlock - UL_End));
         }
 
         if (!isAvailable)
@@ -274,26 +274,24 @@ public class UIShopItem : MonoBehaviour, IUIItem<UIShopItem, TowerType>
     {
         bool affordable = Game.CanAfford(cost);
 
-        float unlockRatio = TimeSinceUnlock;
+        float timeSinceUnlock = TimeSinceUnlock;
 
         if (btn != null)
         {
-            btn.gameObject.SetActive(unlockRatio > UL_Pulse);
+            btn.gameObject.SetActive(timeSinceUnlock > UL_Pulse);
 
-            btn.SetState(unlockRatio >= 0f, affordable);
+            btn.SetState(timeSinceUnlock >= 0f, affordable);
 
             float scale = 1f;
 
-            if (unlockRatio < UL_End)
+            if (timeSinceUnlock < UL_End)
             {
-                scale *= Easing.PowerOut(0f, 1f, 2f, Mathf.InverseLerp(UL_Pulse, UL_End, unlockRatio));
+                scale *= Easing.PowerOut(0f, 1f, 2f, Mathf.InverseLerp(UL_Pulse, UL_End, timeSinceUnlock));
             }
 
             if (cost.ResourceId == lastPurchase.ResourceId)
             {
-                float purchaseRatio = TimeSincePurchase;
-
-                scale *= ShopUI.BuyScale.Evaluate(purchaseRatio);
+                scale *= ShopUI.BuyScale.Evaluate(TimeSincePurchase);
             }
 
             btn.transform.localScale = Vector3.one * scale;
@@ -422,7 +420,7 @@ public class UIShopItem : MonoBehaviour, IUIItem<UIShopItem, TowerType>
 
             Game.Stats.NotifyTowerUnlocked(Item);
 
-            AudioSourceRandomizerExt.PlayOrNull(ShopUI.Sound_TowerUnlock);
+            ShopUI.Sound_TowerUnlock.PlayOrNull();
         }
         else if (unlockTime > Time.time - UL_Pulse)
         {

@@ -56,14 +56,14 @@ public class UITAlchemy : UITab
 		public Material Material;
 		public Color Color;
 		/// <summary>
-		/// The material switches abruptly at amnt 0.5 while the colour blends, so partial amounts
+		/// The material switches abruptly at amount 0.5 while the colour blends, so partial amounts
 		/// give a mixed look.
 		/// </summary>
-		public void Apply(TMP_Text text, float amnt = 1f) // NOTE: Does not like lerping.
+		public void Apply(TMP_Text text, float amount = 1f) // NOTE: Does not like lerping.
 		{
-			if (amnt > 0.5f)
+			if (amount > 0.5f)
 				text.fontSharedMaterial = Material;
-			text.color = Color.Lerp(text.color, Color, amnt);
+			text.color = Color.Lerp(text.color, Color, amount);
 		}
 		public static readonly MatColor Default = new MatColor() { Color = Color.white };
 	}

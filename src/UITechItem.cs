@@ -99,9 +99,9 @@ public class UITechItem : MonoBehaviour, IUIItem<UITechItem, TechItem>, IUpgrade
 		if (Maxed.IMG_Button != null)
 			Maxed.SPR_NormalBtn = Maxed.IMG_Button.sprite;
 	}
-	public void Initialise(TechItem upgrade)
+	public void Initialise(TechItem item)
 	{
-		Item = upgrade;
+		Item = item;
 
 		if (this.GetIsAvailable())
 		{
@@ -215,9 +215,9 @@ public class UITechItem : MonoBehaviour, IUIItem<UITechItem, TechItem>, IUpgrade
 			{
 				// 0 = off, 1 = On, 2 = alt; e.g. availableLvl 13: pips 0–2 hold level 11–13 (alt),
 				// pips 3–9 hold level 4–10 (On).
-				var x = availableLvl <= i ? 0 : ((availableLvl - i - 1) / 10 % 2) + 1;
-				Charges.ChargeImages[i].sprite = (x == 0) ? Charges.SPR_ChargeOff :
-					(x == 1) ? Charges.SPR_ChargeOn : Charges.SPR_ChargeOnAlt;
+				var pipState = availableLvl <= i ? 0 : ((availableLvl - i - 1) / 10 % 2) + 1;
+				Charges.ChargeImages[i].sprite = (pipState == 0) ? Charges.SPR_ChargeOff :
+					(pipState == 1) ? Charges.SPR_ChargeOn : Charges.SPR_ChargeOnAlt;
 			}
 
 			if (TechUI.PART_Charge != null && availableLvl > 0)
@@ -480,8 +480,7 @@ public class UITechItem : MonoBehaviour, IUIItem<UITechItem, TechItem>, IUpgrade
 
 	public UITechItem Create()
 	{
-		var clone = this.Instantiate(transform.parent);
-		return clone;
+		return this.Instantiate(transform.parent);
 	}
 
 	public void Intercept(ResourceSet set)
