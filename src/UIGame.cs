@@ -62,15 +62,15 @@ public partial class UIGame : UIPage
 		if (adBannerH > 0)
 		{
 			var canvas = GetComponentInParent<Canvas>();
-			var ctTf = (RectTransform)canvas.transform;
+			var canvasRt = (RectTransform)canvas.transform;
 			
-			Vector2 adMaxLp;
+			Vector2 bannerTop;
 			// Projects the banner's top screen edge into canvas-local space so the inset matches
 			// the canvas scale and camera.
-			RectTransformUtility.ScreenPointToLocalPointInRectangle(ctTf, new Vector2(0, adMax + adBannerH), canvas.worldCamera, out adMaxLp);
+			RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRt, new Vector2(0, adMax + adBannerH), canvas.worldCamera, out bannerTop);
 			
 			// A negative value pulls the top edge down by the banner's height in canvas units.
-			adMax = -(ctTf.rect.yMax + adMaxLp.y);
+			adMax = -(canvasRt.rect.yMax + bannerTop.y);
 		}
 
 		// Push for dev UI.
@@ -208,16 +208,16 @@ public partial class UIGame : UIPage
 	/// </summary>
 	public static bool ChangedValue(ref float dest, float amnt, bool fraction = false)
 	{
-		float g = (float)(amnt >= 1e12f ? MinifyMagnitude(amnt, 1000_000_000_000, "t")
-		        : amnt >= 1_000_000_000f ? MinifyMagnitude(amnt, 1000_000_000, "b")
-			    : amnt >= 1_000_000f ? MinifyMagnitude(amnt, 1000_000, "m")
+		float rounded = (float)(amnt >= 1e12f ? MinifyMagnitude(amnt, 1_000_000_000_000, "t")
+		        : amnt >= 1_000_000_000f ? MinifyMagnitude(amnt, 1_000_000_000, "b")
+			    : amnt >= 1_000_000f ? MinifyMagnitude(amnt, 1_000_000, "m")
 			    : amnt >= 1000f ? MinifyMagnitude(amnt, 1000, "k")
 			    : MinifyMagnitude(amnt, 1, string.Empty, fraction ? 1 : 0));
 		
-		if (g == dest)
+		if (rounded == dest)
 			return false;
 		
-		dest = g;
+		dest = rounded;
 		return true;
 	}
 

@@ -92,12 +92,12 @@ public class UIWorld : UIPage
             }
             else if (!IsLevelingUp)
             {
-                int pI = Mathf.FloorToInt(LevelO);
+                int prevLevel = Mathf.FloorToInt(LevelO);
                 LevelO = Easing.PowerEase(LevelO, level, 2, Time.deltaTime);
 
-                int cI = Mathf.FloorToInt(LevelO);
+                int newLevel = Mathf.FloorToInt(LevelO);
 
-                if (cI != pI)
+                if (newLevel != prevLevel)
                 {
                     LevelUpTime = Time.time;
                 }
@@ -134,7 +134,7 @@ public class UIWorld : UIPage
 
         if (activeI >= 0)
         {
-            Transform actDimT = SubManagers[activeI].DimStack.transform;
+            Transform activeDim = SubManagers[activeI].DimStack.transform;
 
             for (int j = 0; j < SubManagers.Length; j++)
             {
@@ -142,14 +142,14 @@ public class UIWorld : UIPage
 
                 if (activeI == j)
                 {
-                    if (t.GetSiblingIndex() < actDimT.GetSiblingIndex())
+                    if (t.GetSiblingIndex() < activeDim.GetSiblingIndex())
                     {
-                        t.SetSiblingIndex(actDimT.GetSiblingIndex());
+                        t.SetSiblingIndex(activeDim.GetSiblingIndex());
                     }
                 }
                 else
                 {
-                    if (t.GetSiblingIndex() > actDimT.GetSiblingIndex())
+                    if (t.GetSiblingIndex() > activeDim.GetSiblingIndex())
                     {
                         // Index 1 keeps the first child underneath the moved managers.
                         t.SetSiblingIndex(1);
@@ -267,7 +267,7 @@ public class UIWorld : UIPage
             float t = ((timeSinceLevel - 1) / 2) % 1.0f;
 
             SetAlphaScale(LevelUp.Glow, 0, 1);
-            SetAlphaScale(LevelUp.GlowRing, (float)(0.5f * (t < 0.2f ? Easing.PowerInOut(0, 1, 2, Mathf.InverseLerp(0, 0.2f, t)) : Mathf.Pow(Easing.PowerInOut(1, 0, 2, Mathf.InverseLerp(0.2f, 1, t)), 2))), 1);
+            SetAlphaScale(LevelUp.GlowRing, (0.5f * (t < 0.2f ? Easing.PowerInOut(0, 1, 2, Mathf.InverseLerp(0, 0.2f, t)) : Mathf.Pow(Easing.PowerInOut(1, 0, 2, Mathf.InverseLerp(0.2f, 1, t)), 2))), 1);
             SetAlphaScale(LevelUp.GlowTrim, (0.5f - Mathf.Cos((timeSinceLevel - 1) * Mathf.PI) * 0.5f) * 0.5f, 1);
         }
         else
@@ -315,8 +315,8 @@ public class UIWorld : UIPage
         #region --DT Update--
         // Stages[3] is read as the castle stage. If it is not an SCastle, the shown castle level
         // is 0.
-        SCastle castleStageR = world != null ? world.Stages[3] as SCastle : null;
-        ECastle castle = castleStageR != null ? castleStageR.Castle : null;
+        SCastle castleStage = world != null ? world.Stages[3] as SCastle : null;
+        ECastle castle = castleStage != null ? castleStage.Castle : null;
 
         Stage curStage = world != null ? world.Stage : null;
         Stage dispStage = curStage;
