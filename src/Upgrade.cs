@@ -90,7 +90,7 @@ public class Upgrade : MonoBehaviour
     }
 
     private static void SplitCommand(string command,
-        out string cmd, out string cmdItm, out string cmdProp, out string op, out string value)
+        out string cmd, out string cmdItem, out string cmdProp, out string op, out string value)
     {
         int i = 0;
         while (i < command.Length && !IsOp(command[i]))
@@ -108,10 +108,10 @@ public class Upgrade : MonoBehaviour
         value = command.Substring(j);
 
         Split('.', ref cmd, out cmdProp);
-        Split('[', ref cmd, out cmdItm);
-        if (cmdItm.EndsWith("]"))
+        Split('[', ref cmd, out cmdItem);
+        if (cmdItem.EndsWith("]"))
         {
-            cmdItm = cmdItm.Substring(0, cmdItm.Length - 1);
+            cmdItem = cmdItem.Substring(0, cmdItem.Length - 1);
         }
     }
 
@@ -355,7 +355,7 @@ public class Upgrade : MonoBehaviour
 
     public StateData Apply(StateData state, float multiplier = 1)
     {
-        string[] lines = Commands.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+        string[] lines = Commands.Split(NewLines, StringSplitOptions.RemoveEmptyEntries);
         for (int i = 0; i < lines.Length; i++)
         {
             string cmd, cmdItem, cmdProp, op, value;
@@ -426,12 +426,12 @@ public class Upgrade : MonoBehaviour
                     ApplyModifier(ref state.UnlockedCodes, op, value, multiplier);
                     break;
                 case "Ability":
-                    int aid = int.Parse(cmdItem);
-                    uint amask = (uint)(1 << aid);
-                    state.AbilityMask &= (~amask);
+                    int abilityId = int.Parse(cmdItem);
+                    uint abilityBit = (uint)(1 << abilityId);
+                    state.AbilityMask &= (~abilityBit);
                     if (bool.Parse(value))
                     {
-                        state.AbilityMask |= amask;
+                        state.AbilityMask |= abilityBit;
                     }
                     break;
                 default:

@@ -146,7 +146,7 @@ public class WTavern : World {
 			int stoolIncomeCount = endIter - startIter;
 			if (stoolIncomeCount > 0)
 			{
-				float soulGain = GetSoulWorthFactor() * (float)stoolIncomeCount;
+				float soulGain = GetSoulWorthFactor() * stoolIncomeCount;
 				ResourceSet deliveryResource = new ResourceSet(Currency.Prestige, soulGain);
 				dt.Deliver(deliveryResource, this.Game);
 			}
@@ -336,17 +336,17 @@ public class WTavern : World {
 		// Starts one below the estimate and steps up. The result is the last tick strictly before
 		// time, so a tick exactly at time is counted by the next call. For stool 0: time 125 gives
 		// 2, and time 120 gives 1.
-		int iid = Mathf.FloorToInt((float)(t / 60.0));
-		iid--;
-		while (Stool_GetIncomeTime(stoolId, iid + 1) < time)
-			iid++;
-		return iid;
+		int incomeId = Mathf.FloorToInt((float)(t / 60.0));
+		incomeId--;
+		while (Stool_GetIncomeTime(stoolId, incomeId + 1) < time)
+			incomeId++;
+		return incomeId;
 	}
 
-	public double Stool_GetIncomeTime(int stoolId, int iid)
+	public double Stool_GetIncomeTime(int stoolId, int incomeId)
 	{
 		float offset = Stool_GetTickOffset(stoolId);
-		return iid * 60f + offset;
+		return incomeId * 60f + offset;
 	}
 	
 	public static void Serialize(Serializer serializer, WTavern tavern)
