@@ -89,11 +89,11 @@ public class UIDVLMD : MonoBehaviour
         var val = Singleton<Game>.Instance.GetResource(currency);
         if (val.Amount < min)
         {
-            g.Deliver((Game.ResourceDelivery)new ResourceSet(currency, min - val.Amount), true);
+            g.Deliver(new ResourceSet(currency, min - val.Amount), true);
         }
         else
         {
-            g.Deliver((Game.ResourceDelivery)new ResourceSet(currency, val.Amount * 0.5f), true);
+            g.Deliver(new ResourceSet(currency, val.Amount * 0.5f), true);
         }
     }
 }

@@ -27,12 +27,12 @@ public class UINotificationIcon : MonoBehaviour
         // The instance ID gives each icon an offset of up to about 9.3 s, so icons do not bubble
         // in sync. t loops every 12 s.
         float t = (Time.time + Mathf.Abs(GetInstanceID() % 150) / 16f) % 12;
-        float tri = Mathf.Sin(Time.time * Mathf.PI);
+        float breathe = Mathf.Sin(Time.time * Mathf.PI);
         // The wobble decays by 0.001 per second, so it is negligible after about a second.
-        float trii = Mathf.Sin((t * 6 * 4)) * Mathf.Pow(0.001f, t);
+        float bubble = Mathf.Sin((t * 6 * 4)) * Mathf.Pow(0.001f, t);
 
         // The icon pops in over the 0.8 s after it is enabled, then breathes with a 2 s period.
-        tr.localScale = Vector3.one * Easing.BubbleEase(0, 1, 1, 3, Mathf2.Unlerp(0, 0.8f, TimeSinceActivation)) * (1 + (BreatheIntensity * tri)) * (1f + (BubbleIntensity * trii));
+        tr.localScale = Vector3.one * Easing.BubbleEase(0, 1, 1, 3, Mathf2.Unlerp(0, 0.8f, TimeSinceActivation)) * (1 + (BreatheIntensity * breathe)) * (1f + (BubbleIntensity * bubble));
 
         if(BubbleRotationIntensity > 0)
         {

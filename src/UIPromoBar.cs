@@ -23,7 +23,7 @@ public class UIPromoBar : MonoBehaviour
         {
             DynamicText.Require();
 
-			DynamicText.SetDynamic("ULCodeCount", (double) codeCount);
+			DynamicText.SetDynamic("ULCodeCount", codeCount);
 
 			DynamicText.Push();
         }

@@ -79,12 +79,12 @@ public class VELVANORAd : MonoBehaviour
         var baseItem = Items[Repeat(baseIndex, Items.Length)];
         
         // Title and install fade out halfway between items: 1 when centred, 0 at 0.5 away.
-        float text = 1f - 2f * Mathf.Abs(itemF - baseIndex);
+        float textAlpha = 1f - 2f * Mathf.Abs(itemF - baseIndex);
 
         TXT_Title.text = baseItem.name;
-        TXT_Title.color = TXT_Title.color.SetA(GetActiveL(1) * text);
+        TXT_Title.color = TXT_Title.color.SetA(GetActiveL(1) * textAlpha);
 
-        GRP_Install.alpha = GetActiveL(1.4f) * text;
+        GRP_Install.alpha = GetActiveL(1.4f) * textAlpha;
 
         if(baseItem != null)
         {
