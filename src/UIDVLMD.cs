@@ -61,12 +61,12 @@ public class UIDVLMD : MonoBehaviour
 
     public void GiveGems()
     {
-        GiveResource(Currency.Premium, 1e2f / 10f);
+        GiveResource(Currency.Premium, 10f);
     }
 
     public void GiveSouls()
     {
-        GiveResource(Currency.Prestige, 10f * 10f);
+        GiveResource(Currency.Prestige, 100f);
     }
 
     public void SpawnTower(int id)
