@@ -85,7 +85,7 @@ public class SCastle : Stage
 
     public void QueueAnimation()
     {
-        animBusy = new Scene.Busy(50);
+        animBusy = new Scene.Busy(Scene.BusyId_Castle);
         isAnimating = true;
     }
 }

@@ -53,7 +53,7 @@ public class SGlobe : Stage
         if(active && NameOverrides.Length > 0)
         {
             // Prestige count picks the stage name; counts beyond the array reuse the last name.
-            int i = Mathf.Clamp((int)Game.Stats.PrestigeCount, 0, NameOverrides.Length - 1);
+            int i = Mathf.Clamp(Game.Stats.PrestigeCount, 0, NameOverrides.Length - 1);
             name = NameOverrides[i];
         }
 

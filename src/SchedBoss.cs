@@ -20,7 +20,7 @@ public class SchedBoss : ScheduleManager {
 			// -1 means no shot is scheduled yet. A due shot pays IncomePerShot times the tech
 			// factor once, then clears.
 			if (laneData.NextShootTime >= 0 && this.dtime >= laneData.NextShootTime) {
-				ResourceSet income = tower.Type.IncomePerShot * (float)game.Technology.State.StandardIncomeFactor;
+				ResourceSet income = tower.Type.IncomePerShot * game.Technology.State.StandardIncomeFactor;
 				dt.Deliver(income, game);
 				laneData.NextShootTime = -1;
 				if (tower.isActiveAndEnabled && this.IncomePrefab != null) {

@@ -21,7 +21,7 @@ public class SchedCastle : ScheduleManager {
 		int atk0 = Mathf.FloorToInt((float)(dt.OldTime - attackPhase) / Stage.AttackInterval);
 		int atk1 = Mathf.FloorToInt((float)(dt.NewTime - attackPhase) / Stage.AttackInterval);
 		if (atk1 > atk0) {
-			ResourceSet coins = Stage.GetIncomePerAttack() * (float)game.Technology.State.StandardIncomeFactor;
+			ResourceSet coins = Stage.GetIncomePerAttack() * game.Technology.State.StandardIncomeFactor;
 			// Pays every attack crossed in a long step at once, but shows the income popup only
 			// once.
 			dt.Deliver(coins * (atk1 - atk0), Singleton<Game>.Instance);

@@ -365,7 +365,7 @@ public class SchedDamageBased : ScheduleManager {
 		this.spawns[spawnId] = spawnData;
 		Game game = Singleton<Game>.Instance;
 		// Income is paid per hit, not per kill.
-		income += laneData.Tower.Type.IncomePerShot * (float)game.Technology.State.StandardIncomeFactor;
+		income += laneData.Tower.Type.IncomePerShot * game.Technology.State.StandardIncomeFactor;
 
 		Vector3 dir = spawnData.Enemy.transform.position - laneData.Tower.transform.position;
 		dir.y = 0;

@@ -92,7 +92,7 @@ public class SchedIntervalBased : ScheduleManager {
 			int atk = this.GetAttacksWithin(tower, dt.OldTime, dt.NewTime);
 			if (atk > 0) {
 				Game game = Singleton<Game>.Instance;
-				ResourceSet incomePerHit = tower.Type.IncomePerShot * (float)game.Technology.State.StandardIncomeFactor;
+				ResourceSet incomePerHit = tower.Type.IncomePerShot * game.Technology.State.StandardIncomeFactor;
 				// Pays each attack that falls within the step.
 				dt.Deliver(incomePerHit * atk, Singleton<Game>.Instance);
 				if (canEarn && IsVisible) {

@@ -62,7 +62,7 @@ public class UIAchievementBar : MonoBehaviour
     public void OnEnable()
     {
         // The Busy is held exactly while the bar is enabled.
-        busy = new Scene.Busy(5);
+        busy = new Scene.Busy(Scene.BusyId_Achievement);
     }
     public void OnDisable()
     {

@@ -21,15 +21,15 @@ public class UIBoxDrop : MonoBehaviour
         // The progress is shifted by about 0.024 and wrapped, so the cycle is offset slightly from
         // the spawn moment.
         float num = Mathf.Repeat(Mathf.Clamp01(boxSpawner.TimeSinceSpawn / boxSpawner.Interval) - 0.023999978f, 1f);
-        float num2 = Mathf.InverseLerp(0f, 0.97f, num);
+        float num2 = Mathf.InverseLerp(0f, EndTime, num);
         // SpawnCountRand % 3 picks one of three blends between the curves: 0.15, about 0.38 or
         // about 0.62.
-        float time = 0.7f * (float)(boxSpawner.SpawnCountRand % 3) / 3f + 0.15f;
+        float time = 0.7f * (boxSpawner.SpawnCountRand % 3) / 3f + 0.15f;
         float num3 = Mathf.Lerp(Curve1.Evaluate(num2), Curve2.Evaluate(num2), time);
         Vector2 vector2 = IMG_Crate.rectTransform.anchorMax = new Vector2(num3, 0.5f);
         IMG_Crate.rectTransform.anchorMin = vector2;
         // The crate shrinks to zero during the last 3% of the cycle.
-        IMG_Crate.transform.localScale = Vector3.one * Easing.PowerIn(1f, 0f, 1.5f, Mathf.InverseLerp(0.97f, 1f, num));
+        IMG_Crate.transform.localScale = Vector3.one * Easing.PowerIn(1f, 0f, 1.5f, Mathf.InverseLerp(EndTime, 1f, num));
     }
 
     public void SetActive(bool enable)
