@@ -117,8 +117,7 @@ public class SplashScript : MonoBehaviour
 
         IsLoaded = true;
         base.enabled = false;
-        UnityEngine.SceneManagement.Scene scene = this.gameObject.scene;
-        SceneManager.UnloadSceneAsync(scene);
+        SceneManager.UnloadSceneAsync(this.gameObject.scene);
         Singleton<Scene>.Instance.NotifySceneLoaded();
     }
 }

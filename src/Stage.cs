@@ -81,13 +81,11 @@ public class Stage : EntityContainer, ISerializedItemNotable
 
 	public ETower CreateTower(TowerType towerType, Currency currency = Currency.Free, ESlot slot = null)
 	{
-		TowerCreateParameters towerCreateParameters = default(TowerCreateParameters);
-		towerCreateParameters.TowerType = towerType;
-		towerCreateParameters.Currency = currency;
-		towerCreateParameters.Slot = slot;
-		TowerCreateParameters parms = towerCreateParameters;
-		TowerCreateParameters towerCreateParameters2 = CreateTower(parms);
-		return towerCreateParameters2.Out_Tower;
+		TowerCreateParameters parms = default(TowerCreateParameters);
+		parms.TowerType = towerType;
+		parms.Currency = currency;
+		parms.Slot = slot;
+		return CreateTower(parms).Out_Tower;
 	}
 
 	public virtual TowerCreateParameters CreateTower(TowerCreateParameters parms)
@@ -101,8 +99,7 @@ public class Stage : EntityContainer, ISerializedItemNotable
 		{
 			parms.Slot.Bind(eTower, true);
 		}
-		bool isNew = Game.NotifyTowerBuilt(eTower, parms.Currency);
-		parms.Out_IsNew = isNew;
+		parms.Out_IsNew = Game.NotifyTowerBuilt(eTower, parms.Currency);
 		parms.Out_Tower = eTower;
 		return parms;
 	}
@@ -162,12 +159,12 @@ public class Stage : EntityContainer, ISerializedItemNotable
 
 	public float EstimateIncomePerSecond()
 	{
-		return (!(ScheduleManager == null)) ? ScheduleManager.EstimateIncomePerSecond() : 0f;
+		return ScheduleManager != null ? ScheduleManager.EstimateIncomePerSecond() : 0f;
 	}
 
 	public float EstimateIncomePerSecond(TowerType type)
 	{
-		return (!(ScheduleManager == null)) ? ScheduleManager.EstimateIncomePerSecond(type) : 0f;
+		return ScheduleManager != null ? ScheduleManager.EstimateIncomePerSecond(type) : 0f;
 	}
 
 	public virtual void Prestige()
@@ -221,12 +218,10 @@ public class Stage : EntityContainer, ISerializedItemNotable
 	public void PullEntities()
 	{
 		Entities.Clear();
-		Entity[] componentsInChildren = GetComponentsInChildren<Entity>();
-		foreach (Entity entity in componentsInChildren)
+		foreach (Entity entity in GetComponentsInChildren<Entity>())
 		{
 			// Entities under a DisableOnAwake parent are excluded from the registered list.
-			DisableOnAwake componentInParent = entity.GetComponentInParent<DisableOnAwake>();
-			if (componentInParent == null)
+			if (entity.GetComponentInParent<DisableOnAwake>() == null)
 			{
 				Entities.Add(entity);
 			}

@@ -49,24 +49,21 @@ public class StageTransition : MonoBehaviour
 
 	public Matrix4x4 GetInterfaceMatrix(Interface iface)
 	{
-		Matrix4x4 worldToLocalMatrix = base.transform.worldToLocalMatrix;
-		Matrix4x4 localToWorldMatrix = iface.Pivot.localToWorldMatrix;
-		Matrix4x4 result = worldToLocalMatrix * localToWorldMatrix;
-		return result;
+		return base.transform.worldToLocalMatrix * iface.Pivot.localToWorldMatrix;
 	}
 
 	private void Apply(Interface iface)
 	{
-		Matrix4x4 localToWorldMatrix = iface.Stage.transform.localToWorldMatrix;
+		Matrix4x4 stageMatrix = iface.Stage.transform.localToWorldMatrix;
 		Matrix4x4 interfaceMatrix = GetInterfaceMatrix(iface);
 		// Places this transition so that the chosen interface pivot lands on the stage's origin.
 		// The stage matrix is multiplied by the inverse of the pivot's pose relative to this
 		// transform.
-		Matrix4x4 matrix4x = localToWorldMatrix * Matrix4x4.Inverse(interfaceMatrix);
-		base.transform.position = matrix4x.MultiplyPoint3x4(Vector3.zero);
-		base.transform.rotation = GetFromMatrix(matrix4x);
+		Matrix4x4 matrix = stageMatrix * Matrix4x4.Inverse(interfaceMatrix);
+		base.transform.position = matrix.MultiplyPoint3x4(Vector3.zero);
+		base.transform.rotation = GetFromMatrix(matrix);
 		// Assumes uniform scale: only the length of the X axis is used.
-		base.transform.localScale = Vector3.one * matrix4x.MultiplyVector(Vector3.right).magnitude;
+		base.transform.localScale = Vector3.one * matrix.MultiplyVector(Vector3.right).magnitude;
 	}
 
 	public static Quaternion GetFromMatrix(Matrix4x4 mat)

@@ -27,10 +27,10 @@ public class StripProps : MonoBehaviour
 			int selected = seed / (i * 3 + 1) % groupData.Options.Length;
 			for (int j = 0; j < groupData.Options.Length; j++)
 			{
-				Transform transform = groupData.Options[j];
-				if (!(transform == null))
+				Transform option = groupData.Options[j];
+				if (option != null)
 				{
-					transform.gameObject.SetActive(j == selected);
+					option.gameObject.SetActive(j == selected);
 				}
 			}
 		}

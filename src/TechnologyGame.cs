@@ -148,8 +148,7 @@ public class TechnologyGame : TechGLab
         uint compass = (uint) (Singleton<Game>.Instance.Stats.GameEpoch.Ticks/TimeSpan.TicksPerSecond)%256;
 		uint interval = 1 + compass%3;
 		uint offset = compass/3;
-		int res = (int)((codeId*interval + offset) % RandomCodes.Length);
-		return res;
+		return (int)((codeId*interval + offset) % RandomCodes.Length);
 	}
 
 	public string GetCodeName(int index)
@@ -211,8 +210,7 @@ public class TechnologyGame : TechGLab
         {
             var item = Items[i];
             TechItem.LevelData.BonusSchedule.State bonus;
-            var itemData = item.GetLevelData();
-            bonus = itemData.Bonus.GetBonusData(time);
+            bonus = item.GetLevelData().Bonus.GetBonusData(time);
             if (bonus.IsActive)
             {
                 return true;

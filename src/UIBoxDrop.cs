@@ -26,8 +26,7 @@ public class UIBoxDrop : MonoBehaviour
         // about 0.62.
         float time = 0.7f * (boxSpawner.SpawnCountRand % 3) / 3f + 0.15f;
         float num3 = Mathf.Lerp(Curve1.Evaluate(num2), Curve2.Evaluate(num2), time);
-        Vector2 vector2 = IMG_Crate.rectTransform.anchorMax = new Vector2(num3, 0.5f);
-        IMG_Crate.rectTransform.anchorMin = vector2;
+        IMG_Crate.rectTransform.anchorMin = IMG_Crate.rectTransform.anchorMax = new Vector2(num3, 0.5f);
         // The crate shrinks to zero during the last 3% of the cycle.
         IMG_Crate.transform.localScale = Vector3.one * Easing.PowerIn(1f, 0f, 1.5f, Mathf.InverseLerp(EndTime, 1f, num));
     }
