@@ -71,9 +71,9 @@ public class RankLevel : MonoBehaviour
         if(!Singleton<Game>.Instance.IsLoading) { Game.AnalyticEvent("rankChoice", new Dictionary<string, object>() { {"level", level }, { "bonus", bonusId } }); }
 
         // LevelChoiceData is a struct, so it must be copied out, changed and stored back.
-        var increment = LevelChoices[level];
-        increment.BonusId = (sbyte)bonusId;
-        LevelChoices[level] = increment;
+        var choice = LevelChoices[level];
+        choice.BonusId = (sbyte)bonusId;
+        LevelChoices[level] = choice;
 
         pointTime = Time.time;
         // Bonuses feed upgrade stats, so upgrades must be recomputed after a choice.

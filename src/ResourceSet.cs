@@ -30,12 +30,12 @@ public struct ResourceSet
             return resourceId.ToString();
         }
 
-        var game = (Singleton<Scene>.Instance != null && Singleton<Scene>.Instance.Game != null ? Singleton<Scene>.Instance.Game.Resources : null);
-        if(game == null) { return "<Unknown>"; }
+        var resources = (Singleton<Scene>.Instance != null && Singleton<Scene>.Instance.Game != null ? Singleton<Scene>.Instance.Game.Resources : null);
+        if(resources == null) { return "<Unknown>"; }
         // Positive ids are one-based: id 1 maps to Resources[0].
-        if((int)resourceId - 1 >= game.Length) { return "<out of range>"; }
+        if((int)resourceId - 1 >= resources.Length) { return "<out of range>"; }
 
-        return game[(int)resourceId - 1].Name;
+        return resources[(int)resourceId - 1].Name;
     }
 
     public ResourceSet Floor()

@@ -22,8 +22,8 @@ public class SGStripGen : MonoBehaviour
     {
         // Angles are in radians; Offset and Length are in degrees.
         ang = ang + Offset * Mathf.Deg2Rad;
-        float maxang = ang + 0.2f;
-        float minang = maxang + Mathf.Deg2Rad * Length;
+        float nextAng = ang + 0.2f;
+        float endAng = nextAng + Mathf.Deg2Rad * Length;
 
         for(int i = 0; i < strips.Count; i++)
         {
@@ -35,7 +35,7 @@ public class SGStripGen : MonoBehaviour
             float b = Mathf.Repeat(a - ang, Mathf.PI * 2);
             if(b < Mathf.PI)
             {
-                maxang = Mathf.Repeat(a - ang, Mathf.PI * 2) + ang;
+                nextAng = Mathf.Repeat(a - ang, Mathf.PI * 2) + ang;
                 break;
             }
 
@@ -44,9 +44,9 @@ public class SGStripGen : MonoBehaviour
         }
 
         // Strips sit PI/6 apart, so the next placement follows the last kept strip.
-        for(int i = 0; i < strips.Count; i++) { maxang += Mathf.PI / 6f; }
+        for(int i = 0; i < strips.Count; i++) { nextAng += Mathf.PI / 6f; }
 
-        while(maxang < minang)
+        while(nextAng < endAng)
         {
             // Prefers a strip whose Exit matches the previous strip's Entry so the seams line up.
             var strip = GetRandomStrip(strips.Count > 0 ? strips[strips.Count - 1].Entry : null);
@@ -55,10 +55,10 @@ public class SGStripGen : MonoBehaviour
 
             instance.Initialise(UnityEngine.Random.Range(0, int.MaxValue));
 
-            instance.transform.localRotation = Quaternion.AngleAxis(maxang * Mathf.Rad2Deg, Vector3.right);
+            instance.transform.localRotation = Quaternion.AngleAxis(nextAng * Mathf.Rad2Deg, Vector3.right);
             strips.Add(instance);
 
-            maxang += Mathf.PI / 6f;
+            nextAng += Mathf.PI / 6f;
         }
     }
 
@@ -88,7 +88,7 @@ public class SGStripGen : MonoBehaviour
 
     public static float GetAngle(Quaternion rot)
     {
-        var diff = rot * Vector3.up;
-        return Mathf.Atan2(diff.z, diff.y);
+        var up = rot * Vector3.up;
+        return Mathf.Atan2(up.z, up.y);
     }
 }

@@ -115,9 +115,9 @@ public class SGlobe : Stage
                     float c2 = m + 1f;
                     // (1+3m)/(m²+1) - 1 is positive below m = 3 and negative beyond, so close
                     // towers repel and far ones attract weakly.
-                    float prog = (c0 / c1 - 1f) / c2 * 0.1f;
+                    float strength = (c0 / c1 - 1f) / c2 * 0.1f;
 
-                    repulse += diff / m * prog;
+                    repulse += diff / m * strength;
                 }
             }
 
@@ -225,13 +225,13 @@ public class SGlobe : Stage
     public void CreateExplosion(Vector3 position, Quaternion rotation)
     {
         // Parented to Terrain so explosions scroll with the ground.
-        var splode = UnityExt.Instantiate(ExplosionPrefab, Terrain);
-        splode.transform.position = position;
-        splode.transform.rotation = rotation;
+        var explosion = UnityExt.Instantiate(ExplosionPrefab, Terrain);
+        explosion.transform.position = position;
+        explosion.transform.rotation = rotation;
 
         explosions.Add(new MechLogic.ItemInstance()
         {
-            Transform = splode,
+            Transform = explosion,
             CreateTime = Time.time
         });
 

@@ -185,7 +185,7 @@ public class Scene : Singleton<Scene>
         }
         else
         {
-            int expectStat = 1;
+            int vSyncGoal = 1;
 
             // Update level of detail, based on performance.
             bool wantHQ = TimeQuality.GetIsHQ();
@@ -239,19 +239,19 @@ public class Scene : Singleton<Scene>
             }
 
             // 0 = no vsync when slow, 1 = every frame when high quality is wanted, 2 = idle.
-            expectStat = isSlow ? 0 : wantHQ ? 1 : 2;
-            if (expectStat == 2)
+            vSyncGoal = isSlow ? 0 : wantHQ ? 1 : 2;
+            if (vSyncGoal == 2)
             {
                 // Special case: SKIP a frame (2 means 30fps), instead of wasting it on a blurry graphics frame.
                 Thread.Sleep(16);
                 // After sleeping, vsync stays at 1, so the idle case runs at roughly half frame
                 // rate without using vsync 2.
-                expectStat = 1;
+                vSyncGoal = 1;
             }
 
-            if (QualitySettings.vSyncCount != expectStat)
+            if (QualitySettings.vSyncCount != vSyncGoal)
             {
-                QualitySettings.vSyncCount = expectStat;
+                QualitySettings.vSyncCount = vSyncGoal;
             }
         }
     }

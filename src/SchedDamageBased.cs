@@ -146,10 +146,10 @@ public class SchedDamageBased : ScheduleManager {
 
 	public void ApplyDamages(ref SimTime dt) {
 		// apply dmg up to current time
-		int towerStart; for (towerStart = 0; towerStart < this.dmgOutputs.Count && Stage.dtime > this.dmgOutputs[towerStart].Time; towerStart++) {
-			DamageOutput output = this.dmgOutputs[towerStart];
+		int outputId; for (outputId = 0; outputId < this.dmgOutputs.Count && Stage.dtime > this.dmgOutputs[outputId].Time; outputId++) {
+			DamageOutput output = this.dmgOutputs[outputId];
 			// still pending enemies, this output works
-			int laneId = this.dmgOutputs[towerStart].TowerId;
+			int laneId = this.dmgOutputs[outputId].TowerId;
 			LaneData laneData = this.towers[laneId];
 			int spawnId = this.GetTargetOffset(output.Time);
 			// A due output with no spawned enemy stays queued without paying.
@@ -157,7 +157,7 @@ public class SchedDamageBased : ScheduleManager {
 				continue;
 			// ApplyDamage removes the spawn when this hit takes its remaining HP.
 			bool kills = this.spawns[spawnId].HPRemaining <= laneData.Damage;
-			ResourceSet delta = this.ApplyDamage(spawnId, laneId, this.dmgOutputs[towerStart].Time);
+			ResourceSet delta = this.ApplyDamage(spawnId, laneId, this.dmgOutputs[outputId].Time);
 			ESlot slot = laneData.Tower.Stage.TryGetSlotForEntity(laneData.Tower);
 			if (slot != null) {
 				slot.Stats.Damage += laneData.Damage;
@@ -165,7 +165,7 @@ public class SchedDamageBased : ScheduleManager {
 			}
 			
 			dt.Deliver(delta, Stage.Game);
-			this.dmgOutputs.RemoveAt(towerStart--);
+			this.dmgOutputs.RemoveAt(outputId--);
 		}
 	}
 
@@ -223,12 +223,12 @@ public class SchedDamageBased : ScheduleManager {
 				this.spawns.Add(spawnData);
 			}
 
-			int spawnReg = spawnWalker.EnemyId;
+			int spawnId = spawnWalker.EnemyId;
 			// Records the output time of the killing shot as the enemy's planned death time.
 			if (spawnWalker.Increment(damage)) {
-				SpawnData cache = this.spawns[spawnReg];
+				SpawnData cache = this.spawns[spawnId];
 				cache.DieTime = spawnOutput.Time;
-				this.spawns[spawnReg] = cache;
+				this.spawns[spawnId] = cache;
 			}
 		}
 
@@ -401,8 +401,8 @@ public class SchedDamageBased : ScheduleManager {
 			if (!tower.IsAttacking) continue;
 			// Towers at or before the last one's index skip an attack landing exactly at the last
 			// time. This gives a stable order for ties.
-			int towerId = this.GetNextAttackId(tower, last.Time, i <= last.TowerId);
-			double time = this.GetAttackTime(tower, towerId);
+			int attackId = this.GetNextAttackId(tower, last.Time, i <= last.TowerId);
+			double time = this.GetAttackTime(tower, attackId);
 			if (earliest.TowerId == -1 || time < earliest.Time) {
 				earliest = new DamageOutput { Time = time, TowerId = i };
 			}

@@ -85,7 +85,7 @@ public class SchedIntervalBased : ScheduleManager {
 		}
 		
 		// Income is always delivered. Popups appear only for steps under 3 seconds.
-		bool canEarn = dt.DT < 3;
+		bool showIncome = dt.DT < 3;
 		for (int i = 0; i < this.towers.Count; i++) {
             ETower tower = this.towers[i].Tower;
 			if (!tower.IsAttacking) continue;
@@ -95,7 +95,7 @@ public class SchedIntervalBased : ScheduleManager {
 				ResourceSet incomePerHit = tower.Type.IncomePerShot * game.Technology.State.StandardIncomeFactor;
 				// Pays each attack that falls within the step.
 				dt.Deliver(incomePerHit * atk, Singleton<Game>.Instance);
-				if (canEarn && IsVisible) {
+				if (showIncome && IsVisible) {
 					double est;
 					Enemy target = this.GetNextEnemy(tower, (float)dt.OldTime, out est);
 					Vector3 pos = target != null ? target.transform.position : Vector3.zero;

@@ -83,9 +83,9 @@ public class ScheduleManager : MonoBehaviour{
 		float tphase = tower.ShootPhase;
 		float tintr = tower.Type.ShootInterval;
 		float[] toffs = tower.Type.ShootOffsets;
-        int output0 = this.GetAttackId(tphase, toffs, tintr, time0);
-        int output1 = this.GetAttackId(tphase, toffs, tintr, time1);
-        return output1 - output0;
+        int attack0 = this.GetAttackId(tphase, toffs, tintr, time0);
+        int attack1 = this.GetAttackId(tphase, toffs, tintr, time1);
+        return attack1 - attack0;
 	}
 
 	public double GetAttackTime(ETower tower, int attackId) {
@@ -100,10 +100,10 @@ public class ScheduleManager : MonoBehaviour{
 		i--;
 		for (;;) {
 			for (int j = 0; j < toffs.Length; j++) {
-				double toff = tphase + i * tintr + toffs[j];
+				double attackTime = tphase + i * tintr + toffs[j];
 				// Returns the first attack strictly after time. The difference of two calls
 				// therefore counts attacks in (time0, time1].
-				if (toff > time) return i*toffs.Length+j;
+				if (attackTime > time) return i*toffs.Length+j;
 			}
 			i++;
 		}

@@ -145,9 +145,9 @@ public class TechnologyGame : TechGLab
 
 	public int GetRandomCode(int codeId)
 	{
-        uint compass = (uint) (Singleton<Game>.Instance.Stats.GameEpoch.Ticks/TimeSpan.TicksPerSecond)%256;
-		uint interval = 1 + compass%3;
-		uint offset = compass/3;
+        uint seed = (uint) (Singleton<Game>.Instance.Stats.GameEpoch.Ticks/TimeSpan.TicksPerSecond)%256;
+		uint interval = 1 + seed%3;
+		uint offset = seed/3;
 		return (int)((codeId*interval + offset) % RandomCodes.Length);
 	}
 

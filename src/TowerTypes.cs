@@ -51,12 +51,12 @@ public class TowerTypes : MonoBehaviour
 	/// </summary>
 	public int GetId(TowerType type)
 	{
-		int bId = type.TowerId;
-		if(bId < BaseIndex)
+		int towerId = type.TowerId;
+		if(towerId < BaseIndex)
 		{
 			return -1;
 		}
-		if(bId >= BaseIndex + Towers.Length)
+		if(towerId >= BaseIndex + Towers.Length)
 		{
 			return -1;
 		}

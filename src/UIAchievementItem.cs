@@ -33,18 +33,18 @@ public class UIAchievementItem : MonoBehaviour, IUIItem<UIAchievementItem, Achie
     }
     public void LateUpdate()
     {
-        int legit = Item.GetCurrentLevel();
+        int level = Item.GetCurrentLevel();
 
         // Setup UI
         int unclaimed = Item.GetUnclaimed();
         // With rewards waiting, one level lower is shown so the pending star appears as a diamond
         // until claimed.
         if (unclaimed > 0)
-            legit = Mathf.Max(0, legit - 1);
+            level = Mathf.Max(0, level - 1);
         AchievementManager man = Game.Instance.Achievements;
         DynamicText.SetDynamic("Name", Item.Title);
         // The index is clamped to the last value once every level is reached.
-        DynamicText.SetDynamic("Description", Item.GetDescription(Mathf.Min(Item.Values.Length - 1, legit)));
+        DynamicText.SetDynamic("Description", Item.GetDescription(Mathf.Min(Item.Values.Length - 1, level)));
         DynamicText.SetDynamic("Percent", (100 * Item.Progress).ToString("0") + "%");
         DynamicText.Push();
         var ebt = Item.LargeIdentity;
@@ -60,11 +60,11 @@ public class UIAchievementItem : MonoBehaviour, IUIItem<UIAchievementItem, Achie
         {
             Image star = stars[i];
             // After a claim, stars are transparent for 1 second and fade in by 1.5 seconds.
-            star.color = (legit > i ? StarFilled : StarEmpty).SetA(Mathf.InverseLerp(1, 1.5f, TimeSinceClaim));
+            star.color = (level > i ? StarFilled : StarEmpty).SetA(Mathf.InverseLerp(1, 1.5f, TimeSinceClaim));
         }
 
         // Bar
-        SLD_StarProg.value = Item.IsComplete ? 1f : Item.Progress - legit;
+        SLD_StarProg.value = Item.IsComplete ? 1f : Item.Progress - level;
         // It is hidden while rewards wait and for a second after claiming.
         SLD_StarProg.gameObject.SetActive(unclaimed <= 0 && TimeSinceClaim > 1f);
 

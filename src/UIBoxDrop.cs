@@ -20,15 +20,15 @@ public class UIBoxDrop : MonoBehaviour
         BoxSpawner boxSpawner = earth.Stages[0].BoxSpawner;
         // The progress is shifted by about 0.024 and wrapped, so the cycle is offset slightly from
         // the spawn moment.
-        float num = Mathf.Repeat(Mathf.Clamp01(boxSpawner.TimeSinceSpawn / boxSpawner.Interval) - 0.023999978f, 1f);
-        float num2 = Mathf.InverseLerp(0f, EndTime, num);
+        float cycle = Mathf.Repeat(Mathf.Clamp01(boxSpawner.TimeSinceSpawn / boxSpawner.Interval) - 0.023999978f, 1f);
+        float travel = Mathf.InverseLerp(0f, EndTime, cycle);
         // SpawnCountRand % 3 picks one of three blends between the curves: 0.15, about 0.38 or
         // about 0.62.
-        float time = 0.7f * (boxSpawner.SpawnCountRand % 3) / 3f + 0.15f;
-        float num3 = Mathf.Lerp(Curve1.Evaluate(num2), Curve2.Evaluate(num2), time);
-        IMG_Crate.rectTransform.anchorMin = IMG_Crate.rectTransform.anchorMax = new Vector2(num3, 0.5f);
+        float blend = 0.7f * (boxSpawner.SpawnCountRand % 3) / 3f + 0.15f;
+        float anchorX = Mathf.Lerp(Curve1.Evaluate(travel), Curve2.Evaluate(travel), blend);
+        IMG_Crate.rectTransform.anchorMin = IMG_Crate.rectTransform.anchorMax = new Vector2(anchorX, 0.5f);
         // The crate shrinks to zero during the last 3% of the cycle.
-        IMG_Crate.transform.localScale = Vector3.one * Easing.PowerIn(1f, 0f, 1.5f, Mathf.InverseLerp(EndTime, 1f, num));
+        IMG_Crate.transform.localScale = Vector3.one * Easing.PowerIn(1f, 0f, 1.5f, Mathf.InverseLerp(EndTime, 1f, cycle));
     }
 
     public void SetActive(bool enable)

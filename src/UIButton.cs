@@ -75,29 +75,29 @@ public class UIButton : MonoBehaviour
     {
         Available = available;
         Affordable = affordable;
-        bool flag = false;
+        bool anyEnabled = false;
         for (int i = 0; i < Items.Length; i++)
         {
             ItemStates itemStates = Items[i];
             ItemStates.ButtonState buttonState = ((!available) ? itemStates.Unavailable : (affordable ? itemStates.Affordable : itemStates.Unaffordable));
-            bool flag2 = true;
+            bool targetEnabled = true;
             if ((itemStates.state & 1) != 0)
             {
                 ((Image)itemStates.Target).sprite = buttonState.Sprite;
-                flag2 &= buttonState.Sprite != null;
+                targetEnabled &= buttonState.Sprite != null;
             }
             if ((itemStates.state & 2) != 0)
             {
                 itemStates.Target.color = buttonState.Color;
-                flag2 &= buttonState.Color != Color.clear;
+                targetEnabled &= buttonState.Color != Color.clear;
             }
-            itemStates.Target.enabled = flag2;
-            flag |= flag2;
+            itemStates.Target.enabled = targetEnabled;
+            anyEnabled |= targetEnabled;
         }
         if (DisableGO)
         {
             // With DisableGO, the whole button hides when no target is left enabled.
-            base.gameObject.SetActive(flag);
+            base.gameObject.SetActive(anyEnabled);
         }
     }
 }

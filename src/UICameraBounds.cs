@@ -29,18 +29,18 @@ public class UICameraBounds : LayoutGroup{
 
         RectTransform trans = (RectTransform)this.transform;
 
-        Rect rt = trans.rect;
+        Rect rect = trans.rect;
         Vector2 offsetMin = trans.offsetMin;
         Vector2 offsetMax = trans.offsetMax;
 
         // Removes the current insets so the aspect is measured on the full, uncut width.
-        rt.x -= offsetMin.x;
-        rt.width -= offsetMax.x - offsetMin.x;
+        rect.x -= offsetMin.x;
+        rect.width -= offsetMax.x - offsetMin.x;
 
-        float aspect = rt.width/rt.height;
+        float aspect = rect.width/rect.height;
 
         // Half the excess width per side, e.g. height 1000, aspect 2.0, MaxAspect 1.5 gives 250.
-        float cutoffX = rt.height * Mathf.Max(0, aspect - MaxAspect)/2;
+        float cutoffX = rect.height * Mathf.Max(0, aspect - MaxAspect)/2;
 
         float width = trans.rect.width;
         if (cutoffX != offsetMin.x){

@@ -14,7 +14,7 @@ public class UIChance : MonoBehaviour
     /// These arrays are indexed by upgrade mode: the level at which a mode opens, its base cost and
     /// its cost per level past that.
     /// </summary>
-    static int[] LevelCosts = { 0, 1, 2 };
+    static int[] OpenLevels = { 0, 1, 2 };
     static int[] BaseCosts = { -6, 1, 1 };
     static int[] IncCosts = { 8, 1, 0 };
     static float[] Chances = { 1f, 0.8f, 0.6f };
@@ -76,7 +76,7 @@ public class UIChance : MonoBehaviour
     {
         if (level == -1)
             level = GetLevel();
-        level = level - LevelCosts[mode];
+        level = level - OpenLevels[mode];
         if (level < 0)
             return 0;
         return Mathf.Max(1, BaseCosts[mode] + IncCosts[mode] * level);
