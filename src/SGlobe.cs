@@ -89,7 +89,7 @@ public class SGlobe : Stage
 
             // Per-tower phase and speed give each tower its own sideways sway.
             repulse.x += Mathf.Sin(Time.time * (i / 10f + 1f) - i * 1.9f) * 0.05f;
-            repulse += Vector3.Scale(new Vector3(0.2f, 0f, 0f), GetSplosionForceAt(a.transform.position));
+            repulse += Vector3.Scale(new Vector3(0.2f, 0f, 0f), GetExplosionForceAt(a.transform.position));
 
             for(int j = 0; j < Towers.Count; j++)
             {
@@ -202,7 +202,7 @@ public class SGlobe : Stage
         }
     }
 
-    public Vector3 GetSplosionForceAt(Vector3 position, float range = 2f)
+    public Vector3 GetExplosionForceAt(Vector3 position, float range = 2f)
     {
         Vector3 result = Vector3.zero;
 

@@ -28,7 +28,7 @@ public class UICModeBtn : MonoBehaviour
 		Visible = true;
 		visibleTime = -100f;
 	}
-	public void SetVisble(bool visible, bool animate = true)
+	public void SetVisible(bool visible, bool animate = true)
 	{
 		if (Visible != visible)
 		{
