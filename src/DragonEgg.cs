@@ -74,16 +74,16 @@ public class DragonEgg : MonoBehaviour
             // fakeTime is the stage number minus the remaining fraction of the entry clip, e.g.
             // stage 1 halfway through entry gives 0.5.
             float fakeTime = StageId;
-            var limit = Stages[StageId];
+            var stageNames = Stages[StageId];
 
             var ai0 = Animator.GetCurrentAnimatorStateInfo(0);
             var ai1 = Animator.GetNextAnimatorStateInfo(0);
 
-            if (ai0.IsName(limit.Entry))
+            if (ai0.IsName(stageNames.Entry))
             {
                 fakeTime += ai0.normalizedTime - 1;
             }
-            else if (ai1.IsName(limit.Entry))
+            else if (ai1.IsName(stageNames.Entry))
             {
                 fakeTime += ai1.normalizedTime - 1;
             }
@@ -101,14 +101,14 @@ public class DragonEgg : MonoBehaviour
                 LightBlast[i].SetActive(fakeTime > 1.7f && fakeTime < 2.0);
             }
 
-            if (ai0.IsName(limit.Idle))
+            if (ai0.IsName(stageNames.Idle))
             {
                 // An idle variant fires with a probability of about once per second independent of
                 // frame rate.
                 if (Random.value < Time.deltaTime)
                 {
-                    if (limit.IdleClips.Length > 0) {
-                        Animator.CrossFade(limit.IdleClips.SelectRandom(), 0.1f);
+                    if (stageNames.IdleClips.Length > 0) {
+                        Animator.CrossFade(stageNames.IdleClips.SelectRandom(), 0.1f);
                     }
                 }
             }

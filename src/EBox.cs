@@ -60,17 +60,17 @@ public class EBox : Entity
 		// The opening mesh is shown while opening and also for the first two thirds of a second
 		// after spawn, so the animated mesh can play the spawn-in before the static mesh takes
 		// over.
-		bool op = TimeSinceOpen >= 0.0f || TimeSinceSpawn < 2f/3f;
+		bool showDynamic = TimeSinceOpen >= 0.0f || TimeSinceSpawn < 2f/3f;
 		// Swap meshes only on a change of state; DS_None forces the first call to pick one.
-		if (dynState == -1 || (dynState == DS_Dynamic) != op) {
+		if (dynState == DS_None || (dynState == DS_Dynamic) != showDynamic) {
 
-			StaticMesh.gameObject.SetActive(!op);
-			DynamicMesh.gameObject.SetActive(op);
-			dynState = op ? DS_Dynamic : DS_Static;
+			StaticMesh.gameObject.SetActive(!showDynamic);
+			DynamicMesh.gameObject.SetActive(showDynamic);
+			dynState = showDynamic ? DS_Dynamic : DS_Static;
 
-			if (op) {
-				var sld = (SSlotted)Container;
-				var slot = sld.GetSlotForEntity(this);
+			if (showDynamic) {
+				var slotted = (SSlotted)Container;
+				var slot = slotted.GetSlotForEntity(this);
 				if (slot != null) {
 					DoorMaterial.color = slot.TintColor;
 				}
@@ -121,7 +121,7 @@ public class EBox : Entity
 			return false;
 		}
 
-		Singleton<Scene>.Instance.TimeQuality.Require(4.8f, 0f);
+		Singleton<Scene>.Instance.TimeQuality.Require(Scene.TQ_BoxOpen, 0f);
 		if (this.isActiveAndEnabled) {
 			AudioSourceRandomizerExt.PlayOrNull(this.Sound_Open);
 		}

@@ -62,9 +62,9 @@ public class ECastle : Entity
 			// zero the label still shows the previous level, then it pops from 1.3 back to 1 scale
 			// over the next second.
 			float scaleTime = stage.IsAnimationWaiting ? Container.TimeSinceActivation - 1.5f : 1000f;
-			var tfve = TXT_Level.transform;
+			var labelTransform = TXT_Level.transform;
 			TXT_Level.text = (Level + (scaleTime < 0 ? -1 : 0)).ToString();
-			tfve.localScale = Vector3.one * (scaleTime > 1f ? 1f : Easing.PowerOut(1f, Easing.PowerInOut(1.3f, 1f, 2f, Mathf.InverseLerp(0f, 1f, scaleTime)), 2f, Mathf.InverseLerp(-0.05f, 0.1f, scaleTime)));
+			labelTransform.localScale = Vector3.one * (scaleTime > 1f ? 1f : Easing.PowerOut(1f, Easing.PowerInOut(1.3f, 1f, 2f, Mathf.InverseLerp(0f, 1f, scaleTime)), 2f, Mathf.InverseLerp(-0.05f, 0.1f, scaleTime)));
 		}
 
 		// Normalised over 25 seconds since activation for the bob-in offset; a 5 second sine bob
@@ -81,24 +81,23 @@ public class ECastle : Entity
 			* Quaternion.AngleAxis(RotationMagnitude.y * Mathf.Sin(t * RotationRate.y), Vector3.up) * Quaternion.AngleAxis(RotationMagnitude.x * Mathf.Sin(t * RotationRate.x), Vector3.right);
 		
 		if (Animator != null) {
-			var stg = (SCastle)Container;
 			var entry = Animator.GetCurrentAnimatorStateInfo(0);
 			var clipInfo = Animator.GetCurrentAnimatorClipInfo(0);
-			var bigest = clipInfo[0].clip;
+			var clip = clipInfo[0].clip;
 			// Each level owns a 3 second segment of the clip: level 2 plays from 3s to just under
 			// 6s, expressed as normalised time.
-			float from = 3 * (level - 1) / bigest.length;
-			float to = 3 * level / bigest.length - (1f/60f);
+			float from = 3 * (level - 1) / clip.length;
+			float to = 3 * level / clip.length - (1f/60f);
 
 			// With no upgrade pending the animator just holds the end of the current level's
 			// segment.
-			if (!(stg.IsAnimationWaiting)) {
+			if (!(stage.IsAnimationWaiting)) {
 				from = to;
 			}
 
 			// For the first second after activation the animation is held at the start of the
 			// segment.
-			if (stg.TimeSinceActivation < 1f) {
+			if (stage.TimeSinceActivation < 1f) {
 				to = from;
 			}
 

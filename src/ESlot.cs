@@ -87,12 +87,12 @@ public class ESlot : Entity
 			// notification.
 			if (this.TimeSinceBound >= 0.5f) {
 				this.requireZoom = false;
-				var solidStage = Container as SSlotted;
+				var slottedStage = Container as SSlotted;
 
 				var dir = (transform.position - Scene.Instance.CameraManager.MainCamera.transform.position).normalized;
 
 				Scene.Instance.CameraManager.Shake(0.02f, 0.2f, -0.1f * dir);
-				solidStage.NotifyTowerSlam(this);
+				slottedStage.NotifyTowerSlam(this);
 			}
 		}
 
@@ -102,10 +102,10 @@ public class ESlot : Entity
 		} else {
 			// Scale grows from 0.1 over 0.2s, then wobbles with height inverse to width so the
 			// volume looks preserved.
-			float minness = Easing.PowerInOut(0.1f, 1f, 3f, Mathf.InverseLerp(0f, 0.2f, TimeSinceActivation));
-			float fooness = Easing.BubbleEase(0.5f, 1f, 1, 5, Mathf.InverseLerp(0.2f, 1f, TimeSinceActivation));
-			float cisconess = 1f / fooness;
-			transform.localScale = minness * new Vector3(fooness, cisconess, fooness);
+			float popScale = Easing.PowerInOut(0.1f, 1f, 3f, Mathf.InverseLerp(0f, 0.2f, TimeSinceActivation));
+			float widthScale = Easing.BubbleEase(0.5f, 1f, 1, 5, Mathf.InverseLerp(0.2f, 1f, TimeSinceActivation));
+			float heightScale = 1f / widthScale;
+			transform.localScale = popScale * new Vector3(widthScale, heightScale, widthScale);
 		}
 	}
 
