@@ -89,15 +89,15 @@ public class DLG_ActionBox : DLG_MessageBox
         }
     }
 
-    public static void ShowAction(MonoBehaviour Target)
+    public static void ShowAction(MonoBehaviour target)
     {
         Game game = Singleton<Scene>.Instance.Game;
         UIGame gameUI = game.GameUI;
         UIWorld worldUI = gameUI.WorldUI;
 
-        if (Target is TechItem)
+        if (target is TechItem)
         {
-            TechItem techItem = (TechItem)Target;
+            TechItem techItem = (TechItem)target;
 
             if (!gameUI.IsActive)
                 gameUI.NavigateToSelf();
@@ -126,10 +126,10 @@ public class DLG_ActionBox : DLG_MessageBox
                 Debug.LogError("Unable to find item " + techItem);
             }
         }
-        else if (Target is UIPage)
+        else if (target is UIPage)
         {
             List<UIPage> sequence = new List<UIPage>();
-            sequence.Add((UIPage)Target);
+            sequence.Add((UIPage)target);
             // Collects the page and every UIPage ancestor, innermost first.
             for (Transform trans = sequence[0].transform.parent; trans != null; trans = trans.parent)
             {
@@ -146,7 +146,7 @@ public class DLG_ActionBox : DLG_MessageBox
         }
         else
         {
-            Debug.LogError("Unable to perform action " + Target);
+            Debug.LogError("Unable to perform action " + target);
         }
     }
 

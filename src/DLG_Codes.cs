@@ -37,29 +37,29 @@ public class DLG_Codes : DialogBox
                 CodeItems[i] = ItemPrefab.Instantiate(transform, true, true); 
 
                 // Set pos
-                int unitsPerRow = 2;
+                int slotStep = 2;
                 // Stepping by 2 modulo 5 gives slots 0,2,4,1,3 for i=0..4; slots 0 to 2 form a top
                 // row of three and slots 3 and 4 a lower row of two.
-                int codeListI = i * unitsPerRow % CodeItems.Length;
-                int row = (int)(codeListI / 3);
-                int column = codeListI % 3;
+                int slot = i * slotStep % CodeItems.Length;
+                int row = slot / 3;
+                int column = slot % 3;
                 int itemsInRow = row == 0 ? 3 : 2;
                 CodeItems[i].transform.localPosition = new Vector3(
-                    -340f * ((float)column - ((float)itemsInRow - 1) / 2),
+                    -340f * (column - ((float)itemsInRow - 1) / 2),
                     row == 0 ? 140 : -300,
                     0f);
             }
         }
         // Shuffle code names around
-        List<int> codeNum = new List<int>();
+        List<int> codes = new List<int>();
         for (int i=0;i<maxCodes;i++)
         {
-            codeNum.Add(technology.GetRandomCode(i));
+            codes.Add(technology.GetRandomCode(i));
         }
         for (int i = 0; i < CodeItems.Length; i++)
         {
             // Item i shows the i-th drawn code; items beyond the drawn codes get an empty name.
-            CodeItems[i].Initialise(i < codeNum.Count ? technology.GetCodeName(codeNum[i]) : string.Empty);
+            CodeItems[i].Initialise(i < codes.Count ? technology.GetCodeName(codes[i]) : string.Empty);
         }
 
         base.Activate();

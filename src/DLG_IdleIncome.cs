@@ -90,11 +90,10 @@ public class DLG_IdleIncome : DLG_MessageBox
             Button button = isDoubled ? BTN_Double : BTN_Claim; // Target will be the button
             if (button != null)
             {
-                RectTransform bt = (RectTransform)button.transform;
                 // Deliver scrap
                 Game.Deliver(new Game.ResourceDelivery(
                     new ResourceSet(Currency.Standard, scrapModif.Amount), 1f, 0.5f)
-                    .SetSource(bt).SetSourceRadius(1f)
+                    .SetSource(button.transform).SetSourceRadius(1f)
                     .SetSound(Sound_Collect), false);
             }
 
@@ -178,8 +177,7 @@ public class DLG_IdleIncome : DLG_MessageBox
         // Only checks for a ready ad until one is found, and only when there is scrap to double.
         if (doubleTime == -1f && scrapAmount.Amount > 0f)
         {
-            bool adAvailable = Singleton<Scene>.Instance.AdvertManager.RewardReady;
-            if (adAvailable)
+            if (Singleton<Scene>.Instance.AdvertManager.RewardReady)
             {
                 doubleTime = Time.time;
             }
@@ -214,7 +212,7 @@ public class DLG_IdleIncome : DLG_MessageBox
         {
             int orderVariance2 = orderVariance - 1;
 
-            float incTime12 = maxOrder * Mathf.InverseLerp(1f, 0.4f, incTime) % 1f;
+            float orderFraction = maxOrder * Mathf.InverseLerp(1f, 0.4f, incTime) % 1f;
 
             // Subtracts the rolling low digits, at least a tenth of that power, so the shown value
             // climbs towards the real amount.
@@ -226,7 +224,7 @@ public class DLG_IdleIncome : DLG_MessageBox
                  scrapDisplayMax % Mathf.Pow(10f, orderVariance2),
                  Mathf.Pow(10f, orderVariance2) / 10);
 
-            scrapDisplayMax -= Mathf.Lerp(orderValue2, orderValue, incTime12);
+            scrapDisplayMax -= Mathf.Lerp(orderValue2, orderValue, orderFraction);
         }
 
         // Final easing
@@ -252,13 +250,13 @@ public class DLG_IdleIncome : DLG_MessageBox
 
         // During close the chosen button's glow grows to triple scale and fades over 0.1 to 0.8
         // seconds, while the other fades in the first 0.1.
-        float deactiveCrossTime = IsActive ? 0f : Mathf.InverseLerp(0.1f, 0.8f, TimeSinceDeactivation);
+        float deactivationCrossTime = IsActive ? 0f : Mathf.InverseLerp(0.1f, 0.8f, TimeSinceDeactivation);
         float transitionTime = IsActive ? 0f : Mathf.InverseLerp(0f, 0.1f, TimeSinceDeactivation);
 
-        glowIdleAmount = Mathf.Lerp(glowIdleAmount, isDoubled ? 0f : 1f-deactiveCrossTime, transitionTime);
-        glowDoubledAmount = Mathf.Lerp(glowDoubledAmount, isDoubled ? 1f-deactiveCrossTime : 0f, transitionTime);
+        glowIdleAmount = Mathf.Lerp(glowIdleAmount, isDoubled ? 0f : 1f-deactivationCrossTime, transitionTime);
+        glowDoubledAmount = Mathf.Lerp(glowDoubledAmount, isDoubled ? 1f-deactivationCrossTime : 0f, transitionTime);
 
-        float finalScale = Easing.PowerOut(1f, 3f, 2f, deactiveCrossTime);
+        float finalScale = Easing.PowerOut(1f, 3f, 2f, deactivationCrossTime);
 
         // Set values
         SetAScale(IMG_ClaimGlow, glowIdleAmount, isDoubled ? 1f : finalScale);
@@ -277,7 +275,7 @@ public class DLG_IdleIncome : DLG_MessageBox
     public override void UpdateAnimation()
     {
         // Claim layouts wait an extra 0.4 seconds before sliding away.
-        float fakeTime = IsClaim ? 0.4f : 0f;
+        float closeDelay = IsClaim ? 0.4f : 0f;
 
         RectTransform rt = (RectTransform)transform;
         Vector2 pivot = rt.pivot;
@@ -287,13 +285,13 @@ public class DLG_IdleIncome : DLG_MessageBox
                  0f,
                     2f,
                     3f,
-                    Mathf2.Unlerp(0f, 0.4f, TimeSinceDeactivation-fakeTime)
+                    Mathf2.Unlerp(0f, 0.4f, TimeSinceDeactivation-closeDelay)
                 ));
 
         rt.pivot = pivot;
 
         // Disable if not active and after anim finish
-        if (!IsActive && TimeSinceDeactivation > 0.4f+fakeTime)
+        if (!IsActive && TimeSinceDeactivation > 0.4f+closeDelay)
         {
             Disable();
         }
@@ -326,8 +324,7 @@ public class DLG_IdleIncome : DLG_MessageBox
             if (!result)
                 return;
             ResourceSet scrapAmount = simTime.DeferredIncomeStd;
-            ResourceSet scrapPlus = scrapAmount;
-            Game.Deliver(scrapPlus, true);
+            Game.Deliver(scrapAmount, true);
         });
     }
 

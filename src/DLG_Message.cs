@@ -36,9 +36,9 @@ public class DLG_Message : DialogBox
     {
         // The callback is cleared before being invoked so a re-entrant close or a new message from
         // inside it cannot run it again.
-        Action simpleAction = OnClose;
+        Action callback = OnClose;
         OnClose = null;
-        if (simpleAction != null)
-            simpleAction.Invoke();
+        if (callback != null)
+            callback.Invoke();
     }
 }

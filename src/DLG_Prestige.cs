@@ -60,8 +60,7 @@ public class DLG_Prestige : DLG_MessageBox
     public void Accept ()
     {
         Hide();
-        Game game = Singleton<Game>.Instance;
         // Hides first, then opens the prestige overlay, which does the actual prestige.
-        game.Action.Overlay_Prestige.AttemptNavigateToSelf();
+        Singleton<Game>.Instance.Action.Overlay_Prestige.AttemptNavigateToSelf();
     }
 }

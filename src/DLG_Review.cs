@@ -22,7 +22,7 @@ public class DLG_Review : DLG_Confirm
     {
         // The container animation waits 0.5 seconds after opening; while closing it starts at
         // once.
-        float mergedFactTime = IsActive ? TimeSinceActivation - 0.5f : TimeSinceDeactivation;
+        float containerTime = IsActive ? TimeSinceActivation - 0.5f : TimeSinceDeactivation;
 
         RectTransform rt = IMG_Ranger.rectTransform;
 
@@ -41,15 +41,15 @@ public class DLG_Review : DLG_Confirm
 
             Easing.PowerInOut(Easing.PowerOut(
                 0f, 1f, 12f,
-                Mathf2.Unlerp(0f, 0.3f, mergedFactTime)) + Easing.PowerOut(
+                Mathf2.Unlerp(0f, 0.3f, containerTime)) + Easing.PowerOut(
                 0f, 0.05f, 2f,
-                Mathf2.Unlerp(0f, 0.3f, mergedFactTime)),
+                Mathf2.Unlerp(0f, 0.3f, containerTime)),
                 1f, 2f,
-                Mathf2.Unlerp(0.3f, 0.65f, mergedFactTime)) :
+                Mathf2.Unlerp(0.3f, 0.65f, containerTime)) :
 
             Easing.PowerIn(
                 1f, 0f, 3f,
-                Mathf2.Unlerp(0f, 0.25f, mergedFactTime)));
+                Mathf2.Unlerp(0f, 0.25f, containerTime)));
 
 
         // Disable if not active and after anim finish

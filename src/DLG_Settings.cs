@@ -147,12 +147,12 @@ public class DLG_Settings : DialogBox
     }
     public void CloudSave_Click()
     {
-        var person = Scene.Instance.Persistence;
-        if (person.CloudSave.AllowSave)
+        var persistence = Scene.Instance.Persistence;
+        if (persistence.CloudSave.AllowSave)
         {
             // Cloud saving is disallowed before ForkLocal runs.
-            person.DisallowCloud("User selection.");
-            person.ForkLocal();
+            persistence.DisallowCloud("User selection.");
+            persistence.ForkLocal();
         }
         else
         {
@@ -161,7 +161,7 @@ public class DLG_Settings : DialogBox
             if (!GPGames._IsLoggedIn)
                 GPGames.Instance.Login();
             else
-                person.TryLoadCloud(Game.Instance, true);
+                persistence.TryLoadCloud(Game.Instance, true);
         }
         NotifyTapItem(4);
     }

@@ -22,8 +22,7 @@ public class DLG_TechItem : DialogBox
     }
     public override void Deactivate()
     {
-        var cm = Scene.Instance.CameraManager;
-		cm.EndModification(ref camModifier, 0.3f);
+		Scene.Instance.CameraManager.EndModification(ref camModifier, 0.3f);
         base.Deactivate();
     }
     public void InitialiseAndShow(TechItem item)
@@ -44,14 +43,14 @@ public class DLG_TechItem : DialogBox
             upgrade = Item.Default.Upgrade;
         // EffectT uses the whole current technology state. EffectI applies only this item to the
         // identity state.
-        Upgrade.UpgradeMeta metaC = upgrade.GetMeta(Game.Instance.Technology.State);
-        Upgrade.UpgradeMeta metaN = upgrade.GetMeta(Item.Apply(Upgrade.StateData.Identity, 1000000));
+        Upgrade.UpgradeMeta metaTotal = upgrade.GetMeta(Game.Instance.Technology.State);
+        Upgrade.UpgradeMeta metaItem = upgrade.GetMeta(Item.Apply(Upgrade.StateData.Identity, 1000000));
         DynamicText.SetDynamic("Name", data.Name);
         DynamicText.SetDynamic("Desc", data.Description);
         DynamicText.SetDynamic("BuyCount", Item.PurchaseCount);
         DynamicText.SetDynamic("Level", UIGame.StringifyValue(Item.CurrentLevel, false));
-        DynamicText.SetDynamic("EffectI", UITechItem.FormatField(metaN.Field, metaN.CurrentValue));
-        DynamicText.SetDynamic("EffectT", UITechItem.FormatField(metaC.Field, metaC.CurrentValue));
+        DynamicText.SetDynamic("EffectI", UITechItem.FormatField(metaItem.Field, metaItem.CurrentValue));
+        DynamicText.SetDynamic("EffectT", UITechItem.FormatField(metaTotal.Field, metaTotal.CurrentValue));
         DynamicText.Push();
     }
 }

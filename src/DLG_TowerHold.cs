@@ -34,8 +34,7 @@ public class DLG_TowerHold : DialogBox
     }
     public override void Deactivate()
     {
-        var cm = Scene.Instance.CameraManager;
-        cm.EndModification(ref camModifier, 0.3f);
+        Scene.Instance.CameraManager.EndModification(ref camModifier, 0.3f);
         base.Deactivate();
     }
     public void InitialiseAndShow(TowerType type, ETower instance = null)
