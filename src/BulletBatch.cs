@@ -90,7 +90,7 @@ public class BulletBatch : MonoBehaviour
 
     public void LateUpdate()
     {
-        bool p = true;
+        bool playEffects = true;
 
         int expireC = 0;
         // Items are appended in time order, so the scan stops at the first one still in flight.
@@ -101,13 +101,13 @@ public class BulletBatch : MonoBehaviour
                 break;
         }
 
-        // invalidC counts items whose impact effects already fired, so each impact triggers once.
-        while (invalidC < expireC)
+        // impactedC counts items whose impact effects already fired, so each impact triggers once.
+        while (impactedC < expireC)
         {
-            Instance item = items[invalidC];
+            Instance item = items[impactedC];
             Vector3 target = GetTargetPosition(item.Target);
             Vector3 collide = GetItemPosition(item, item.Duration, target);
-            bool play = p;
+            bool play = playEffects;
 
             if (BloodSplats != null)
             {
@@ -137,10 +137,10 @@ public class BulletBatch : MonoBehaviour
             if (TargetMech != null)
                 TargetMech.NotifyHit();
 
-            invalidC++;
+            impactedC++;
         }
 
-        if (invalidC > 0)
+        if (impactedC > 0)
         {
             int removeC = 0;
             for (; removeC < items.Count; removeC++)
@@ -154,8 +154,8 @@ public class BulletBatch : MonoBehaviour
             if (removeC > 0)
                 items.RemoveRange(0, removeC);
 
-            // Keeps invalidC counting only impacted items that are still in the list.
-            invalidC -= removeC;
+            // Keeps impactedC counting only impacted items that are still in the list.
+            impactedC -= removeC;
         }
 
         dirty = true;
@@ -182,10 +182,10 @@ public class BulletBatch : MonoBehaviour
         particles.Play();
     }
 
-    private int invalidC;
+    private int impactedC;
 
     private Vector3[] vertices;
-    private Vector2[] vuvs;
+    private Vector2[] uvs;
     private static int[] _quadInds = new int[]
     {
         0, 2, 1,
@@ -195,7 +195,7 @@ public class BulletBatch : MonoBehaviour
 
     private int oldItemC;
 
-    private static Vector3[] tmpArray1;
+    private static Vector3[] pathPoints;
     private static Vector3[] tmpArray2;
     public bool UpdateMesh()
     {
@@ -207,9 +207,9 @@ public class BulletBatch : MonoBehaviour
         }
 
         // Stretching quads:
-        if (tmpArray1 == null || tmpArray1.Length < Segments)
+        if (pathPoints == null || pathPoints.Length < Segments)
         {
-            tmpArray1 = new Vector3[Segments];
+            pathPoints = new Vector3[Segments];
         }
         if (tmpArray2 == null || tmpArray2.Length < Segments)
         {
@@ -219,13 +219,13 @@ public class BulletBatch : MonoBehaviour
         // item has Segments pairs of vertices.
         if (vertices == null || vertices.Length < items.Count * (Segments * 2))
         {
-            int cc = items.Count + 10;
+            int capacity = items.Count + 10;
 
-            vertices = new Vector3[cc * (Segments * 2)];
-            vuvs = new Vector2[cc * (Segments * 2)];
-            indices = new int[cc * _quadInds.Length * (Segments - 1)];
+            vertices = new Vector3[capacity * (Segments * 2)];
+            uvs = new Vector2[capacity * (Segments * 2)];
+            indices = new int[capacity * _quadInds.Length * (Segments - 1)];
             oldItemC = 0;
-            for (int i = 0; i < cc; i++)
+            for (int i = 0; i < capacity; i++)
             {
                 int ind = i * (Segments * 2);
                 for (int s = 0; s < Segments; s++)
@@ -233,7 +233,7 @@ public class BulletBatch : MonoBehaviour
                     for (int y = 0; y < 2; y++)
                     {
                         // U runs 0 to 1 along the streak, V selects the two edges.
-                        vuvs[ind + s * 2 + y] = new Vector2(s / (float)(Segments-1), y);
+                        uvs[ind + s * 2 + y] = new Vector2(s / (float)(Segments-1), y);
                     }
                 }
             }
@@ -289,12 +289,12 @@ public class BulletBatch : MonoBehaviour
             {
                 // Samples the path from PreStretchFactor before to PostStretchFactor after the
                 // current time, stretching the quad along the motion.
-                tmpArray1[s] = GetItemPosition(item, Mathf.Lerp(startDt, endDt, s / (float)(Segments - 1)), target);
+                pathPoints[s] = GetItemPosition(item, Mathf.Lerp(startDt, endDt, s / (float)(Segments - 1)), target);
             }
             for (int s = 0; s < Segments; s++)
             {
-                Vector3 basis1 = tmpArray1[Mathf.Max(s - 1, 0)];
-                Vector3 basis2 = tmpArray1[Mathf.Min(s + 1, Segments - 1)];
+                Vector3 basis1 = pathPoints[Mathf.Max(s - 1, 0)];
+                Vector3 basis2 = pathPoints[Mathf.Min(s + 1, Segments - 1)];
 
                 // Widens perpendicular to both the path and the view direction, so the streak
                 // faces the camera.
@@ -303,7 +303,7 @@ public class BulletBatch : MonoBehaviour
                 for (int y = 0; y < 2; y++)
                 {
                     int vertInd = ind + s * 2 + y;
-                    vertices[vertInd] = tmpArray1[s] + axisZ * ((0.5f - y) * item.Size);
+                    vertices[vertInd] = pathPoints[s] + axisZ * ((0.5f - y) * item.Size);
                 }
             }
         }
@@ -320,7 +320,7 @@ public class BulletBatch : MonoBehaviour
         {
             mesh.Clear();
             mesh.vertices = vertices;
-            mesh.uv = vuvs;
+            mesh.uv = uvs;
             mesh.triangles = indices;
             // Fixed large bounds keep the dynamic mesh from being culled by stale bounds.
             mesh.bounds = new Bounds(Vector3.zero, Vector3.one * 100);
@@ -335,12 +335,12 @@ public class BulletBatch : MonoBehaviour
         return true;
     }
 
-    public Vector3 GetItemPosition(Instance item, float dst, Vector3 target)
+    public Vector3 GetItemPosition(Instance item, float elapsed, Vector3 target)
     {
-        float ratio = Mathf.Clamp01(dst / item.Duration);
+        float ratio = Mathf.Clamp01(elapsed / item.Duration);
         // Blends the straight launch path into the line toward the target; the square root pulls
         // toward the target early, so at ratio 0.25 the target-line weight is already 0.5.
-        return Vector3.Lerp(item.Position + item.Direction * Mathf.Clamp(dst, 0, item.Duration), Vector3.Lerp(item.Position, target, ratio), Mathf.Sqrt(ratio));
+        return Vector3.Lerp(item.Position + item.Direction * Mathf.Clamp(elapsed, 0, item.Duration), Vector3.Lerp(item.Position, target, ratio), Mathf.Sqrt(ratio));
     }
 
     public struct Instance

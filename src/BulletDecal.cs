@@ -55,7 +55,7 @@ public class BulletDecal : MonoBehaviour
 
     private Vector3[] vertices;
     private Color[] colors;
-    private Vector2[] vuvs;
+    private Vector2[] uvs;
     private static int[] _quadInds = new int[]
     {
         0, 2, 1,
@@ -70,21 +70,21 @@ public class BulletDecal : MonoBehaviour
         if (vertices == null || vertices.Length < items.Count * 4)
         {
             // At least ten slots, with ten spare beyond the current count.
-            int cc = Mathf.Max(10, items.Count + 10);
+            int capacity = Mathf.Max(10, items.Count + 10);
 
-            vertices = new Vector3[cc * 4];
-            colors = new Color[cc * 4];
-            vuvs = new Vector2[cc * 4];
-            indices = new int[cc * _quadInds.Length];
+            vertices = new Vector3[capacity * 4];
+            colors = new Color[capacity * 4];
+            uvs = new Vector2[capacity * 4];
+            indices = new int[capacity * _quadInds.Length];
             oldItemC = 0;
-            for (int i = 0; i < cc; i++)
+            for (int i = 0; i < capacity; i++)
             {
                 int ind = i * 4;
                 for (int y = 0; y < 2; y++)
                 {
                     for (int x = 0; x < 2; x++)
                     {
-                        vuvs[ind + x + y * 2] = new Vector2(x, y);
+                        uvs[ind + x + y * 2] = new Vector2(x, y);
                     }
                 }
             }
@@ -121,8 +121,8 @@ public class BulletDecal : MonoBehaviour
             Vector3 position = item.Position;
             // Orients the quad using the direction from the local origin to the mark.
             Vector3 back = position.normalized;
-            Vector3 c2 = Vector3.Cross(Vector3.right, back).normalized;
-            Vector3 c3 = Vector3.Cross(back, c2);
+            Vector3 axisY = Vector3.Cross(Vector3.right, back).normalized;
+            Vector3 axisX = Vector3.Cross(back, axisY);
 
             // Encodes the add time into the red channel, cycling every 20 seconds.
             float color = (item.TimeAdded / 20) % 1;
@@ -132,7 +132,7 @@ public class BulletDecal : MonoBehaviour
                 for (int x = 0; x < 2; x++)
                 {
                     int vertInd = ind + x + y * 2;
-                    vertices[vertInd] = position + c3 * ((x - 0.5f) * item.Size) + c2 * ((y - 0.5f) * item.Size);
+                    vertices[vertInd] = position + axisX * ((x - 0.5f) * item.Size) + axisY * ((y - 0.5f) * item.Size);
                     colors[vertInd] = new Color(color, 1, 1, 1);
                 }
             }
@@ -151,7 +151,7 @@ public class BulletDecal : MonoBehaviour
             mesh.Clear();
             mesh.vertices = vertices;
             mesh.colors = colors;
-            mesh.uv = vuvs;
+            mesh.uv = uvs;
             mesh.triangles = indices;
             mesh.bounds = new Bounds(Vector3.zero, Vector3.one * 100);
         }

@@ -21,20 +21,20 @@ public class BulletSprites : MonoBehaviour
         // Ten spare quads are reserved so small increases do not reallocate every frame.
         if (vertices == null || vertices.Length < items.Count * 4)
         {
-            int cc = Mathf.Max(10, items.Count + 10);
+            int capacity = Mathf.Max(10, items.Count + 10);
 
-            vertices = new Vector3[cc * 4];
-            vuvs = new Vector2[cc * 4];
-            indices = new int[cc * _quadInds.Length];
+            vertices = new Vector3[capacity * 4];
+            uvs = new Vector2[capacity * 4];
+            indices = new int[capacity * _quadInds.Length];
             oldItemC = 0;
-            for (int i = 0; i < cc; i++)
+            for (int i = 0; i < capacity; i++)
             {
                 int ind = i * 4;
                 for (int y = 0; y < 2; y++)
                 {
                     for (int x = 0; x < 2; x++)
                     {
-                        vuvs[ind + x + y * 2] = new Vector2(x, y);
+                        uvs[ind + x + y * 2] = new Vector2(x, y);
                     }
                 }
             }
@@ -100,7 +100,7 @@ public class BulletSprites : MonoBehaviour
         {
             mesh.Clear();
             mesh.vertices = vertices;
-            mesh.uv = vuvs;
+            mesh.uv = uvs;
             mesh.triangles = indices;
             mesh.bounds = new Bounds(Vector3.zero, Vector3.one * 100);
         }
@@ -115,7 +115,7 @@ public class BulletSprites : MonoBehaviour
     }
 
     private Vector3[] vertices;
-    private Vector2[] vuvs;
+    private Vector2[] uvs;
     private static int[] _quadInds = new int[]
     {
         0, 2, 1,

@@ -62,10 +62,10 @@ public class CircleRenderer : MonoBehaviour
                 switch (TexcoordMode)
                 {
                     case TexcoordModes.RadialIn:
-                        u.Add(new Vector2((float)i / (float)SegmentCount, (float)j));
+                        u.Add(new Vector2((float)i / SegmentCount, j));
                         break;
                     case TexcoordModes.RadialOut:
-                        u.Add(new Vector2((float)i / (float)SegmentCount, (float)(1-j)));
+                        u.Add(new Vector2((float)i / SegmentCount, 1-j));
                         break;
                     case TexcoordModes.Planar:
                         // With UseShader, vert is zero, so every UV is (0.5, 0.5).
