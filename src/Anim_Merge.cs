@@ -77,7 +77,7 @@ public class Anim_Merge : MonoBehaviour
         // A null new tower or a different container takes the longer two-phase fly-out path.
         isDifStage = NewTower == null || NewTower.Container != OTower1.Container;
 
-        Singleton<Scene>.Instance.TimeQuality.Require(5.0f, 0.0f);
+        Singleton<Scene>.Instance.TimeQuality.Require(Scene.TQ_TowerMerge, 0.0f);
 
         Sound_Begin.PlayOrNull();
     }
@@ -312,15 +312,14 @@ public class Anim_Merge : MonoBehaviour
                     // Scale bulges to 1.5x at p = 0.5, since p*(1-p)/0.25 peaks at 1 there.
                     xs = Vector3.Lerp(xs, xf2.Scale, p) * (1.0f + 0.5f * p * (1-p) / 0.25f);
 
-                    var xf3 = GetNewFragmentById(trd.NewFragment);
-                    var ft3 = GetFragmentVisuals(xf3.Name);
-                    if (ft3 != null)
+                    var newVisuals = GetFragmentVisuals(GetNewFragmentById(trd.NewFragment).Name);
+                    if (newVisuals != null)
                     {
                         // Size ratio keeps the pooled mesh the same shape as it grows; after
                         // swapping to the new visuals the divisor changes to match.
-                        xs = Vector3.Scale(xs, Vector3.Lerp(ft.Size, ft3.Size, p).Divide(done ? ft3.Size : ft.Size));
+                        xs = Vector3.Scale(xs, Vector3.Lerp(ft.Size, newVisuals.Size, p).Divide(done ? newVisuals.Size : ft.Size));
                         if (done)
-                            ft.CloneVisuals(ft3);
+                            ft.CloneVisuals(newVisuals);
                     }
                 }
 
@@ -473,13 +472,13 @@ public class Anim_Merge : MonoBehaviour
         for (int i = 0; i < newCount; i++)
             newData[i] = GetNewFragmentById(i);
 
-        int[] matchTasguard = new int[oldCount];
-        List<int> missingTasguards = new List<int>();
+        int[] oldMatches = new int[oldCount];
+        List<int> freeTracks = new List<int>();
 
         for (int i = 0; i < oldCount; i++)
-            matchTasguard[i] = -1;
+            oldMatches[i] = -1;
         for (int i = 0; i < tracks.Length; i++)
-            missingTasguards.Add(i);
+            freeTracks.Add(i);
 
         for (int k = 0; k < oldCount; k++)
         {
@@ -490,19 +489,19 @@ public class Anim_Merge : MonoBehaviour
             for (int i = 0; i < oldCount; i++)
             {
                 TowerFragmentData.FragmentLocation fi = oldData[i];
-                if (matchTasguard[i] != -1)
+                if (oldMatches[i] != -1)
                     continue;
 
                 // Float.MaxValue keeps a score above any real delta, so some slot is picked
                 // whenever one is free.
                 float score = float.MaxValue;
-                int missJBest = -1;
+                int bestTrack = -1;
                 // After every slot is taken, the search falls back to all tracks so leftover old
                 // fragments still find one.
-                int missingCount = missingTasguards.Count == 0 ? tracks.Length : missingTasguards.Count;
-                for (int m = 0; m < missingCount; m++)
+                int candidateCount = freeTracks.Count == 0 ? tracks.Length : freeTracks.Count;
+                for (int m = 0; m < candidateCount; m++)
                 {
-                    int j = missingTasguards.Count == 0 ? m : missingTasguards[m];
+                    int j = freeTracks.Count == 0 ? m : freeTracks[m];
 
                     float delta = 10000;
                     if (tracks[j].NewFragment >= 0)
@@ -511,9 +510,9 @@ public class Anim_Merge : MonoBehaviour
                         delta = (fi.Position - fj.Position).sqrMagnitude;
                         if (fi.Name != fj.Name)
                         {
-                            int cmn = Math.Min(fi.Name?.Length ?? 0, fj.Name?.Length ?? 0);
+                            int commonLength = Math.Min(fi.Name?.Length ?? 0, fj.Name?.Length ?? 0);
                             int sameLetters = 0;
-                            for (; sameLetters < cmn; sameLetters++)
+                            for (; sameLetters < commonLength; sameLetters++)
                                 if (fi.Name[sameLetters] != fj.Name[sameLetters])
                                     break;
                             // Differing names cost 100 less 3 per shared leading letter; two
@@ -527,7 +526,7 @@ public class Anim_Merge : MonoBehaviour
                     if (delta < score)
                     {
                         score = delta;
-                        missJBest = j;
+                        bestTrack = j;
                     }
                 }
 
@@ -535,15 +534,15 @@ public class Anim_Merge : MonoBehaviour
                 {
                     matchScore = score;
                     oldBest = i;
-                    newBest = missJBest;
+                    newBest = bestTrack;
                 }
             }
 
             if (newBest == -1)
                 break;
-            matchTasguard[oldBest] = newBest;
+            oldMatches[oldBest] = newBest;
             tracks[newBest].OldFragment = oldBest;
-            missingTasguards.Remove(newBest);
+            freeTracks.Remove(newBest);
         }
 
 
@@ -560,8 +559,7 @@ public class Anim_Merge : MonoBehaviour
             // Unknown names get a random prefab so every named track still has visuals.
             if (prefab == null)
                 prefab = Fragments[UnityEngine.Random.Range(0, Fragments.Count)];
-            TowerFragment ft = RequireFragment(prefab);
-            tracks[i].Fragment = ft;
+            tracks[i].Fragment = RequireFragment(prefab);
         }
 
         return tracks;
