@@ -52,10 +52,10 @@ public class Achievement : MonoBehaviour {
 	public void SetProgress(float value) {
 		// Buckets progress into 2% steps and only pushes when a new step is crossed, limiting
 		// platform calls.
-		int prevId = Mathf.FloorToInt(100 * Progress / Values.Length / 2) * 2;
+		int prevStep = Mathf.FloorToInt(100 * Progress / Values.Length / 2) * 2;
 		Progress = value;
-		int nextId = Mathf.FloorToInt(100 * Progress / Values.Length / 2) * 2;
-		if (nextId > prevId && GPGames._IsLoggedIn) {
+		int nextStep = Mathf.FloorToInt(100 * Progress / Values.Length / 2) * 2;
+		if (nextStep > prevStep && GPGames._IsLoggedIn) {
 			PushToPlatform();
 		}
 	}

@@ -58,7 +58,7 @@ public class AchievementManager : MonoBehaviour {
 			if (!beginBusy.IsValid) {
 				// Opened only once and kept while popups are pending; disposed when the queue
 				// empties or the bar is showing.
-				beginBusy = new Scene.Busy(20);
+				beginBusy = new Scene.Busy(Scene.BusyId_AchievementBegin);
 			}
 
 			if (beginBusy.IsActive) {
@@ -77,8 +77,7 @@ public class AchievementManager : MonoBehaviour {
 			// is.
 			double value = -1;
 
-			var game = Singleton<Game>.Instance;
-			value = game.Stats.GetStat(achievement.StatType, achievement.StatScope);
+			value = Singleton<Game>.Instance.Stats.GetStat(achievement.StatType, achievement.StatScope);
 
 			if (value != -1) {
 				// Defaults to fully complete when the value reaches or exceeds every threshold.

@@ -12,18 +12,18 @@ public class AnimUtil_Enable : MonoBehaviour
 
 	public void LateUpdate()
 	{
-		AnimatorStateInfo anyState = this.animator.GetCurrentAnimatorStateInfo(0);
+		AnimatorStateInfo stateInfo = this.animator.GetCurrentAnimatorStateInfo(0);
 		int i = 0;
 		int count = this.Items.Length;
 		while (i < count)
 		{
 			AnimUtil_Enable.ItemEnables itemEnables = this.Items[i];
 			bool enabled = false;
-			if (anyState.IsName(itemEnables.State))
+			if (stateInfo.IsName(itemEnables.State))
 			{
 				// Keeps only the loop progress, so normalizedTime 2.25 gives 0.25 and the window
 				// repeats every cycle.
-				float time = anyState.normalizedTime % 1f;
+				float time = stateInfo.normalizedTime % 1f;
 				// Both bounds are exclusive; if BeginTime >= EndTime the item never shows.
 				enabled = (time > itemEnables.BeginTime && time < itemEnables.EndTime);
 			}

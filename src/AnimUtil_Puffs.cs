@@ -47,8 +47,8 @@ public class AnimUtil_Puffs : MonoBehaviour
             StompDuration,
             camOffs.normalized * StompSwing * intMul);
 
-        var requestGame = Singleton<Game>.Instance;
-        Stage stage = requestGame != null ? requestGame.World.Stage : null;
+        var game = Singleton<Game>.Instance;
+        Stage stage = game != null ? game.World.Stage : null;
         if (stage != null)
         {
             CageSwing[] cageSwings = stage.Interactables.Swingables;

@@ -57,16 +57,16 @@ public class BoneRenderer : MonoBehaviour
                 {
                     Rigidbody bone = deathBones.Bones[i];
                     Transform boneTransform = deathBones.Transforms[i];
-                    Transform transform = bone.transform;
+                    Transform source = bone.transform;
 
                     Rigidbody instance = RequireInstance(bone);
 
                     // Maps the bone's local pose through the enemy's bone transform so the debris
                     // appears exactly where the bone was drawn.
-                    instance.transform.position = boneTransform.TransformPoint(transform.localPosition);
-                    instance.transform.rotation = boneTransform.rotation * transform.localRotation;
+                    instance.transform.position = boneTransform.TransformPoint(source.localPosition);
+                    instance.transform.rotation = boneTransform.rotation * source.localRotation;
 
-                    Vector3 s = Vector3.Scale(boneTransform.lossyScale, transform.localScale);
+                    Vector3 s = Vector3.Scale(boneTransform.lossyScale, source.localScale);
                     // Mirrored rigs can give negative lossy scale; absolute values keep the
                     // spawned debris from being inside out.
                     instance.transform.localScale = new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
@@ -115,10 +115,10 @@ public class BoneRenderer : MonoBehaviour
                 // Kinematic so physics no longer fights the scripted sink toward y = -0.3.
                 spawn.Rigidbody.isKinematic = true;
 
-                Transform transform = spawn.Rigidbody.transform;
-                Vector3 pos = transform.position;
+                Transform spawnTransform = spawn.Rigidbody.transform;
+                Vector3 pos = spawnTransform.position;
                 pos.y = Mathf.Lerp(pos.y, -0.3f, Easing.StatefulPowerIn(Time.time - fallTime, Time.deltaTime, fadeTime, 3f));
-                transform.position = pos;
+                spawnTransform.position = pos;
             }
             else if (spawn.Rigidbody.IsSleeping())
             {
@@ -179,15 +179,14 @@ public class BoneRenderer : MonoBehaviour
         if (instance != null)
             return instance;
 
-        Transform transform = prefab.Instantiate(this.transform, true, true);
+        Transform clone = prefab.Instantiate(this.transform, true, true);
         // Name is reset so the pool key matches the prefab rather than the clone suffix.
-        transform.name = prefab.name;
-        Collider collider = transform.GetComponent<Collider>();
+        clone.name = prefab.name;
+        Collider collider = clone.GetComponent<Collider>();
         collider.enabled = true;
 
         // A Transform prefab brings no Rigidbody, so one is added to each fresh instance.
-        Rigidbody rigidbody = transform.gameObject.AddComponent<Rigidbody>();
-        return rigidbody;
+        return clone.gameObject.AddComponent<Rigidbody>();
     }
     private Rigidbody RequireInstance(Rigidbody prefab)
     {

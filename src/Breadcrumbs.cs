@@ -61,9 +61,9 @@ public class Breadcrumbs : MonoBehaviour {
 			} else {
 				RequireHand();
 				Component target = TranslateTarget(Targets[targetIndex]);
-				Component targetCache = Hand.Targets != null && Hand.Targets.Length > 0 ? Hand.Targets[0] : null;
+				Component handTarget = Hand.Targets != null && Hand.Targets.Length > 0 ? Hand.Targets[0] : null;
 				// Restarts the press animation only when the target changes, not every frame.
-				if (targetCache != target) {
+				if (handTarget != target) {
 					Hand.DoPressAnim(target);
 				}
 			}
@@ -96,9 +96,9 @@ public class Breadcrumbs : MonoBehaviour {
 		RequireHand();
 		Hand.DoPressAnim(components);
 
-		var c1 = components != null && components.Length > 0 ? components[0] : null;
-		if (c1 != null) {
-			if (c1.transform.position.y < 1) {	// Bit hacky, rotate hand downwards for area blocks (otherwise only lower left corner is clickable)
+		var first = components != null && components.Length > 0 ? components[0] : null;
+		if (first != null) {
+			if (first.transform.position.y < 1) {	// Bit hacky, rotate hand downwards for area blocks (otherwise only lower left corner is clickable)
 				Hand.SetRotation(140);
 			}
 		}

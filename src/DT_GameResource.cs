@@ -16,8 +16,8 @@ public struct DT_GameResource
     private float _res0A;
     private float _res1A;
     private float _res2A;
-    private float _res1I;
-    private float _res1IM;
+    private float _res0I;
+    private float _res0IM;
 
     public DT_GameResource(DynamicTextSet set)
         : this(set.GetDynamic("R0"), set.GetDynamic("R1"), set.GetDynamic("R2"), set.GetDynamic("R0I"), set.GetDynamic("R0IMin"), set.GetDynamic("R0Name"), set.GetDynamic("R1Name"), set.GetDynamic("R2Name"))
@@ -41,8 +41,8 @@ public struct DT_GameResource
         _res0A = -1f;
         _res1A = -1f;
         _res2A = -1f;
-        _res1I = -1f;
-        _res1IM = -1f;
+        _res0I = -1f;
+        _res0IM = -1f;
     }
 
     /// <summary>
@@ -98,13 +98,13 @@ public struct DT_GameResource
         {
             float a = game.EstimateIncomePerSecond();
 
-            if (UIGame.ChangedValue(ref _res1I, a, true))
+            if (UIGame.ChangedValue(ref _res0I, a, true))
             {
                 R0I.SetValue(UIGame.StringifyValue(a, true));
             }
             // The per-minute text is 60 times the per-second estimate and keeps its own cached
             // value.
-            if (UIGame.ChangedValue(ref _res1IM, a * 60, true))
+            if (UIGame.ChangedValue(ref _res0IM, a * 60, true))
             {
                 R0IM.SetValue(UIGame.StringifyValue(a * 60, true));
             }
