@@ -462,8 +462,7 @@ public class Coordinator : MonoBehaviour
 
 	int GetStateId (string state, string[] states)
 	{
-		var id = Array.IndexOf (states, state);
-		return id;
+		return Array.IndexOf (states, state);
 	}
 
 	public bool HasState (string state)
@@ -551,7 +550,7 @@ public class Coordinator : MonoBehaviour
 		if (loop != null) {
 			var stats = Game.ComputeLevelStats ();
 			var c = GetCounter ("ConvTriggers");
-			var lc = c;
+			var prevCount = c;
 			// Steps past every trigger whose required tower level the player has reached, both the
 			// whole-number level and the fractional level. The new count is saved so each trigger
 			// fires only once.
@@ -562,10 +561,10 @@ public class Coordinator : MonoBehaviour
 				if (t.RequiredTower > stats.LevelF)
 					break;
 			}
-			if (lc != c) {
+			if (prevCount != c) {
 				waitingForDlg = true;
 				if (triggeredConv != null) { triggeredConv.Dispose (); triggeredConv = null; }
-				if (!triggeredBusy.IsValid) triggeredBusy = new Scene.Busy (10);
+				if (!triggeredBusy.IsValid) triggeredBusy = new Scene.Busy (Scene.BusyId_Conversation);
 				SetCounter ("ConvTriggers", c);
 			}
 			if (triggeredConv == null && waitingForDlg && triggeredBusy.IsValid && triggeredBusy.IsActive)
@@ -599,7 +598,7 @@ public class Coordinator : MonoBehaviour
 		}
 		if (conversation != null) {
 			triggeredConv = new ConversationExecution (this, conversation, cancelable);
-			if (!triggeredBusy.IsValid) triggeredBusy = new Scene.Busy (10);
+			if (!triggeredBusy.IsValid) triggeredBusy = new Scene.Busy (Scene.BusyId_Conversation);
 		} else {
 			if (triggeredBusy.IsValid) triggeredBusy.Dispose ();
 		}
@@ -667,7 +666,7 @@ public class Coordinator : MonoBehaviour
 		var camManager = Scene.Instance.CameraManager;
 		// Frame the script started on; IsNotLoad compares against it so steps run in that same
 		// first frame (a load) jump to their end state without animation.
-		var sframe = Time.frameCount;
+		var startFrame = Time.frameCount;
 
 
 		if (!IsSkip (0, 100) && Game.Stats.PrestigeCount==0) {
@@ -684,7 +683,7 @@ public class Coordinator : MonoBehaviour
 			SetActiveAll (Tutorial.Slots1, false);
 			// On a load, IsNotLoad is false on the first frame, so the camera cuts without the
 			// zoom sound or blend.
-			TransitionToCamera (stage0, Tutorial.S0Cam0, IsNotLoad (sframe));
+			TransitionToCamera (stage0, Tutorial.S0Cam0, IsNotLoad (startFrame));
 
 			if (!IsSkip (1) && stage0.Boxes.Count == 0) {
 				Game.BeginLoading (true);
@@ -826,13 +825,13 @@ public class Coordinator : MonoBehaviour
 					yield return null;
 				while (!IsSkip () && camManager.HasOverlays)
 					yield return null;
-				if (!IsSkip () && IsNotLoad (sframe))
+				if (!IsSkip () && IsNotLoad (startFrame))
 					using (var waiter = new Waiter (0.5f))
 						while (!IsSkip () && waiter)
 							yield return null;
 			}
-			TransitionToCamera (stage0, Tutorial.S0Cam1, IsNotLoad (sframe));
-			if (!IsSkip (25) && IsNotLoad (sframe))
+			TransitionToCamera (stage0, Tutorial.S0Cam1, IsNotLoad (startFrame));
+			if (!IsSkip (25) && IsNotLoad (startFrame))
 				using (var waiter = new Waiter (0.5f))
 					while (!IsSkip () && waiter)
 						yield return null;
@@ -840,7 +839,7 @@ public class Coordinator : MonoBehaviour
 
 			using (var activator = new SlotActivator (this, Tutorial.Slots0))
 				using (var waiter = new Waiter (0.5f))
-					while (!IsSkip () && IsNotLoad (sframe) && waiter) {
+					while (!IsSkip () && IsNotLoad (startFrame) && waiter) {
 						// Reveals the slots in proportion to elapsed time: with 6 slots at TimeN
 						// 0.4, ceil(2.4) = 3 are active. Dispose turns on any left, so a skipped
 						// or loaded reveal still shows every slot.
@@ -855,7 +854,7 @@ public class Coordinator : MonoBehaviour
 					yield return null;
 				while (!IsSkip () && camManager.HasOverlays)
 					yield return null;
-				if (!IsSkip () && IsNotLoad (sframe))
+				if (!IsSkip () && IsNotLoad (startFrame))
 					using (var waiter = new Waiter (1f))
 						while (!IsSkip () && waiter)
 							yield return null;
@@ -888,18 +887,18 @@ public class Coordinator : MonoBehaviour
 				while (!IsSkip () && !busy.IsActive)
 					yield return null;
 			
-			if (!IsSkip () && IsNotLoad (sframe)) using (var waiter = new Waiter (1f))
+			if (!IsSkip () && IsNotLoad (startFrame)) using (var waiter = new Waiter (1f))
 					while (!IsSkip () && waiter)
 						yield return null;
 			
-			TransitionToCamera (stage0, Tutorial.S0Cam2, IsNotLoad (sframe));
-			if (!IsSkip (40) && IsNotLoad (sframe))
+			TransitionToCamera (stage0, Tutorial.S0Cam2, IsNotLoad (startFrame));
+			if (!IsSkip (40) && IsNotLoad (startFrame))
 				using (var waiter = new Waiter (0.5f))
 					while (!IsSkip () && waiter)
 						yield return null;
 			using (var activator = new SlotActivator (this, Tutorial.Slots1))
 				using (var waiter = new Waiter (0.5f))
-					while (!IsSkip () && IsNotLoad (sframe) && waiter) {
+					while (!IsSkip () && IsNotLoad (startFrame) && waiter) {
 						activator.SetToId (Mathf.CeilToInt (waiter.TimeN * activator.Objects.Length));
 						yield return null;
 					}
@@ -938,30 +937,30 @@ public class Coordinator : MonoBehaviour
 	}
 	public Scene.Busy Busy_PreConv ()
 	{
-		return new Scene.Busy (8);
+		return new Scene.Busy (Scene.BusyId_PreConversation);
 	}
 	public Scene.Busy Busy_Conv ()
 	{
-		return new Scene.Busy (10);
+		return new Scene.Busy (Scene.BusyId_Conversation);
 	}
 
-	bool IsNotLoad (int sframe)
+	bool IsNotLoad (int startFrame)
 	{
-		return Time.frameCount != sframe;
+		return Time.frameCount != startFrame;
 	}
 	void TransitionToCamera (Stage stage, Camera camera, bool animate = true)
 	{
 		if (animate) References.Sound_CamZoom.PlayOrNull ();
 
-		var cam = Scene.Instance.CameraManager;
+		var camManager = Scene.Instance.CameraManager;
 
 		// The new camera takes over the old camera's index in the blend, so blending order is
 		// kept. Only if the stage camera is already listed.
-		var i = cam.Summation.GetIndex (stage.Camera);
+		var i = camManager.Summation.GetIndex (stage.Camera);
 		if (i >= 0) {
 			var t = animate ? 0.5f : 0f;
-			cam.Summation.Remove (stage.Camera, t);
-			cam.Summation.Add (camera, 0f, t, i);
+			camManager.Summation.Remove (stage.Camera, t);
+			camManager.Summation.Add (camera, 0f, t, i);
 		}
 
 		stage.Camera = camera;
@@ -1081,9 +1080,9 @@ public class Coordinator : MonoBehaviour
 		}
 
 		if (Consume (ref cmd, "screenshake", true)) {
-			var t = TakeFloat (ref cmd, 0.02f);
-			var p = TakeFloat (ref cmd, 0.2f);
-			Scene.Instance.CameraManager.Shake (t, p);
+			var intensity = TakeFloat (ref cmd, 0.02f);
+			var duration = TakeFloat (ref cmd, 0.2f);
+			Scene.Instance.CameraManager.Shake (intensity, duration);
 		}
 		if (Consume (ref cmd, "lockworldnav ")) {
 			switch (TakeWord (ref cmd)) {
@@ -1126,11 +1125,11 @@ public class Coordinator : MonoBehaviour
 	/// Prefix match only. With skipWhite, whitespace after the prefix is also removed, so
 	/// "screenshake" works with or without arguments.
 	/// </summary>
-	bool Consume (ref string str, string cmd, bool skipWhite = false)
+	bool Consume (ref string str, string prefix, bool skipWhite = false)
 	{
-		if (!str.StartsWith (cmd))
+		if (!str.StartsWith (prefix))
 			return false;
-		var i = cmd.Length;
+		var i = prefix.Length;
 		while (skipWhite && i < str.Length && char.IsWhiteSpace (str, i)) {
 			i++;
 		}
