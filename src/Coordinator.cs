@@ -28,7 +28,7 @@ public class Coordinator : MonoBehaviour
 		public readonly Conversation Conversation;
 		public readonly ConversationData Data;
 
-		public int NoCancelablId = -1;
+		public int NonSkippableId = -1;
 
 		int convId = -1;
 		DialogInstance dialog;
@@ -55,7 +55,7 @@ public class Coordinator : MonoBehaviour
 		{
 			for (var i = 0; i < Data.Instances.Length; i++) {
 				if (Data.Instances [i].Character.Character != Coordinator.References.Internal)
-					NoCancelablId = i;
+					NonSkippableId = i;
 			}
 		}
 
@@ -67,7 +67,7 @@ public class Coordinator : MonoBehaviour
 		{
 			if (!IsWaiting (false)) return false;
 			if (dialog.Coordinator != null && dialog.Instance.TimeSinceActive > timeout) {
-				if (NoCancelablId == -1 || convId < NoCancelablId) {
+				if (NonSkippableId == -1 || convId < NonSkippableId) {
 					if (!IterateNext ())
 						return false;
 					if (ExecuteWait ())
@@ -196,7 +196,7 @@ public class Coordinator : MonoBehaviour
 				template = Coordinator.DialogManager.Templates [0];
 			// The first line opens with a 0.5 second delay and later lines with none; the
 			// non-skippable line gets -1.
-			dialog = new DialogInstance (Coordinator, Coordinator.DialogManager.BeginSpeech (instance.Character, template, instance.Text, NoCancelablId == convId ? -1f : convId == 0 ? 0.5f : 0f, true));
+			dialog = new DialogInstance (Coordinator, Coordinator.DialogManager.BeginSpeech (instance.Character, template, instance.Text, NonSkippableId == convId ? -1f : convId == 0 ? 0.5f : 0f, true));
 			return true;
 		}
 
