@@ -362,7 +362,7 @@ public partial class ETower
 			anyNewTower = true;
 		}
 
-		result.HasOccured = anyNewTower;
+		result.HasOccurred = anyNewTower;
 
 		Game.NotifyTowerMerge(this, other, result);
 
@@ -441,7 +441,7 @@ public partial class ETower
 		public bool Out_IsNew;
 		public ETower Out_Tower;
 		public Anim_Merge Out_Anim;
-		public bool HasOccured;
+		public bool HasOccurred;
 		
 		public bool GetCanMerge()
 		{

@@ -511,7 +511,7 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 			if (etower != null && etower2 != null && etower.CanMerge(etower2))
 			{
 				ETower.MergeParameters mergeParameters = this.PerformMerge(etower, etower2);
-				if (mergeParameters.HasOccured)
+				if (mergeParameters.HasOccurred)
 				{
 					flag = true;
 					this.BeginAutoMerge(mergeParameters.Out_Tower);
