@@ -89,7 +89,7 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 				Ray ray = cameraManager.MainCamera.ScreenPointToRay(performance.ClickPosition);
 				// Pushes the camera slightly along the direction from the camera to the touched
 				// ground point, a small offset held for as long as the pan lasts.
-				this.cameraModification = global::Singleton<Scene>.Instance.CameraManager.BeginModification(-0.04f * ((Vector3)RayExt.ProjectTo(ray, Vector3.up, 0f) - cameraManager.MainCamera.transform.position).normalized, Quaternion.identity, 0.04f, float.MaxValue);
+				this.cameraModification = global::Singleton<Scene>.Instance.CameraManager.BeginModification(-0.04f * (RayExt.ProjectTo(ray, Vector3.up, 0f) - cameraManager.MainCamera.transform.position).normalized, Quaternion.identity, 0.04f, float.MaxValue);
 			}
 			this.Input.IsActive = true;
 			break;
@@ -160,8 +160,8 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 		{
 			return;
 		}
-		Ray ray = camera.ScreenPointToRay(performance.OldPosition);
-		Ray ray2 = camera.ScreenPointToRay(performance.CurrentPosition);
+		Ray oldRay = camera.ScreenPointToRay(performance.OldPosition);
+		Ray newRay = camera.ScreenPointToRay(performance.CurrentPosition);
 		// A gesture only escalates while inactive: a drag of 16 pixels or more turns a tap into a
 		// drag, and holding for more than 0.5 s without dragging turns a tap on a tower into a
 		// hold.
@@ -169,14 +169,13 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 		{
 			if (this.IsDrag(performance, 16f))
 			{
-				bool flag = false;
+				bool beginPan = false;
 				switch (this.Input.Mode)
 				{
 				case GameActions.InputModes.EntityTap:
 				{
 					Entity entity = this.Input.Entity;
-					IEntityDraggable entityDraggable = entity as IEntityDraggable;
-					if (entityDraggable != null)
+					if (entity is IEntityDraggable)
 					{
 						this.BeginInteraction(performance, GameActions.InputModes.EntityDrag, entity);
 						this.Input.IsActive = true;
@@ -184,8 +183,8 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 					break;
 				}
 				}
-				// flag is never set here, so this pan branch does not run.
-				if (flag)
+				// beginPan is never set here, so this pan branch does not run.
+				if (beginPan)
 				{
 					this.BeginInteraction(performance, GameActions.InputModes.CameraPan, null);
 					this.Input.IsActive = true;
@@ -193,31 +192,31 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 			}
 			else if (this.Input.TimeSinceBegin > 0.5f)
 			{
-				ETower etower = this.Input.Entity as ETower;
-				if (etower != null)
+				ETower tower = this.Input.Entity as ETower;
+				if (tower != null)
 				{
-					this.BeginInteraction(performance, GameActions.InputModes.TowerHold, etower);
+					this.BeginInteraction(performance, GameActions.InputModes.TowerHold, tower);
 				}
 			}
 		}
 		// Delta is the world-space movement of the touch on the drag surface this frame. Velocity
 		// gathers Delta per second, with frame time floored at 0.01 s to avoid huge spikes, and
 		// LateUpdate makes it decay.
-		this.Input.Delta = this.Collide(ray2) - this.Collide(ray);
+		this.Input.Delta = this.Collide(newRay) - this.Collide(oldRay);
 		this.Input.Velocity += this.Input.Delta / Mathf.Max(Time.deltaTime, 0.01f);
-		this.Input.MouseRay = ray2;
+		this.Input.MouseRay = newRay;
 		switch (this.Input.Mode)
 		{
 		case GameActions.InputModes.CameraPan:
 		{
 			if (this.Input.IsActive)
 			{
-				Ray ray3 = camera.ViewportPointToRay(new Vector3(0.5f, 0.5f));
-				Vector3 vector = (Vector3)RayExt.ProjectTo(ray3, Vector3.up, 0f);
+				Ray centreRay = camera.ViewportPointToRay(new Vector3(0.5f, 0.5f));
+				Vector3 centre = RayExt.ProjectTo(centreRay, Vector3.up, 0f);
 				// Moves the camera by the ground-plane movement of the touch, so the point under
 				// the finger stays under it.
-				Vector3 vector2 = vector - ((Vector3)RayExt.ProjectTo(ray2, Vector3.up, 0f) - (Vector3)RayExt.ProjectTo(ray, Vector3.up, 0f));
-				camera.transform.position += vector2 - vector;
+				Vector3 newCentre = centre - (RayExt.ProjectTo(newRay, Vector3.up, 0f) - RayExt.ProjectTo(oldRay, Vector3.up, 0f));
+				camera.transform.position += newCentre - centre;
 			}
 			break;
 		}
@@ -240,12 +239,12 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 				{
 					break;
 				}
-				EBox ebox = stage.Boxes[i];
-				if (!ebox.IsOpened)
+				EBox box = stage.Boxes[i];
+				if (!box.IsOpened)
 				{
-					if (ebox.Raycast(this.Input.MouseRay, 10000f) != null)
+					if (box.Raycast(this.Input.MouseRay, 10000f) != null)
 					{
-						ebox.NotifyTapped(this.Input.MouseRay);
+						box.NotifyTapped(this.Input.MouseRay);
 						i--;
 						this.Input.CrateOpenCount++;
 					}
@@ -258,15 +257,14 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 			this.Game.NotifyHolding(true);
 			if (this.Input.Entity != null)
 			{
-				Transform transform = this.Input.Entity.transform;
-				transform.position += this.Input.Delta;
+				this.Input.Entity.transform.position += this.Input.Delta;
 			}
-			Stage stage2 = (this.Input.Entity == null) ? null : (this.Input.Entity.Container as Stage);
+			Stage stage = (this.Input.Entity == null) ? null : (this.Input.Entity.Container as Stage);
 			this.Input.Slot = null;
 			// Slot capture radius in squared, weighted distance. On unslotted stages it shrinks to
 			// 1, and ties go to the later tower because of the <=.
-			float num = 25f;
-			SSlotted sslotted = stage2 as SSlotted;
+			float bestDistance = 25f;
+			SSlotted sslotted = stage as SSlotted;
 			if (sslotted != null)
 			{
 				for (int j = 0; j < sslotted.Slots.Count; j++)
@@ -275,26 +273,26 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 					if (eslot.Unlocked)
 					{
 						float distanceToInput = this.GetDistanceToInput(eslot);
-						if (distanceToInput < num)
+						if (distanceToInput < bestDistance)
 						{
-							num = distanceToInput;
+							bestDistance = distanceToInput;
 							this.Input.Slot = eslot;
 						}
 					}
 				}
 			}
-			else if (stage2 != null)
+			else if (stage != null)
 			{
-				num = Mathf.Min(num, 1f);
-				for (int k = 0; k < stage2.Towers.Count; k++)
+				bestDistance = Mathf.Min(bestDistance, 1f);
+				for (int k = 0; k < stage.Towers.Count; k++)
 				{
-					if (!(stage2.Towers[k] == this.Input.Entity))
+					if (!(stage.Towers[k] == this.Input.Entity))
 					{
-						float distanceToInput2 = this.GetDistanceToInput(stage2.Towers[k]);
-						if (distanceToInput2 <= num)
+						float distanceToInput = this.GetDistanceToInput(stage.Towers[k]);
+						if (distanceToInput <= bestDistance)
 						{
-							num = distanceToInput2;
-							this.Input.Slot = stage2.Towers[k];
+							bestDistance = distanceToInput;
+							this.Input.Slot = stage.Towers[k];
 						}
 					}
 				}
@@ -306,16 +304,16 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 			WEarth wearth = this.Game.World as WEarth;
 			if (wearth != null)
 			{
-				float num2 = wearth.StageIdF;
-				float maxStage = (float)this.Game.GetMaxStage();
-				num2 = this.STForm(num2);
+				float stageF = wearth.StageIdF;
+				float maxStage = this.Game.GetMaxStage();
+				stageF = this.STForm(stageF);
 				maxStage = this.STForm(maxStage);
 				// Scrolling happens in log space, so each stage transition feels evenly paced. A
 				// full screen-height swipe moves half a unit, and SoftClamp resists going past 0
 				// or the max stage.
-				num2 = Mathf2.SoftClamp(num2, -performance.Delta.y / (float)Screen.height / 2f, 0f, maxStage, 50f);
-				num2 = this.STFormI(num2);
-				wearth.StageIdF = num2;
+				stageF = Mathf2.SoftClamp(stageF, -performance.Delta.y / Screen.height / 2f, 0f, maxStage, 50f);
+				stageF = this.STFormI(stageF);
+				wearth.StageIdF = stageF;
 			}
 			break;
 		}
@@ -343,52 +341,50 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 	/// </summary>
 	private float GetDistanceToInput(Entity entity)
 	{
-		float num = 1f;
-		bool flag = false;
+		float weight = 1f;
+		bool canMerge = false;
 		ESlot eslot = entity as ESlot;
 		if (eslot != null && eslot.BoundItem != null && eslot.BoundItem != this.Input.Entity)
 		{
 			if (this.Input.Entity is ETower && eslot.BoundItem is ETower && ((ETower)eslot.BoundItem).CanMerge((ETower)this.Input.Entity))
 			{
-				flag = true;
+				canMerge = true;
 			}
-			if (!flag)
+			if (!canMerge)
 			{
 				return float.MaxValue;
 			}
-			num = 4f;
+			weight = 4f;
 		}
 		if (entity is ETower && this.Input.Entity is ETower && ((ETower)entity).CanMerge((ETower)this.Input.Entity))
 		{
-			num = 4f;
+			weight = 4f;
 		}
 		Ray mouseRay = this.Input.MouseRay;
 		// Leads the touch along its velocity, scaled by the square root of its magnitude, so fast
 		// flicks aim ahead. The tolerance across the motion widens more than the tolerance along
 		// the view direction.
-		Vector3 vector = this.Input.Velocity * ((!flag) ? 0.04f : 0.01f);
-		float magnitude = vector.magnitude;
-		float num2 = 0f;
-		if (magnitude <= 1.4E-45f)
+		Vector3 lead = this.Input.Velocity * ((!canMerge) ? 0.04f : 0.01f);
+		float magnitude = lead.magnitude;
+		float distanceSqr = 0f;
+		if (magnitude <= float.Epsilon)
 		{
-			num2 = RayExt.DistanceSqrTo(mouseRay, entity.transform.position);
+			distanceSqr = RayExt.DistanceSqrTo(mouseRay, entity.transform.position);
 		}
 		else
 		{
-			float num3 = Mathf.Pow(magnitude, 0.5f);
-			vector *= num3;
-			magnitude *= num3;
-			Vector3 vector2 = entity.transform.position - vector;
-			Vector3 vector3 = (Vector3)RayExt.ProjectTo(mouseRay, vector2);
-			Vector3 vector4 = vector3 - vector2;
-			float num4 = Vector3.Dot(vector4, this.Input.Velocity);
-			Vector3 normalized = Vector3.Cross(this.Input.Velocity, mouseRay.direction).normalized;
-			Vector3 normalized2 = Vector3.Cross(normalized, mouseRay.direction).normalized;
-			float num5 = Vector3.Dot(vector4, normalized2) / (1f + 0.3f * magnitude);
-			float num6 = Vector3.Dot(vector4, normalized) / (1f + 0.03f * magnitude);
-			num2 = new Vector2(num5, num6).sqrMagnitude;
+			float leadScale = Mathf.Pow(magnitude, 0.5f);
+			lead *= leadScale;
+			magnitude *= leadScale;
+			Vector3 aimPoint = entity.transform.position - lead;
+			Vector3 offset = RayExt.ProjectTo(mouseRay, aimPoint) - aimPoint;
+			Vector3 side = Vector3.Cross(this.Input.Velocity, mouseRay.direction).normalized;
+			Vector3 motion = Vector3.Cross(side, mouseRay.direction).normalized;
+			float alongMotion = Vector3.Dot(offset, motion) / (1f + 0.3f * magnitude);
+			float sideways = Vector3.Dot(offset, side) / (1f + 0.03f * magnitude);
+			distanceSqr = new Vector2(alongMotion, sideways).sqrMagnitude;
 		}
-		return num2 / num;
+		return distanceSqr / weight;
 	}
 
 	public void Update()
@@ -403,10 +399,10 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 			{
 				float sqrMagnitude = this.Input.Velocity.sqrMagnitude;
 				Transform transform = entity.transform;
-				Vector3 vector = this.Collide(this.Input.MouseRay);
+				Vector3 target = this.Collide(this.Input.MouseRay);
 				// Eases the dragged entity toward the touch point. The easing window shortens as
 				// the drag speeds up, so fast drags follow more closely.
-				transform.position = Vector3.Lerp(transform.position, vector, Easing.StatefulPowerInOut(this.Input.TimeSinceBegin, Time.deltaTime, 0.3f / (1f + sqrMagnitude * 0.02f), 3f));
+				transform.position = Vector3.Lerp(transform.position, target, Easing.StatefulPowerInOut(this.Input.TimeSinceBegin, Time.deltaTime, 0.3f / (1f + sqrMagnitude * 0.02f), DragPower));
 			}
 			break;
 		}
@@ -433,20 +429,20 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 		{
 			return;
 		}
-		ETower etower = null;
+		ETower nearest = null;
 		for (int i = 0; i < stage.Towers.Count; i++)
 		{
-			ETower etower2 = stage.Towers[i];
+			ETower candidate = stage.Towers[i];
 			// Picks the nearest tower that can merge with the chain tower. Whether CanMerge
 			// excludes the tower itself is not checked here.
-			if (etower2.CanMerge(this.autoMerge.Tower) && (etower == null || Vector3.Distance(etower2.transform.position, this.autoMerge.Tower.transform.position) < Vector3.Distance(etower.transform.position, this.autoMerge.Tower.transform.position)))
+			if (candidate.CanMerge(this.autoMerge.Tower) && (nearest == null || Vector3.Distance(candidate.transform.position, this.autoMerge.Tower.transform.position) < Vector3.Distance(nearest.transform.position, this.autoMerge.Tower.transform.position)))
 			{
-				etower = etower2;
+				nearest = candidate;
 			}
 		}
-		if (etower != null)
+		if (nearest != null)
 		{
-			ETower.MergeParameters mergeParameters = this.PerformMerge(this.autoMerge.Tower, etower);
+			ETower.MergeParameters mergeParameters = this.PerformMerge(this.autoMerge.Tower, nearest);
 			this.autoMerge.Tower = mergeParameters.Out_Tower;
 			this.autoMerge.MergeTime = Time.time;
 			this.autoMerge.MergeCount--;
@@ -460,10 +456,9 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 
 	public void LateUpdate()
 	{
-		Vector3 vector = this.Input.Velocity;
 		// Velocity shrinks to 1e-16 of its value each second, so its effect is almost gone within
 		// a few frames.
-		this.Input.Velocity = vector * Mathf.Pow(1E-16f, Time.deltaTime);
+		this.Input.Velocity *= Mathf.Pow(1E-16f, Time.deltaTime);
 	}
 
 	public void CancelInteraction(Performance performance)
@@ -498,50 +493,50 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 		case GameActions.InputModes.EntityDrag:
 		{
 			Stage stage = (Stage)this.Input.Entity.Container;
-			ESlot toggle = stage.TryGetSlotForEntity(this.Input.Entity);
+			ESlot oldSlot = stage.TryGetSlotForEntity(this.Input.Entity);
 			ESlot eslot = this.Input.Slot as ESlot;
 			// A slot that holds something other than a tower is not treated as a drop target.
 			if (eslot != null && eslot.BoundItem != null && !(eslot.BoundItem is ETower))
 			{
 				eslot = null;
 			}
-			ETower etower = (ETower)this.Input.Entity;
-			ETower etower2 = ((eslot != null) ? ((ETower)eslot.BoundItem) : (this.Input.Slot as ETower));
-			bool flag = false;
-			if (etower != null && etower2 != null && etower.CanMerge(etower2))
+			ETower tower = (ETower)this.Input.Entity;
+			ETower target = ((eslot != null) ? ((ETower)eslot.BoundItem) : (this.Input.Slot as ETower));
+			bool handled = false;
+			if (tower != null && target != null && tower.CanMerge(target))
 			{
-				ETower.MergeParameters mergeParameters = this.PerformMerge(etower, etower2);
+				ETower.MergeParameters mergeParameters = this.PerformMerge(tower, target);
 				if (mergeParameters.HasOccurred)
 				{
-					flag = true;
+					handled = true;
 					this.BeginAutoMerge(mergeParameters.Out_Tower);
 				}
 			}
 			// Dropped on an empty slot with no merge: the tower moves into it and its old slot is
 			// cleared.
-			if (!flag && etower != null && etower2 == null && eslot != null)
+			if (!handled && tower != null && target == null && eslot != null)
 			{
-				if (toggle != null)
+				if (oldSlot != null)
 				{
-					toggle.Bind(null, false);
+					oldSlot.Bind(null, false);
 				}
 				if (eslot != null)
 				{
-					eslot.Bind(etower, false);
+					eslot.Bind(tower, false);
 				}
-				flag = true;
+				handled = true;
 			}
 			// No merge and no move: the tower is rebound to its original slot, which returns it
 			// there.
-			if (!flag)
+			if (!handled)
 			{
-				if (toggle != null)
+				if (oldSlot != null)
 				{
-					toggle.Bind(etower, false);
+					oldSlot.Bind(tower, false);
 				}
 				if (eslot != null)
 				{
-					eslot.Bind(etower2, false);
+					eslot.Bind(target, false);
 				}
 			}
 			this.Game.NotifyHolding(false);
@@ -552,16 +547,16 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 			WEarth wearth = this.Game.World as WEarth;
 			if (wearth != null)
 			{
-				int num = Mathf.RoundToInt(wearth.StageIdF);
-				float num2 = Mathf.Min(Screen.height, Screen.width) * 0.04f;
+				int stageId = Mathf.RoundToInt(wearth.StageIdF);
+				float flickDistance = Mathf.Min(Screen.height, Screen.width) * 0.04f;
 				// A quick flick past 4% of the shorter screen side that didn't reach the next
 				// stage still advances one stage, in the direction of the scroll.
-				if (num == wearth.StageId && performance.TimeDown < 0.3f && performance.TotalDrag > num2)
+				if (stageId == wearth.StageId && performance.TimeDown < 0.3f && performance.TotalDrag > flickDistance)
 				{
-					num = wearth.StageId + ((wearth.StageIdF > (float)wearth.StageId) ? 1 : -1);
+					stageId = wearth.StageId + ((wearth.StageIdF > wearth.StageId) ? 1 : -1);
 				}
-				num = Mathf.Clamp(num, 0, this.Game.GetMaxStage());
-				wearth.SetActiveStageId(num, true);
+				stageId = Mathf.Clamp(stageId, 0, this.Game.GetMaxStage());
+				wearth.SetActiveStageId(stageId, true);
 				if (performance.TimeDown < 0.3f)
 				{
 					wearth.ForceStageChangeQuick();
@@ -582,29 +577,29 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 		}
 		// Both slots are cleared before merging. The result goes into tower1's slot if it is on
 		// the same container, otherwise into a random free slot.
-		ESlot eslot = tower0.Stage.TryGetSlotForEntity(tower0);
-		ESlot eslot2 = tower1.Stage.TryGetSlotForEntity(tower1);
-		if (eslot != null)
+		ESlot slot0 = tower0.Stage.TryGetSlotForEntity(tower0);
+		ESlot slot1 = tower1.Stage.TryGetSlotForEntity(tower1);
+		if (slot0 != null)
 		{
-			eslot.Bind(null, false);
+			slot0.Bind(null, false);
 		}
-		if (eslot2 != null)
+		if (slot1 != null)
 		{
-			eslot2.Bind(null, false);
+			slot1.Bind(null, false);
 		}
 		mergeResult.Animate = true;
 		mergeResult = tower0.Merge(tower1, mergeResult, null);
-		ETower out_Tower = mergeResult.Out_Tower;
-		if (out_Tower != null)
+		ETower mergedTower = mergeResult.Out_Tower;
+		if (mergedTower != null)
 		{
-			ESlot eslot3 = eslot2;
-			if (eslot3 == null || out_Tower.Container != eslot3.Container)
+			ESlot resultSlot = slot1;
+			if (resultSlot == null || mergedTower.Container != resultSlot.Container)
 			{
-				eslot3 = ((Stage)out_Tower.Container).TryGetSlotRandomAvailable();
+				resultSlot = ((Stage)mergedTower.Container).TryGetSlotRandomAvailable();
 			}
-			if (eslot3 != null)
+			if (resultSlot != null)
 			{
-				eslot3.Bind(out_Tower, false);
+				resultSlot.Bind(mergedTower, false);
 			}
 		}
 		return mergeResult;
@@ -614,12 +609,12 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 	{
 		// Falls back to the horizontal plane at height 1. A hit on the stage sphere, widened by 1
 		// for this ray test only, takes priority, then the stage plane if it is higher.
-		Vector3 vector = (Vector3)RayExt.ProjectTo(ray, Vector3.up, 1f);
+		Vector3 point = RayExt.ProjectTo(ray, Vector3.up, 1f);
 		World world = this.World;
 		Stage stage = (world != null) ? world.Stage : null;
 		if (stage == null)
 		{
-			return vector;
+			return point;
 		}
 		SphereCollider sphereCollider = stage.SphereCollider;
 		if (sphereCollider != null)
@@ -627,9 +622,9 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 			RaycastHit raycastHit;
 			float radius = sphereCollider.radius;
 			sphereCollider.radius += 1f;
-			bool flag = sphereCollider.Raycast(ray, out raycastHit, float.MaxValue);
+			bool hit = sphereCollider.Raycast(ray, out raycastHit, float.MaxValue);
 			sphereCollider.radius = radius;
-			if (flag)
+			if (hit)
 			{
 				return raycastHit.point;
 			}
@@ -637,13 +632,13 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 		Transform planeCollider = stage.PlaneCollider;
 		if (planeCollider != null)
 		{
-			Vector3 vector2 = (Vector3)RayExt.ProjectTo(ray, planeCollider.forward, planeCollider.position);
-			if (vector2.y > vector.y)
+			Vector3 planePoint = RayExt.ProjectTo(ray, planeCollider.forward, planeCollider.position);
+			if (planePoint.y > point.y)
 			{
-				return vector2;
+				return planePoint;
 			}
 		}
-		return vector;
+		return point;
 	}
 
 	private Entity Hittest(Ray mray)
@@ -659,22 +654,22 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 		{
 			return null;
 		}
-		ESlot eslot = null;
-		float num = float.MaxValue;
+		ESlot best = null;
+		float bestDistance = float.MaxValue;
 		for (int i = 0; i < sslotted.Slots.Count; i++)
 		{
-			ESlot eslot2 = sslotted.Slots[i];
-			if (eslot2.Unlocked)
+			ESlot slot = sslotted.Slots[i];
+			if (slot.Unlocked)
 			{
-				float num2 = RayExt.DistanceSqrTo(mray, eslot2.transform.position);
-				if (num2 < num)
+				float distance = RayExt.DistanceSqrTo(mray, slot.transform.position);
+				if (distance < bestDistance)
 				{
-					num = num2;
-					eslot = eslot2;
+					bestDistance = distance;
+					best = slot;
 				}
 			}
 		}
-		return eslot;
+		return best;
 	}
 
 	public UIWorld GameUI;
