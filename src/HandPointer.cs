@@ -92,34 +92,34 @@ public class HandPointer : MonoBehaviour
         if (cmp.transform is RectTransform)
         {
             RectTransform rectTransform = (RectTransform)cmp.transform;
-            Canvas componentInParent = cmp.GetComponentInParent<Canvas>();
+            Canvas canvas = cmp.GetComponentInParent<Canvas>();
             rectTransform.GetWorldCorners(_corners);
-            Vector3 vector = Vector3.zero;
+            Vector3 sum = Vector3.zero;
             for (int i = 0; i < _corners.Length; i++)
             {
-                vector += _corners[i];
+                sum += _corners[i];
             }
             // The average of the four world corners is the rect's centre, projected through the
             // owning canvas camera.
-            return componentInParent.worldCamera.WorldToScreenPoint(vector / 4f);
+            return canvas.worldCamera.WorldToScreenPoint(sum / 4f);
         }
-        Vector3 vector2 = cmp.transform.position;
+        Vector3 position = cmp.transform.position;
         if (cmp is Entity)
         {
             // Entities get a small upward offset; other objects are pulled 0.1 back along their
             // forward axis.
-            vector2 += Vector3.up * 0.2f;
+            position += Vector3.up * 0.2f;
         }
         else
         {
-            vector2 += cmp.transform.forward * -0.1f;
+            position += cmp.transform.forward * -0.1f;
         }
         Camera main = Camera.main;
         if (main == null)
         {
             return Vector3.zero;
         }
-        return main.WorldToScreenPoint(vector2);
+        return main.WorldToScreenPoint(position);
     }
 
     private Vector3 GetPosition(int index, float lerp)
@@ -138,29 +138,29 @@ public class HandPointer : MonoBehaviour
     {
         // Negative while a fade-out is still running before StartTime; the else branch below
         // handles that phase.
-        float num = Time.time - StartTime;
-        float num2 = Mathf.Max(num, 0f);
-        float num3 = Mathf.Clamp01(num2 * 2f);
-        Vector2 zero = Vector2.zero;
-        Vector2 vector = Vector3.zero;
-        float num4 = 0f;
+        float elapsed = Time.time - StartTime;
+        float activeTime = Mathf.Max(elapsed, 0f);
+        float alpha = Mathf.Clamp01(activeTime * 2f);
+        Vector2 screenPos = Vector2.zero;
+        Vector2 offset = Vector3.zero;
+        float press = 0f;
         switch (Action)
         {
             case Actions.Press:
                 {
                     // Each press cycle lasts 2 s, or 2.5 s with several targets; for example, at 6
                     // s into a three-target loop the cycle is 2 and the hand is on target 2.
-                    float num8 = 2f + ((Targets.Length > 1) ? 0.5f : 0f);
-                    int num9 = Mathf.FloorToInt(num2 / num8);
-                    float num10 = num2 - (float)num9 * num8;
-                    zero = GetPosition((Targets.Length > 1) ? (num9 % Targets.Length) : 0, 0f);
-                    num4 = Mathf.Lerp(1f, 0f, Mathf.Abs(Mathf.Cos(Mathf.Clamp01((num10 - num8 / 2f) * 1.5f + 0.5f) * 3.14f * 4f / 2f)));
-                    vector.y = Mathf.Lerp(10f, 0f, num4);
+                    float cycle = 2f + ((Targets.Length > 1) ? 0.5f : 0f);
+                    int cycleIndex = Mathf.FloorToInt(activeTime / cycle);
+                    float cycleTime = activeTime - cycleIndex * cycle;
+                    screenPos = GetPosition((Targets.Length > 1) ? (cycleIndex % Targets.Length) : 0, 0f);
+                    press = Mathf.Lerp(1f, 0f, Mathf.Abs(Mathf.Cos(Mathf.Clamp01((cycleTime - cycle / 2f) * 1.5f + 0.5f) * 3.14f * 4f / 2f)));
+                    offset.y = Mathf.Lerp(10f, 0f, press);
                     if (Targets.Length > 1)
                     {
                         // With several targets, alpha ramps over 0.2 s at both ends of each cycle
                         // so the hand fades between targets.
-                        num3 *= Mathf.Clamp01((num8 / 2f - Mathf.Abs(num10 - num8 / 2f)) / 0.2f);
+                        alpha *= Mathf.Clamp01((cycle / 2f - Mathf.Abs(cycleTime - cycle / 2f)) / 0.2f);
                     }
                     break;
                 }
@@ -168,22 +168,22 @@ public class HandPointer : MonoBehaviour
                 {
                     // The loop lasts one second per segment plus 0.8 s; with three targets that is
                     // 2.8 s, with the first 0.5 s spent resting on the first target.
-                    float num5 = (float)(Targets.Length - 1) + 0.8f;
-                    float num6 = num2 % num5;
-                    float num7 = (num6 - 0.5f) / 1f;
+                    float loop = (Targets.Length - 1) + 0.8f;
+                    float loopTime = activeTime % loop;
+                    float segment = (loopTime - 0.5f) / 1f;
                     // Clamped to Length - 2 so GetPosition can always read the next target; a
                     // single target makes this negative and needs at least two.
-                    int num8 = Mathf.Clamp(Mathf.FloorToInt(num7), 0, Targets.Length - 2);
-                    float lerp = Mathf.Clamp01(num7 - (float)num8);
-                    zero = GetPosition(num8, Easing.PowerInOut(0f, 1f, 3f, lerp));
-                    num4 = Easing.PowerOut(0f, 1f, 2f, Mathf.Clamp01((num5 / 2f - Mathf.Abs(num6 - num5 / 2f)) / 0.4f));
-                    vector.y = Mathf.Lerp(10f, 0f, num4);
-                    num4 = Mathf.Lerp(-0.3f, 0.7f, num4);
-                    num3 *= Mathf.Clamp01((num5 / 2f - Mathf.Abs(num6 - num5 / 2f)) / 0.2f);
+                    int segmentIndex = Mathf.Clamp(Mathf.FloorToInt(segment), 0, Targets.Length - 2);
+                    float lerp = Mathf.Clamp01(segment - segmentIndex);
+                    screenPos = GetPosition(segmentIndex, Easing.PowerInOut(0f, 1f, 3f, lerp));
+                    press = Easing.PowerOut(0f, 1f, 2f, Mathf.Clamp01((loop / 2f - Mathf.Abs(loopTime - loop / 2f)) / 0.4f));
+                    offset.y = Mathf.Lerp(10f, 0f, press);
+                    press = Mathf.Lerp(-0.3f, 0.7f, press);
+                    alpha *= Mathf.Clamp01((loop / 2f - Mathf.Abs(loopTime - loop / 2f)) / 0.2f);
                     break;
                 }
             case Actions.Stop:
-                num3 = 0f;
+                alpha = 0f;
                 break;
         }
         // For world-space entity targets, the hand is hidden while there is no active main camera
@@ -193,46 +193,46 @@ public class HandPointer : MonoBehaviour
             Camera main = Camera.main;
             if (main == null || !main.isActiveAndEnabled)
             {
-                num3 = 0f;
+                alpha = 0f;
             }
         }
-        Canvas componentInParent = GetComponentInParent<Canvas>();
-        Camera worldCamera = componentInParent.worldCamera;
+        Canvas canvas = GetComponentInParent<Canvas>();
+        Camera worldCamera = canvas.worldCamera;
         // A zero screen point leaves the hand in place instead of projecting the screen corner.
-        Vector3 vector2 = (zero == Vector2.zero) ? Hand.position : worldCamera.ScreenPointToRay(zero).ProjectTo(Vector3.forward);
-        Transform transform = base.transform.GetChild(0);
-        if (num >= 0f)
+        Vector3 handPos = (screenPos == Vector2.zero) ? Hand.position : worldCamera.ScreenPointToRay(screenPos).ProjectTo(Vector3.forward);
+        Transform child = base.transform.GetChild(0);
+        if (elapsed >= 0f)
         {
-            Vector3 vector3 = (Hand.position - vector2).normalized * 0.5f;
+            Vector3 awayOffset = (Hand.position - handPos).normalized * 0.5f;
             // For the first 0.5 s the hand eases in from 0.5 units away on its old side.
-            vector2 += vector3 * Easing.PowerOut(1f, 0f, 2f, Mathf2.Unlerp(0f, 0.5f, num));
-            transform.localRotation = desiredRotation;
-            transform.localPosition = vector.Z(transform.localPosition.z);
-            transform.localScale = Vector3.one / (1f + num4 * 0.5f);
+            handPos += awayOffset * Easing.PowerOut(1f, 0f, 2f, Mathf2.Unlerp(0f, 0.5f, elapsed));
+            child.localRotation = desiredRotation;
+            child.localPosition = offset.Z(child.localPosition.z);
+            child.localScale = Vector3.one / (1f + press * 0.5f);
         }
         else
         {
-            // num11 runs from 0 to 1 over the 0.3 s fade-out, and alpha falls from 1 to 0 as it
+            // fade runs from 0 to 1 over the 0.3 s fade-out, and alpha falls from 1 to 0 as it
             // does.
-            float num11 = 1f + num / 0.3f;
-            num3 = Mathf.Lerp(1f, 0f, num11);
+            float fade = 1f + elapsed / 0.3f;
+            alpha = Mathf.Lerp(1f, 0f, fade);
             if (fromPosition != Vector3.zero)
             {
-                float t = Easing.PowerIn(0f, 1f, 2f, num11);
-                Vector3 vector4 = (vector2 - fromPosition).normalized * 0.5f;
-                vector2 = fromPosition + vector4 * t;
+                float t = Easing.PowerIn(0f, 1f, 2f, fade);
+                Vector3 towardOffset = (handPos - fromPosition).normalized * 0.5f;
+                handPos = fromPosition + towardOffset * t;
             }
-            float t2 = Easing.StatefulPowerInOut(num11, Time.deltaTime / 0.3f, 1f, 2f);
-            transform.localScale = Vector3.Lerp(transform.localScale, Vector3.one, t2);
-            transform.localPosition = Vector3.Lerp(transform.localPosition, Vector2.zero.Z(transform.localPosition.z), t2);
+            float t2 = Easing.StatefulPowerInOut(fade, Time.deltaTime / 0.3f, 1f, 2f);
+            child.localScale = Vector3.Lerp(child.localScale, Vector3.one, t2);
+            child.localPosition = Vector3.Lerp(child.localPosition, Vector2.zero.Z(child.localPosition.z), t2);
         }
         if (HandSprite != null)
         {
             Color color = HandSprite.color;
-            color.a = num3;
+            color.a = alpha;
             HandSprite.color = color;
             HandSprite.enabled = color.a > 0f;
         }
-        Hand.position = vector2;
+        Hand.position = handPos;
     }
 }
