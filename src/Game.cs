@@ -278,11 +278,11 @@ public class Game : Singleton<Game>
                 var inc_base = EstimateIncomePerSecond_Base();
                 // The reward is two minutes of base income (before the tech factor). For example,
                 // 50 scraps/s gives 6000 scraps.
-                var sec = inc_base * 60 * 2;
+                var scraps = inc_base * 60 * 2;
                 string title = "Lucky Draw";
                 string msg = "The " + agents.SelectRandom() + " " + awards.SelectRandom()
-                             + "!" + "\n" + "Collect " + UIGame.StringifyValue(sec) + " scraps.";
-                ShowIncomeMessage(title, msg, Action.IMG_LuckyScraps, new ResourceSet(Currency.Standard, sec));
+                             + "!" + "\n" + "Collect " + UIGame.StringifyValue(scraps) + " scraps.";
+                ShowIncomeMessage(title, msg, Action.IMG_LuckyScraps, new ResourceSet(Currency.Standard, scraps));
             }
 
             // The next draw comes between 5 minutes and 2 hours later.
@@ -315,10 +315,7 @@ public class Game : Singleton<Game>
 
     public void LateUpdate()
     {
-        var smgr = Scene.Instance;
-        var cam = smgr.CameraManager;
-
-        cam.UpdateCamera();
+        Scene.Instance.CameraManager.UpdateCamera();
     }
 
     public Anim_Merge BeginMergeAnimation(ETower newTower, ETower oTower0, ETower oTower1) 
@@ -405,14 +402,14 @@ public class Game : Singleton<Game>
 
             // The bonus check must sample the old time before UpdateTime is overwritten on the
             // next line.
-            var isWasBonus = this.Technology.GetIsBonusAvailable(UpdateTime);
-            var isNowBonus = this.Technology.GetIsBonusAvailable(now);
+            var wasBonus = this.Technology.GetIsBonusAvailable(UpdateTime);
+            var isBonus = this.Technology.GetIsBonusAvailable(now);
 
             UpdateTime = now;
 
             // The sale message appears only at the moment a bonus becomes available. IsValid drops
             // it while the market tab is open or once the bonus has ended.
-            if (isNowBonus && !isWasBonus)
+            if (isBonus && !wasBonus)
             {
                 GameUI.MessagesUI.ShowMessage(new MessageItem()
                 {
@@ -514,12 +511,11 @@ public class Game : Singleton<Game>
                 // 200. With a window, the dialog is skipped when less than 1 scrap was earned.
                 var dlg =
                     totalIdle <= 0
-                        ? (Coordinator.HasPassed(200) ? DialogBoxes.DLG_IdleIncomeNoUp : null)
+                        ? (Coordinator.HasPassed(Coordinator.TutorialFinishId) ? DialogBoxes.DLG_IdleIncomeNoUp : null)
                         : ((dtUpdate.DeferredIncomeStd.Amount < 1) ? null : DialogBoxes.DLG_IdleIncome);
 
                 if (dlg != null)
                 {
-                    var resr = dtUpdate.DeferredIncomeStd;
                     // The second argument tells the dialog whether the whole idle window was used,
                     // meaning the player was away at least as long as the window.
                     dlg.Initialise(showDlg, idleTimeStart.DT >= idleDuration - 0.001, dtUpdate);
@@ -716,7 +712,7 @@ public class Game : Singleton<Game>
     /// </summary>
     public void LevelCastle()
     {
-        var prestigeOrig = CanPrestige();
+        var couldPrestige = CanPrestige();
 
         Stats.LevelCastle();
 
@@ -729,7 +725,7 @@ public class Game : Singleton<Game>
         }
 
         if (Stats.CastleLevel <= 4   // First time
-            || CanPrestige() && !prestigeOrig) // Allow player to prestige now
+            || CanPrestige() && !couldPrestige) // Allow player to prestige now
         {
             // Enable Castle UI
             Earth.SetActiveStageId(3, true);
@@ -779,7 +775,7 @@ public class Game : Singleton<Game>
             {"clevel", Stats.CastleLevel}
         });
 
-        Deliver(new ResourceSet(Currency.Premium, GetPrestigeGemConversion((float)Resources[0])));
+        Deliver(new ResourceSet(Currency.Premium, GetPrestigeGemConversion(Resources[0])));
         Resources[0].Amount = Technology.State.StartingScrap;
 
         Earth.Prestige();
@@ -885,7 +881,6 @@ public class Game : Singleton<Game>
         {
             var camMgr = Scene.Instance.CameraManager;
             ResourceZoomer.ZoomInitData init;
-            var srcPosition = Vector3.zero;
 
             // The zoom starts from the source transform (using the camera of its layer), from a
             // main-camera world position, or from the UI camera origin.
@@ -972,7 +967,7 @@ public class Game : Singleton<Game>
     {
         // Compute level
         var levelSum = 0f;
-        var levelPremIndex = 0;
+        var maxLevel = 0;
         var earth = Earth;
         for (var iStage = 0; iStage < earth.Stages.Length; iStage++)
         {
@@ -981,7 +976,7 @@ public class Game : Singleton<Game>
             {
                 var tower = stage.Towers[iTower];
 
-                levelPremIndex = Mathf.Max(levelPremIndex, tower.Type.TowerId + 1);
+                maxLevel = Mathf.Max(maxLevel, tower.Type.TowerId + 1);
                 levelSum += Mathf.Pow(power, tower.Type.TowerId + 1);
             }
         }
@@ -994,13 +989,13 @@ public class Game : Singleton<Game>
         // below 1. For example, castle 2 with tower level 9.5 gives 20.5.
         if (castle.Level > 0)
         {
-            levelPremIndex = 18 + castle.Level;
+            maxLevel = 18 + castle.Level;
             levelSum = (18 + castle.Level) + levelSum / 19f;
         }
 
         return new LevelStats()
         {
-            MaxLevel = levelPremIndex,
+            MaxLevel = maxLevel,
             LevelF = levelSum
         };
     }
@@ -1095,8 +1090,7 @@ public class Game : Singleton<Game>
 
     public bool IsAvailable(TowerType item)
     {
-        var unlocked = Earth.GetTowerTypeId(item) <= GetUnlockedTowerId();
-        return unlocked;
+        return Earth.GetTowerTypeId(item) <= GetUnlockedTowerId();
     }
 
     public bool IsAdvertAvailable(TowerType item)
@@ -1109,8 +1103,8 @@ public class Game : Singleton<Game>
 
     public bool NotifyTowerBuilt(ETower tower, Currency currency)
     {
-        var tBuiltNewRank = Stats.NotifyTowerBuilt(tower.Type, currency);
-        if (tBuiltNewRank)
+        var levelIncrease = Stats.NotifyTowerBuilt(tower.Type, currency);
+        if (levelIncrease)
         {
             // Analytics
             if (!IsLoading)
@@ -1124,7 +1118,7 @@ public class Game : Singleton<Game>
 
         Scene.Instance.NotifySaveAction();
 
-        return tBuiltNewRank;
+        return levelIncrease;
     }
 
     public void NotifyHolding(bool holding = true)
@@ -1340,17 +1334,16 @@ public class Game : Singleton<Game>
             }
         }
 
-        var req = requirements;
         // The tower requirement applies only while the player is at the item's prestige count.
         // Later prestiges skip it, and earlier ones fail.
-        if (req.PrestiegeId >= Stats.PrestigeCount)
+        if (requirements.PrestiegeId >= Stats.PrestigeCount)
         {
-            if (req.PrestiegeId > Stats.PrestigeCount)
+            if (requirements.PrestiegeId > Stats.PrestigeCount)
             {
                 return false;
             }
 
-            if (req.TowerId > Stats.MaxTowerLevel)
+            if (requirements.TowerId > Stats.MaxTowerLevel)
             {
                 return false;
             }
@@ -1372,16 +1365,16 @@ public class Game : Singleton<Game>
 
     public static Dictionary<string, object> AddAnalyticItems(Dictionary<string, object> dictionary)
     {
-        var play = Instance;
-        var levelStats = play.ComputeLevelStats(3);
+        var game = Instance;
+        var levelStats = game.ComputeLevelStats(3);
 
         // "glvl" = prestiges × 100 + level clamped into [MaxLevel, MaxLevel + 0.99]. For example,
         // 2 prestiges, max 5 and level 4.2 give 205.
-        dictionary.Add("glvl", play.Stats.PrestigeCount * 100 + Mathf.Clamp(levelStats.LevelF, levelStats.MaxLevel, levelStats.MaxLevel + 0.99f));
-        dictionary.Add("agtime", play.Stats.ActiveGameTime);
-        dictionary.Add("ptime", play.Stats.TimeSincePrestige);
-        dictionary.Add("r0", play.GetResource(Currency.Standard).Amount);
-        dictionary.Add("r1", play.GetResource(Currency.Premium).Amount);
+        dictionary.Add("glvl", game.Stats.PrestigeCount * 100 + Mathf.Clamp(levelStats.LevelF, levelStats.MaxLevel, levelStats.MaxLevel + 0.99f));
+        dictionary.Add("agtime", game.Stats.ActiveGameTime);
+        dictionary.Add("ptime", game.Stats.TimeSincePrestige);
+        dictionary.Add("r0", game.GetResource(Currency.Standard).Amount);
+        dictionary.Add("r1", game.GetResource(Currency.Premium).Amount);
         return dictionary;
     }
 }

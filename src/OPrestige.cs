@@ -35,7 +35,7 @@ public class OPrestige : OverlayPage
         stepTime = Time.time;
         Game game = Singleton<Game>.Instance;
         // The previewed gems show until the prestige pays them.
-        ShowGems(game.GetPrestigeGemConversion((float)game.Resources[0]));
+        ShowGems(game.GetPrestigeGemConversion(game.Resources[0]));
         conversation = game.Coordinator.NotifyPrestigeBegin();
     }
 
@@ -64,7 +64,7 @@ public class OPrestige : OverlayPage
 
             Game game = Singleton<Game>.Instance;
             // The gems are worked out before Prestige resets the scraps they come from.
-            float gems = game.GetPrestigeGemConversion((float)game.Resources[0]);
+            float gems = game.GetPrestigeGemConversion(game.Resources[0]);
             game.Prestige();
 
             ShowGems(gems);
