@@ -142,19 +142,19 @@ public partial class ETower : Entity, IEntityDraggable
 		Stage stage = Stage;
 		if(isAttacking)
 		{
-			Enemy fac_enemy = stage.ScheduleManager == null ? null : stage.ScheduleManager.GetNextEnemy(this, out timeTillHit);
-			if(fac_enemy != lastTarget)
+			Enemy enemy = stage.ScheduleManager == null ? null : stage.ScheduleManager.GetNextEnemy(this, out timeTillHit);
+			if(enemy != lastTarget)
 			{
-				lastTarget = fac_enemy;
+				lastTarget = enemy;
 				// Resetting this restarts the easing in below, so the turret swings smoothly onto
 				// each new target.
 				lastTargetTime = dtime;
 			}
 			
-			if(fac_enemy != null && Pivot != null)
+			if(enemy != null && Pivot != null)
 			{
 				Quaternion cur = transform.rotation;
-				Quaternion tgt = Quaternion.LookRotation(fac_enemy.transform.position - transform.position, Vector3.up);
+				Quaternion tgt = Quaternion.LookRotation(enemy.transform.position - transform.position, Vector3.up);
 				tgt = Quaternion.Inverse(cur) * tgt;
 				// Without horizontal rotation only the tilt survives: the target is rebuilt around
 				// the up direction and the right axis.
@@ -187,7 +187,7 @@ public partial class ETower : Entity, IEntityDraggable
 			Vector3 attackPosition = Pivot != null ? Pivot.position : transform.position;
 			if(_Projectiles != null)
 			{
-				_Projectiles.SetTime(timeLeft, 0.5f, ShootInterval, fac_enemy, attackPosition);
+				_Projectiles.SetTime(timeLeft, 0.5f, ShootInterval, enemy, attackPosition);
 			}
 		}
 		else
@@ -221,11 +221,11 @@ public partial class ETower : Entity, IEntityDraggable
 					realCyclePoint -= Math.Floor(realCyclePoint / ShootInterval) * ShootInterval;
 					float realStateTime = (float)realCyclePoint;
 
-					float conjugateDiff = realStateTime / ShootInterval - state.normalizedTime % 1f;
+					float drift = realStateTime / ShootInterval - state.normalizedTime % 1f;
 					// The difference is folded into -0.5..0.5 cycles and turned into seconds; the
 					// animation is only snapped when it drifts more than 0.05 s.
-					conjugateDiff = (conjugateDiff - Mathf.Round(conjugateDiff)) * state.length;
-					if(Mathf.Abs(conjugateDiff) > 0.05f)
+					drift = (drift - Mathf.Round(drift)) * state.length;
+					if(Mathf.Abs(drift) > 0.05f)
 					{
 						Animator.Play(state.shortNameHash, 0, realStateTime / ShootInterval);
 					}
@@ -255,9 +255,7 @@ public partial class ETower : Entity, IEntityDraggable
 		}
 
 		// Ids larger than the number of fragment slots wrap round, e.g. id 7 with 5 slots gives 2.
-		int nFragId = fragId % count;
-
-		return nFragId;
+		return fragId % count;
 	}
 
 	/// <summary>
@@ -338,18 +336,18 @@ public partial class ETower
 				TowerType = type
 			};
 			createParams = stage.CreateTower(createParams);
-			ETower towah = createParams.Out_Tower;
+			ETower tower = createParams.Out_Tower;
 
 			// The merged tower sits midway between its sources only when it stays on the same
 			// stage.
 			if(stage == Container)
 			{
-				towah.transform.position = (transform.position + other.transform.position)/2f;
-				towah.transform.rotation = Quaternion.Lerp(transform.rotation, other.transform.rotation, 0.5f);
+				tower.transform.position = (transform.position + other.transform.position)/2f;
+				tower.transform.rotation = Quaternion.Lerp(transform.rotation, other.transform.rotation, 0.5f);
 			}
 			
 			result.Out_IsNew = createParams.Out_IsNew;
-			result.Out_Tower = towah;
+			result.Out_Tower = tower;
 			anyNewTower = true;
 		}
 

@@ -312,12 +312,12 @@ public class GameStats
 		CastleLevel++;
 		// Castle level n allows tower level 17 + n. For example CastleLevel 3 gives 20, which
 		// raises the max only if it is higher.
-		int a = 17 + CastleLevel;
+		int level = 17 + CastleLevel;
 
-		if (a <= MaxTowerLevel)
+		if (level <= MaxTowerLevel)
 			return false;
 		
-		MaxTowerLevel = a;
+		MaxTowerLevel = level;
 		
 		return true;
 	}
@@ -371,7 +371,7 @@ public class GameStats
 		if (!loggedIn)
 			return;
 		
-		GPGames.Instance.SetLeaderboard("LEADERBOARD_PRESTIGES_ID", (long)PrestigeCount);
+		GPGames.Instance.SetLeaderboard("LEADERBOARD_PRESTIGES_ID", PrestigeCount);
 
 		// Skips the leaderboard while FastestGameComplete still holds its MaxValue "never
 		// finished" marker.
