@@ -20,46 +20,44 @@ public class GUIManagerCF : GUIManager
 		float dpi = Screen.dpi;
 		if (this.Scaler != null && dpi > 0f)
 		{
-			Vector2 b = this.scalerRes;
+			Vector2 resolution = this.scalerRes;
 			if (this.EnableDPIScaling)
 			{
 				// Grows the reference resolution toward the screen size in 320-dpi units, halfway,
 				// and never below the authored value. For example, at 640 dpi on a 2000-pixel-wide
 				// screen the target is 1000, which lies halfway between the authored width and the
 				// screen's.
-				float num = 320f / dpi;
-				Vector2 b2 = new Vector2(Mathf.Max(b.x, (float)Screen.width * num), Mathf.Max(b.y, (float)Screen.height * num));
-				b = Vector2.Lerp(b, b2, 0.5f);
+				float dpiScale = 320f / dpi;
+				Vector2 screenResolution = new Vector2(Mathf.Max(resolution.x, Screen.width * dpiScale), Mathf.Max(resolution.y, Screen.height * dpiScale));
+				resolution = Vector2.Lerp(resolution, screenResolution, 0.5f);
 				// Differences under 20 units snap back to the authored value, so small differences
 				// don't rescale the UI.
-				if (Mathf.Abs(b.x - this.scalerRes.x) < 20f)
+				if (Mathf.Abs(resolution.x - this.scalerRes.x) < 20f)
 				{
-					b.x = this.scalerRes.x;
+					resolution.x = this.scalerRes.x;
 				}
-				if (Mathf.Abs(b.y - this.scalerRes.y) < 20f)
+				if (Mathf.Abs(resolution.y - this.scalerRes.y) < 20f)
 				{
-					b.y = this.scalerRes.y;
+					resolution.y = this.scalerRes.y;
 				}
 			}
-			if (this.Scaler.referenceResolution != b)
+			if (this.Scaler.referenceResolution != resolution)
 			{
 				// Toggles are re-evaluated only when the resolution changes, each against its own
 				// width threshold.
 				for (int i = 0; i < this.GO_EnableIfScaled.Length; i++)
 				{
-					GameObject gameObject = this.GO_EnableIfScaled[i];
-					gameObject.SetActive(b.x > this.scalerRes.x + 0.5f);
+					this.GO_EnableIfScaled[i].SetActive(resolution.x > this.scalerRes.x + 0.5f);
 				}
 				for (int j = 0; j < this.EnableIfScaled.Length; j++)
 				{
-					GUIManagerCF.EnableIfScaledData enableIfScaledData = this.EnableIfScaled[j];
-					for (int k = 0; k < enableIfScaledData.Objects.Length; k++)
+					EnableIfScaledData entry = this.EnableIfScaled[j];
+					for (int k = 0; k < entry.Objects.Length; k++)
 					{
-						GameObject gameObject2 = enableIfScaledData.Objects[k];
-						gameObject2.SetActive(b.x > enableIfScaledData.ReferenceWidth + 0.5f);
+						entry.Objects[k].SetActive(resolution.x > entry.ReferenceWidth + 0.5f);
 					}
 				}
-				this.Scaler.referenceResolution = b;
+				this.Scaler.referenceResolution = resolution;
 			}
 		}
 	}

@@ -13,7 +13,7 @@ public class GUITabManager : GUISubManager{
     public ColourStack DimStack;
     private ColourStack.Instance dimInstance;
 
-    private Rect offsetOpenOffset;
+    private Rect baseOffsets;
 
     public Text TXT_Title;
     public RectTransform SelectedMarker;
@@ -50,11 +50,11 @@ public class GUITabManager : GUISubManager{
         RectTransform trans = (RectTransform)this.transform;
         // Stores the authored offsets once, as the base that the open and closed positions are
         // derived from.
-        offsetOpenOffset = Rect.MinMaxRect(trans.offsetMin.x, trans.offsetMin.y, trans.offsetMax.x, trans.offsetMax.y);
+        baseOffsets = Rect.MinMaxRect(trans.offsetMin.x, trans.offsetMin.y, trans.offsetMax.x, trans.offsetMax.y);
     }
 
     public void OnDisable(){
-        if (IsOccludeUI) NotifOpaque(this, false);
+        if (IsOccludeUI) NotifyOpaque(this, false);
     }
 
     public bool IsOpaque(){
@@ -119,19 +119,19 @@ public class GUITabManager : GUISubManager{
                 activation = Easing.StatefulPowerInOut(since, Time.deltaTime, 0.2f, 2);
             }
 
-            Vector2 offsetMin = this.offsetOpenOffset.min;
-            Vector2 offsetMax = this.offsetOpenOffset.max;
+            Vector2 offsetMin = this.baseOffsets.min;
+            Vector2 offsetMax = this.baseOffsets.max;
 
             if (this.Active != null){
                 if (OffsetOpen.y != 0){ // Swap y-axis offset (min/max)
                     // Mirrors the offsets about one edge, chosen by the sign of OffsetOpen, so the
                     // panel sits on the far side of its closed position.
-                    offsetMin.y = -offsetOpenOffset.max.y + 2*(OffsetOpen.y > 0 ? offsetOpenOffset.max.y : offsetOpenOffset.min.y);
-                    offsetMax.y = -offsetOpenOffset.min.y + 2*(OffsetOpen.y > 0 ? offsetOpenOffset.max.y : offsetOpenOffset.min.y);
+                    offsetMin.y = -baseOffsets.max.y + 2*(OffsetOpen.y > 0 ? baseOffsets.max.y : baseOffsets.min.y);
+                    offsetMax.y = -baseOffsets.min.y + 2*(OffsetOpen.y > 0 ? baseOffsets.max.y : baseOffsets.min.y);
                 }
                 else{ // Swap x-axis offset (min/max)
-                    offsetMin.x = -offsetOpenOffset.max.x + 2*(OffsetOpen.x > 0 ? offsetOpenOffset.max.x : offsetOpenOffset.min.x);
-                    offsetMax.x = -offsetOpenOffset.min.x + 2*(OffsetOpen.x > 0 ? offsetOpenOffset.max.x : offsetOpenOffset.min.x);
+                    offsetMin.x = -baseOffsets.max.x + 2*(OffsetOpen.x > 0 ? baseOffsets.max.x : baseOffsets.min.x);
+                    offsetMax.x = -baseOffsets.min.x + 2*(OffsetOpen.x > 0 ? baseOffsets.max.x : baseOffsets.min.x);
                 }
             }
 
@@ -215,7 +215,7 @@ public class GUITabManager : GUISubManager{
         if (dimInstance == null && dimA > 0 && DimStack != null) dimInstance = DimStack.AddInstance(Color.black, 0, float.MaxValue, 0);
         if (dimInstance != null) dimInstance.Tint = Color.black * dimA;
         // Counts as occluding only when dimming is near full.
-        if (IsOccludeUI) NotifOpaque(this, dimA > 0.99f);
+        if (IsOccludeUI) NotifyOpaque(this, dimA > 0.99f);
     }
 
     /// <summary>
@@ -287,8 +287,8 @@ public class GUITabManager : GUISubManager{
               newPageT = newPage as UITab;
 
         if (IsOccludeUI){
-            if (newPageT != null) NotifOpaque(this, true);
-            else NotifOpaque(this, false);
+            if (newPageT != null) NotifyOpaque(this, true);
+            else NotifyOpaque(this, false);
         }
 
         if (newPage != null){ // Revert sibling managers (i.e. for UIScaleHelper transparency)
@@ -334,10 +334,10 @@ public class GUITabManager : GUISubManager{
         }
     }
 
-    private void NotifOpaque(GUITabManager manager, bool enable){
+    private void NotifyOpaque(GUITabManager manager, bool enable){
         // True when manager is already listed; the camera is notified only on a change of state.
-        var wasEmpty = opaqueManagers.Contains(manager);
-        if (wasEmpty == enable) return;
+        var isListed = opaqueManagers.Contains(manager);
+        if (isListed == enable) return;
 
         Singleton<Scene>.Instance.CameraManager.NotifyOpaqueUI(this, enable);
 
