@@ -20,7 +20,7 @@ public class GPGames : MonoBehaviour
 
     private static GPGames instance;
 
-    private static PlayGamesPlatform pgpinstance = null;
+    private static PlayGamesPlatform platform = null;
 
 
     public GPGames()
@@ -36,15 +36,15 @@ public class GPGames : MonoBehaviour
 
     public bool IsLoggedIn
     {
-        get { return pgpinstance != null && pgpinstance.localUser != null && pgpinstance.localUser.authenticated; }
+        get { return platform != null && platform.localUser != null && platform.localUser.authenticated; }
     }
 
     public string Username
     {
         get
         {
-            return pgpinstance != null && pgpinstance.localUser != null
-                ? pgpinstance.localUser.userName
+            return platform != null && platform.localUser != null
+                ? platform.localUser.userName
                 : string.Empty;
         }
     }
@@ -81,7 +81,7 @@ public class GPGames : MonoBehaviour
     private static void RequireGPGames()
     {
         // Guarded so preload and Init1 can both call this without reinitializing the platform.
-        if (pgpinstance == null) {
+        if (platform == null) {
             // Init GameCenter
             PlayGamesClientConfiguration configuration =
                 new PlayGamesClientConfiguration.Builder()
@@ -89,7 +89,7 @@ public class GPGames : MonoBehaviour
             PlayGamesPlatform.InitializeInstance(configuration);
 
             // Activate the Google Play Games platform
-            pgpinstance = PlayGamesPlatform.Activate();
+            platform = PlayGamesPlatform.Activate();
         }
     }
 
@@ -116,7 +116,7 @@ public class GPGames : MonoBehaviour
 
         try
         {
-            pgpinstance.Authenticate((result) =>
+            platform.Authenticate((result) =>
             {
                 IsLoggingIn = false;
                 // Restarted on completion, so TimeSinceLoggingIn measures from the last start or
@@ -161,7 +161,7 @@ public class GPGames : MonoBehaviour
 
     public void Logout()
     {
-        pgpinstance.SignOut();
+        platform.SignOut();
         NotifySignedIn(false);
     }
 
@@ -171,51 +171,51 @@ public class GPGames : MonoBehaviour
     /// </summary>
     public bool TriggerAchievement(string achievement)
     {
-        if (!pgpinstance.localUser.authenticated)
+        if (!platform.localUser.authenticated)
         {
             return false;
         }
 
-        pgpinstance.UnlockAchievement(achievement, success => { });
+        platform.UnlockAchievement(achievement, success => { });
         return true;
     }
 
     public bool SetAchievementProgress(string achievement, double progress)
     {
-        if (!pgpinstance.localUser.authenticated)
+        if (!platform.localUser.authenticated)
         {
             return false;
         }
 
         // Progress is passed through unchanged; its scale is whatever the platform expects.
-        pgpinstance.ReportProgress(achievement, progress, success => { });
+        platform.ReportProgress(achievement, progress, success => { });
         return true;
     }
 
     public void ShowAchievementsUI()
     {
-        if (pgpinstance.localUser.authenticated)
+        if (platform.localUser.authenticated)
         {
-            pgpinstance.ShowAchievementsUI();
+            platform.ShowAchievementsUI();
         }
     }
 
     public void ShowLeaderboardsUI(string board = null)
     {
-        if (pgpinstance.localUser.authenticated)
+        if (platform.localUser.authenticated)
         {
-            pgpinstance.ShowLeaderboardUI(board);
+            platform.ShowLeaderboardUI(board);
         }
     }
 
     public bool SetLeaderboard(string leaderboardId, long value)
     {
-        if (!pgpinstance.localUser.authenticated)
+        if (!platform.localUser.authenticated)
         {
             return false;
         }
 
-        pgpinstance.ReportScore(value, leaderboardId, success =>{ });
+        platform.ReportScore(value, leaderboardId, success =>{ });
         return true;
     }
 
@@ -250,7 +250,7 @@ public class GPGames : MonoBehaviour
     public void ClearGame(Action<bool> result)
     {
         // API for saving snapshots (Requires Google sign-in to have been requested)
-        ISavedGameClient savedGameClient = pgpinstance.SavedGame;
+        ISavedGameClient savedGameClient = platform.SavedGame;
         savedGameClient.OpenWithAutomaticConflictResolution("cloud.sav", DataSource.ReadCacheOrNetwork,
             ConflictResolutionStrategy.UseLongestPlaytime, (status, game) =>
             {
