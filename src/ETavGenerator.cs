@@ -100,10 +100,10 @@ public class ETavGenerator : Entity
 	{
 		for (int i = 0; i < LevelTransforms.Length; i++)
 		{
-			Transform transform = LevelTransforms[i];
-			if (!(transform == null))
+			Transform levelTransform = LevelTransforms[i];
+			if (levelTransform != null)
 			{
-				transform.gameObject.SetActive(i == level);
+				levelTransform.gameObject.SetActive(i == level);
 			}
 		}
 	}

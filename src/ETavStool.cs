@@ -43,12 +43,12 @@ public class ETavStool : ETavGenerator
 			}
 			if (newIncomeId > oldIncomeId)
 			{
-				STavern tavernStage2 = TavernStage;
+				STavern tavernStage = TavernStage;
 				// Pays for every income period crossed in one step, so a large time jump still
 				// grants all of the income it skipped.
 				float amount = Singleton<Game>.Instance.Tavern.GetSoulWorthFactor() * (newIncomeId - oldIncomeId);
 				ResourceSet res = new ResourceSet(Currency.Prestige, amount);
-				tavernStage2.IncomePrefab.Create(tavernStage2.transform, base.transform.position, res);
+				tavernStage.IncomePrefab.Create(tavernStage.transform, base.transform.position, res);
 			}
 		}
 		base.SimUpdate(ref dt);

@@ -27,7 +27,7 @@ public class ETavTable : ETavGenerator
 
 	public void Update()
 	{
-		if (!(Container == null))
+		if (Container != null)
 		{
 			if (GemPivot != null)
 			{

@@ -71,8 +71,7 @@ public class Enemy : MonoBehaviour {
 		// so the scan stops at the first recent hit.
 		int cutoff = 0;
 		for (; cutoff < this.HitInstances.Count; cutoff++) {
-			HitInstance cachedHitInstance = this.HitInstances[cutoff];
-			if (time < cachedHitInstance.Time + 2) break;
+			if (time < this.HitInstances[cutoff].Time + 2) break;
 		}
 		if (cutoff > 0) this.HitInstances.RemoveRange(0, cutoff);
 		this.HitInstances.Add(new HitInstance {

@@ -286,7 +286,7 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 				bestDistance = Mathf.Min(bestDistance, 1f);
 				for (int k = 0; k < stage.Towers.Count; k++)
 				{
-					if (!(stage.Towers[k] == this.Input.Entity))
+					if (stage.Towers[k] != this.Input.Entity)
 					{
 						float distanceToInput = this.GetDistanceToInput(stage.Towers[k]);
 						if (distanceToInput <= bestDistance)

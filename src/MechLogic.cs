@@ -70,13 +70,13 @@ public class MechLogic : MonoBehaviour
     public void SetLevelF(float level)
     {
         // Maps level to 0..1 approaching 1 asymptotically; negative levels give 0.
-        float questf = level < 0 ? 0 : level / ( level + LevelFactor );
-        // At questf 1 the mech sits at its start position, and lower levels pull it back along its
+        float growth = level < 0 ? 0 : level / ( level + LevelFactor );
+        // At growth 1 the mech sits at its start position, and lower levels pull it back along its
         // own forward by up to MoveFactor.
-        transform.localPosition = startPosition + (transform.forward * MoveFactor * (questf- 1));
-        // Scale runs from 1/ScaleFactor at questf 0 to the start scale at questf 1, e.g. 0.2 to 1
+        transform.localPosition = startPosition + (transform.forward * MoveFactor * (growth- 1));
+        // Scale runs from 1/ScaleFactor at growth 0 to the start scale at growth 1, e.g. 0.2 to 1
         // with factor 5.
-        transform.localScale = startScale * Mathf.Lerp(1f/ScaleFactor, 1, questf);
+        transform.localScale = startScale * Mathf.Lerp(1f/ScaleFactor, 1, growth);
 
     }
 
@@ -97,23 +97,23 @@ public class MechLogic : MonoBehaviour
             // frame for one missile; modulo keeps the index within the array while the hash is
             // non-negative.
             int eid = item.CreateTime.GetHashCode() % ExplosionPoints.Length;
-            Transform epos = ExplosionPoints[eid];
+            Transform explosionPoint = ExplosionPoints[eid];
 
             float airtime = Time.time - item.CreateTime;
             float factor = airtime / MissileDuration;
-            item.Transform.position = GetMissilePositionAt(item, epos, airtime);
+            item.Transform.position = GetMissilePositionAt(item, explosionPoint, airtime);
             // Aims along the path by looking 0.05 s ahead.
-            item.Transform.LookAt(GetMissilePositionAt(item, epos, airtime + 0.05f));
+            item.Transform.LookAt(GetMissilePositionAt(item, explosionPoint, airtime + 0.05f));
             item.Transform.localScale = Vector3.Lerp(transform.localScale, startScale * 0.3f, factor);
 
             // On arrival the trail particles are detached and their emission stopped, so the trail
             // fades out briefly instead of vanishing with the missile.
             if (factor >= 1) {
-                Globe.CreateExplosion(epos.position, epos.rotation);
+                Globe.CreateExplosion(explosionPoint.position, explosionPoint.rotation);
 
                 var ps = item.Transform.GetComponentInChildren<ParticleSystem>();
-                var ever = ps.emission;
-                ever.enabled = false;
+                var emission = ps.emission;
+                emission.enabled = false;
                 ps.transform.SetParent(transform);
                 Destroy(ps.gameObject, 0.3f);
 
@@ -124,7 +124,7 @@ public class MechLogic : MonoBehaviour
         }
 	}
 
-    private Vector3 GetMissilePositionAt(ItemInstance missile, Transform epos, float airtime)
+    private Vector3 GetMissilePositionAt(ItemInstance missile, Transform explosionPoint, float airtime)
     {
         float factor = airtime / MissileDuration;
 
@@ -132,7 +132,7 @@ public class MechLogic : MonoBehaviour
         // when factor is 1.
         return Vector3.LerpUnclamped(
             missile.FirePosition + missile.FireForward * airtime * 12 + Vector3.forward * airtime * airtime * 10 +  Vector3.up * factor * factor * 3,   
-            epos.position,
+            explosionPoint.position,
             factor);
     }
 
@@ -143,18 +143,18 @@ public class MechLogic : MonoBehaviour
 
     public void Shoot(int barrelId)
     {
-        var container = Barrels[barrelId];
+        var barrel = Barrels[barrelId];
         // The missile is parented to the mech's parent, so it does not follow the mech's later
         // movement or scaling.
         var missile = UnityExt.Instantiate(MissilePrefab, transform.parent, true);
-        missile.position = container.position;
-        missile.rotation = container.rotation;
+        missile.position = barrel.position;
+        missile.rotation = barrel.rotation;
         missile.localScale = transform.localScale;
 
         missiles.Add(new ItemInstance() {
             Transform = missile,
-            FirePosition = container.position,
-            FireForward = container.transform.forward,
+            FirePosition = barrel.position,
+            FireForward = barrel.transform.forward,
             CreateTime = Time.time
         });
         Sound_ArtilleryShoot.PlayOrNull();

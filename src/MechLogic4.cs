@@ -69,16 +69,16 @@ public class MechLogic4 : MonoBehaviour
 
     public void Shoot(int barrelId)
     {
-        var container = Barrels[barrelId];
+        var barrel = Barrels[barrelId];
         var missile = UnityExt.Instantiate(MissilePrefab, transform.parent, true);
-        missile.position = container.position;
-        missile.rotation = container.rotation;
+        missile.position = barrel.position;
+        missile.rotation = barrel.rotation;
         missile.localScale = transform.localScale;
 
         missiles.Add(new ItemInstance() {
             Transform = missile,
-            FirePosition = container.position,
-            FireDirection = container.forward,
+            FirePosition = barrel.position,
+            FireDirection = barrel.forward,
             CreateTime = Time.time
         });
     }

@@ -12,8 +12,7 @@ public class Pathing : MonoBehaviour
 
 	public Walker BeginWalker()
 	{
-		Walker walker = new Walker(EntryNodes.SelectRandom());
-		return walker;
+		return new Walker(EntryNodes.SelectRandom());
 	}
 
 	public void OnDrawGizmos()
@@ -203,11 +202,11 @@ public class Pathing : MonoBehaviour
 		
 		float e = Easing.PowerInOut(0f, 1f, 2f, interpolate);
 
-		Vector3 pos = Vector3.Lerp(startHandle, finishHandle, e);
+		Vector3 handle = Vector3.Lerp(startHandle, finishHandle, e);
 		
 		// A bezier-like bulge from the node forward axes that is zero at both ends and largest at
 		// the midpoint.
-		return Vector3.Lerp(p0, p1, e) + pos * interpolate * (1f - interpolate) / 0.5f;
+		return Vector3.Lerp(p0, p1, e) + handle * interpolate * (1f - interpolate) / 0.5f;
 	}
 	private static Vector3 InterpolateN(PathNode n0, PathNode n1, float interpolate)
 	{

@@ -32,8 +32,7 @@ public class Patron : MonoBehaviour
 
 	public void OnEnable()
 	{
-		AnimatorStateInfo currentAnimatorStateInfo = Animator.GetCurrentAnimatorStateInfo(0);
-		Animator.Play(currentAnimatorStateInfo.shortNameHash, 0, Random.value);
+		Animator.Play(Animator.GetCurrentAnimatorStateInfo(0).shortNameHash, 0, Random.value);
 	}
 
 	public void LateUpdate()
@@ -101,12 +100,12 @@ public class Patron : MonoBehaviour
 			}
 		}
 		SetMaterials(fadeMaterial);
-		Color white = Color.white;
+		Color tint = Color.white;
 		// Multiplies every channel including alpha, so the colour darkens as the patron fades.
-		white *= alpha;
+		tint *= alpha;
 		for (int j = 0; j < fadeMaterial.Length; j++)
 		{
-			fadeMaterial[j].color = white;
+			fadeMaterial[j].color = tint;
 		}
 	}
 

@@ -46,10 +46,10 @@ public class Phoenix : Entity
 		}
 	}
 	
-	public void InitialiseManager(PhoenixManager _manager, Pathing.Walker _walker)
+	public void InitialiseManager(PhoenixManager manager, Pathing.Walker walker)
 	{
-		this.Manager = _manager;
-		this.walker = _walker;
+		this.Manager = manager;
+		this.walker = walker;
 		
 		Sound_SpawnBird.PlayOrNull();
 		

@@ -32,7 +32,7 @@ public class PhoenixManager : MonoBehaviour
 		{
 			Game game = Singleton<Game>.Instance;
 
-			World publicWorld = game.World;
+			World world = game.World;
 
 			// determine which pathing to put phoenix on
 			Pathing path = null;
@@ -47,23 +47,23 @@ public class PhoenixManager : MonoBehaviour
 				break;
 			}
 			
-			if (publicWorld is WEarth && path != null)
+			if (world is WEarth && path != null)
 			{
-				Stage world = publicWorld.Stage;
+				Stage stage = world.Stage;
 			
 				// A ship has a 1% chance once the player has prestiged at least once. Otherwise
 				// the technology chance picks a phoenix over a blue bird.
-				Phoenix p1 = UnityEngine.Random.value < 0.01f && game.Stats.PrestigeCount > 0
+				Phoenix prefab = UnityEngine.Random.value < 0.01f && game.Stats.PrestigeCount > 0
 					? ShipPrefab
 					: UnityEngine.Random.value < game.Technology.State.PhoenixChance
 						? PhoenixPrefab
 						: BlueBirdPrefab;
 			
-				Phoenix p2 = UnityExt.Instantiate(p1, world.transform, true, true);
-				p2.InitialiseManager(this, path.BeginWalker());
-				world.RegisterEntity(p2);
+				Phoenix phoenix = UnityExt.Instantiate(prefab, stage.transform, true, true);
+				phoenix.InitialiseManager(this, path.BeginWalker());
+				stage.RegisterEntity(phoenix);
 				
-				phoenixes.Add(p2);
+				phoenixes.Add(phoenix);
 			}
 			
 			QueueSpawn();
