@@ -362,8 +362,8 @@ public class GameActions : MonoBehaviour, IInteractionBegin, IInteractionEnd, II
 		}
 		Ray mouseRay = this.Input.MouseRay;
 		// Leads the touch along its velocity, scaled by the square root of its magnitude, so fast
-		// flicks aim ahead. The tolerance across the motion widens more than the tolerance along
-		// the view direction.
+		// flicks aim ahead. The tolerance along the motion widens more than the tolerance across
+		// it.
 		Vector3 lead = this.Input.Velocity * ((!canMerge) ? 0.04f : 0.01f);
 		float magnitude = lead.magnitude;
 		float distanceSqr = 0f;
