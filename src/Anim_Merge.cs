@@ -206,8 +206,6 @@ public class Anim_Merge : MonoBehaviour
         if (tracks != null)
         {
             int oldCount1 = OTower1.GetFragmentLocationsCount();
-            int oldCount2 = OTower2.GetFragmentLocationsCount();
-            int oldCount = oldCount1 + oldCount2;
 
             float t = TimeSinceMerge;
 

@@ -130,9 +130,6 @@ public class DLG_IdleIncome : DLG_MessageBox
 
         ResourceSet scrapAmount = simTime.DeferredIncomeStd;
 
-        // Lapsed
-        float totalLapse = Game.Technology.State.IdleCollectDuration * 60f;
-
         // Determine if anything to collect
         bool anythingToCollect = IdleUpgrade.PurchaseCount == 0
             || (!IdleUpgrade.IsComplete && Singleton<Game>.Instance.CanAfford(IdleUpgrade.GetLevelData().Cost));

@@ -51,8 +51,6 @@ public class DLG_Settings : DialogBox
     public void LateUpdate()
     {
         base.LateUpdate();
-        var a = GetActivation(0.15f, 0.15f);
-        var b = GetActivation(0.5f, 0.15f);
         if (RT_Reset != null)
         {
             // The reset button scales from 0 to 1 between 1 and 1.7 seconds after opening.

@@ -34,7 +34,6 @@ public class DLG_TechItem : DialogBox
     public void LateUpdate()
     {
         base.LateUpdate();
-        Game g = Game.Instance;
         // This is re-read every frame, so the text follows level changes while the dialog is open.
         TechItem.LevelData data = Item.GetLevelData();
         Upgrade upgrade = data.Upgrade;

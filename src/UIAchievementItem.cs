@@ -41,13 +41,11 @@ public class UIAchievementItem : MonoBehaviour, IUIItem<UIAchievementItem, Achie
         // until claimed.
         if (unclaimed > 0)
             level = Mathf.Max(0, level - 1);
-        AchievementManager man = Game.Instance.Achievements;
         DynamicText.SetDynamic("Name", Item.Title);
         // The index is clamped to the last value once every level is reached.
         DynamicText.SetDynamic("Description", Item.GetDescription(Mathf.Min(Item.Values.Length - 1, level)));
         DynamicText.SetDynamic("Percent", (100 * Item.Progress).ToString("0") + "%");
         DynamicText.Push();
-        var ebt = Item.LargeIdentity;
 
         // Stars
         int starCount = Item.Values.Length;

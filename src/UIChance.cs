@@ -62,7 +62,6 @@ public class UIChance : MonoBehaviour
         for (int i = 0; i < UpgradeButtons.Length; i++)
         {
             int cost = GetUpgradeCost(i, -1);
-            var targetGraph = (Image)UpgradeButtons[i].targetGraphic;
             // A cost of 0 marks a mode that is not open yet.
             UpgradeButtons[i].interactable = cost > 0 && enable;
         }
